@@ -1,0 +1,54 @@
+using System.Threading.Tasks;
+using GartaLin.Classes;
+using UnityEngine;
+using uFrame.Contexts;
+using uFrame.IOC;
+using uFrame.Kernel;
+using System.Xml.Serialization;
+using uFrame.Attributes;
+using uFrame.MVVM;
+using uFrame.MVVM.Services;
+using uFrame.Serialization;
+using UniRx;
+using GartaLin.Services;
+using uFrame.Components;
+
+namespace GartaLin
+{
+	public class RequestTaskWorkerFreeEvent
+	{
+		public bool isFree;
+	}
+
+    public class EventTaskCompleted
+    {
+        public ITaskTarget target;
+    }
+
+    public class EventTaskCreated
+    {
+        public ITaskTarget target;
+    }
+
+    public class EventTaskCancelled
+    {
+        public ITaskTarget target;
+    }
+
+    public class RequestTaskCmd
+    {
+        public ITaskTarget taskTarget;
+        public Task result;
+    }
+
+    public class PushTaskCmd
+    {
+        public ITaskTarget taskTarget;
+        public bool result;
+    }
+
+    public class CancelTaskCmd
+    {
+        public ITaskTarget taskTarget;
+    }
+}

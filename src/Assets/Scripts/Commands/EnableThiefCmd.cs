@@ -1,0 +1,7 @@
+namespace GartaLin.Classes
+{
+    public class EnableThiefCmd
+    {
+        public bool state;
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace GartaLin.Components
+{
+	public class BackgroundAudio : MonoBehaviour {
+
+		public string audioName;
+
+	}
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+using GartaLin.Interfaces;
+using GartaLin.Services;
+
+using GartaLin.Settings;
+using GartaLin.Utils;
+
+using uFrame.Kernel;
+
+using UniRx;
+using UniRx.Subjects;
+
+using GartaLin.Constants;
+using GartaLin.DalnoTix;
+
+using uFrame.IOC;
+
+using IDynamicText = GartaLin.Interfaces.IDynamicText;
+
+public class FXLightblink : GartaLin.Classes.FXEntity
+{	
+	public override void OnPoolFetch()
+	{
+	    base.OnPoolFetch();
+        
+	    if (!Camera.main.GetComponent<LightBlinkEffect>())
+	    {
+	        Camera.main.gameObject.AddComponent<LightBlinkEffect>();
+	    }
+        
+	    Camera.main.SendMessage("Blink", SendMessageOptions.DontRequireReceiver);
+	}
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+using GartaLin.Classes;
+using GartaLin.Constants;
+using GartaLin.Interfaces;
+using GartaLin.Services;
+using GartaLin.States;
+using GartaLin.Utils;
+
+using uFrame.Kernel;
+using uFrame.Kernel.Events;
+using UniRx;
+using UnityEngine.UI;
+
+namespace GartaLin.Classes
+{
+    public class HeroMovingBuilding : LivingBuilding, IMoveableCharacter
+    {
+    	public float moveSpeed = 5f;        
+    	
+    	public float GetAnimatorSpeed()
+    	{
+    		return 1f;
+    	}
+
+    	public float GetCurrentSpeed()
+    	{
+    		return moveSpeed;
+    	}
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using UnityEngine;
+
+using GartaLin.Classes;
+using GartaLin.Interfaces;
+using GartaLin.Constants;
+using GartaLin.Services;
+using GartaLin.Utils;
+
+using uFrame.Kernel;
+using uFrame.Kernel.Events;
+
+using UniRx;
+using UniRx.Subjects;
+
+using GartaLin.DalnoTix;
+
+namespace GartaLin.Classes
+{
+    public class BigFireStartEvent
+    {
+    }
+
+    public class IceItem : MapEntity
+    {
+        public ResourceMapEntity lockTarget;
+
+        public override void Awake()
+        {
+            base.Awake();
+            this.lockTarget.isEnabled = false;
+        }
+
+        public override void KernelLoaded()
+        {
+            base.KernelLoaded();
+            ObservableExtensions.Subscribe(this.OnEvent<BigFireStartEvent>(), x =>
+            {
+                Hide();
+            });
+        }
+
+        public void Hide()
+        {
+            gameObject.SetActive(false);
+            this.lockTarget.isEnabled = true;
+            Publish(new PlayFXCmd()
+            {
+                position = this.transform.position,
+                fxName = "fx-ice_block"
+            });
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+namespace GartaLin.Services
+{
+    public class StopFxCmd
+    {
+        public Entity owner;
+    }
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+using Invert.Data;
+using uFrame.IOC;
+using uFrame.Kernel;
+using uFrame.MVVM;
+using UniRx;
+
+namespace GartaLin.Services
+{
+    public class OnSpellStartedEvent
+    {
+
+        public eSpellType spellType;
+    }
+
+    public class OnSpellStoppedEvent
+    {
+
+        public eSpellType spellType;
+    }
+
+    public class StartSpellCmd
+    {
+
+        public eSpellType spellType;
+        public int index;
+    }
+
+    public class SpellPointsChanged
+    {
+
+        public float points;
+    }
+}

@@ -1,0 +1,9 @@
+using GartaLin.Classes;
+
+namespace GartaLin.Classes
+{
+    public class OnResourceHitEvent
+    {
+        public ResourceMapEntity target;
+    }
+}

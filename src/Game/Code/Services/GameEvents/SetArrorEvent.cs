@@ -1,0 +1,8 @@
+namespace GartaLin.Classes
+{
+    public class SetArrorEvent
+    {
+        public bool enabled;
+        public string guid;
+    }
+}

@@ -1,0 +1,8 @@
+namespace GartaLin.Classes
+{
+    public class SetEnableEvent
+    {
+        public bool enabled;
+        public string guid;
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace GartaLin
+{
+	public class UIResourceManagerShowFXEvent
+	{
+		public UIResourceManagerShowFXEvent()
+		{
+		}
+	}
+}
