@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using uFrame.IOC;
 using uFrame.Kernel;
-using uFrame.MVVM;
 using UniRx;
-using Invert.Data;
 using UnityEngine.Analytics;
 
 namespace GartaLin.Services

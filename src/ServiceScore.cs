@@ -4,10 +4,7 @@ using System.Linq;
 using UnityEngine;
 using uFrame.IOC;
 using uFrame.Kernel;
-using uFrame.MVVM;
 using UniRx;
-using Invert.Data;
-using uFrame.Attributes;
 
 namespace GartaLin.Services
 {

@@ -3,8 +3,6 @@ using UniRx;
 using UnityEngine;
 using uFrame.Kernel;
 using GartaLin.Utils;
-using uFrame.Attributes;
-using uFrame.Serialization;
 
 namespace GartaLin.Services {
     [Serializable]

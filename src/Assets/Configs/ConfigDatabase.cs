@@ -127,7 +127,7 @@ public class ConfigDatabase
 		return new IniSectionAccessor (acc, section);
 	}
 
-	public IniSectionAccessor GetSection (string table, string section)
+	public IniSectionAccessor GetSection (string table, string section = "global")
 	{
 		string key = table + section;
 		if (_sectionCache.ContainsKey (key)) 

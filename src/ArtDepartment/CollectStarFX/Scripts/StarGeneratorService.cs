@@ -3,17 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using GartaLin.Classes;
 using UnityEngine;
-using uFrame.Contexts;
 using uFrame.IOC;
 using uFrame.Kernel;
 using System.Xml.Serialization;
-using uFrame.Attributes;
-using uFrame.MVVM;
-using uFrame.MVVM.Services;
-using uFrame.Serialization;
 using UniRx;
 using GartaLin;
-using uFrame.Components;
 
 namespace GartaLin.Services
 {

@@ -3,7 +3,6 @@ using GartaLin.Utils;
 using System.Collections.Generic;
 using uFrame.Kernel;
 using System.Xml;
-using uFrame.Attributes;
 
 namespace GartaLin.Services {
     class AchievementService : SystemServiceMonoBehavior {

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using uFrame.Kernel;
+using UniRx;
 using GartaLin.Classes;
 using GartaLin.Services;
 using GartaLin.Utils;

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using uFrame.Kernel;
 using System.Collections;
 using GartaLin.Services;
-using Entity = uFrame.Kernel.Entity;
 using GartaLin.Utils;
 using GartaLin.Classes;
 

@@ -66,7 +66,7 @@ namespace GartaLin.Components
 
             Publish(new ScoreData() { starsCount = starCount, time = time, pointsCount = points });
 
-            var profile = UserProfileManager.GetInstance().GetCurrentProfile(forceGuestIfNoLogged: true);
+            var profile = UserProfileManager.GetInstance().GetCurrentProfile(forceCreate: true);
             int nextLevel = uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel + 1;
             if(nextLevel == 40){
                 nextLevel = 44;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GartaLin.Entities;
 using GartaLin.Services;
 using UnityEngine;
 using UniRx;

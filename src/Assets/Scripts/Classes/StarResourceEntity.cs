@@ -2,7 +2,6 @@ namespace GartaLin.Classes
 {
     using System;
     using System.Collections;
-    using GartaLin.Entities;
     using GartaLin.Interfaces;
     using GartaLin.Services;
     using UnityEngine;

@@ -1,6 +1,5 @@
 using GartaLin.Components;
 using GartaLin.Interfaces;
-using uFrame.Attributes;
 using uFrame.IOC;
 using uFrame.Kernel;
 using UniRx;

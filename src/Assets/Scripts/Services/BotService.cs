@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using uFrame.Attributes;
 using GartaLin.Classes;
 using uFrame.Kernel;
 using uFrame.IOC;
@@ -34,8 +33,8 @@ namespace GartaLin.Services {
         }
 
         Timer tickSummaryCache = new Timer(5);
-        ProducingBuilding[] _producingBuildingCache;
-        Path.Path[] _producingBuildingPaths;
+        MineProducingBuilding[] _producingBuildingCache;
+        Classes.Path.Path[] _producingBuildingPaths;
 
         ResourceMapEntity[] allCache;
 
@@ -160,7 +159,7 @@ namespace GartaLin.Services {
                 /** Здания имеют высокий приоритет */
                 if (x is BaseBuilding) {
                     
-                    if (x is ProducingBuilding) {
+                    if (x is MineProducingBuilding) {
                         rating += 10;
                         haveHighPriorityObjects = true;
                     }else{
@@ -190,7 +189,7 @@ namespace GartaLin.Services {
 
             /** Взвешиваем по приорететы по пути, основываясь на факторах, которые вычислсены ранее, пути кешируются */
             if(_producingBuildingCache == null){
-                _producingBuildingCache = FindObjectsOfType<ProducingBuilding>();
+                _producingBuildingCache = FindObjectsOfType<MineProducingBuilding>();
                 _producingBuildingPaths = _producingBuildingCache.Select(x=>taskService.GetPathToTarget(x)).ToArray();
                 _producingBuildingCache.OrderBy(x=>taskService.GetPathToTarget(x).GetBarriersCount());
             }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using GartaLin.Components;
 using System;
-using uFrame.Attributes;
 using UniRx;
 
 namespace GartaLin.Services {

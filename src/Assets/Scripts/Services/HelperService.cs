@@ -7,7 +7,6 @@ namespace GartaLin.Services
     using System.Collections;
     using System.Collections.Generic;
 
-    using uFrame.Attributes;
     using uFrame.IOC;
     using uFrame.Kernel;
     using UniRx;
@@ -191,7 +190,7 @@ namespace GartaLin.Services
 
         private IEnumerator _ShowErrorPath(Classes.Path.Path path)
         {
-            var points = path.GetPathToBlocker();
+            var points = path.GetPathToBlocker(0.3f);
 
             List<FootstepEntity> markers = new List<FootstepEntity>();
             for (int i = 0; i < points.Length - 1; i++)

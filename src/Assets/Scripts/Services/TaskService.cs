@@ -8,7 +8,6 @@ using GartaLin.Classes;
 using GartaLin.Services;
 using UniRx;
 using GartaLin.Interfaces;
-using GartaLin.Services.Events;
 using Object = UnityEngine.Object;
 using GartaLin.Classes.Path;
 
@@ -234,7 +233,7 @@ namespace GartaLin
             if (!CheckRequireWorkers(taskTarget)) // нет доступного рабочего
             {
                 if (workerManager.IsHaveWorkers(taskTarget.GetWorkerType(), 1) ||
-                    taskTarget.GetWorkerType() == WorkerEntity.eWorkerType.NONE)
+                    taskTarget.GetWorkerType() == WorkerEntity.eWorkerType.WORKER)
                 {
                     Publish(new ShowHintCmd()
                         {

@@ -138,7 +138,7 @@ namespace GartaLin.Classes
 					
 					this.Publish(request);
 					
-					if (request.result == null || request.result.status == Task.eTaskStatus.WAITING || 
+					if (request.result == null || request.result.status == Task.eTaskStatus.ORDERED || 
 					    request.result.status == Task.eTaskStatus.PENDING || 
 					    request.result.status == Task.eTaskStatus.PREPARING ||
 					    request.result.status == Task.eTaskStatus.WAITING_OTHERS)

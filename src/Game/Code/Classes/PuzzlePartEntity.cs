@@ -5,9 +5,7 @@ using JetBrains.Annotations;
 using GartaLin.Services;
 using UniRx;
 using uFrame.Kernel;
-using uFrame.MVVM1;
 using UnityEngine;
-using Action = uFrame.Kernel.Action;
 
 namespace GartaLin.Classes
 {

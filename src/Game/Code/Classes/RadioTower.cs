@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Invert.StateMachine;
 using GartaLin.Services;
 using UniRx;
 using uFrame.Kernel;

@@ -3,7 +3,6 @@ using JetBrains.Annotations;
 using GartaLin.Classes;
 using UniRx;
 using uFrame.Kernel;
-using uFrame.MVVM1;
 using UnityEngine;
 
 namespace GartaLin

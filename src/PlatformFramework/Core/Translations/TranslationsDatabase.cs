@@ -26,7 +26,7 @@ public static class TranslationsDataBase
 
 		TranslationsDataBase.lang = lang;
 
-		data = new IniData();
+		data = new IniDataCaseInsensitive();
 
 		var directories = Directory.GetFiles(PathUtils.GetPath("translations/" + lang + "/"), "*.ini");
 
@@ -49,7 +49,7 @@ public static class TranslationsDataBase
 		if (File.Exists(path))
 		{
 			var parser = new FileIniDataParser();
-			parser.Parser.Configuration.KeyUppercased = true;
+			parser.Parser.Configuration.CaseInsensitive = true;
 			parser.Parser.Configuration.AllowDuplicateKeys = true;
 			return parser.ReadFile(path);
 		}

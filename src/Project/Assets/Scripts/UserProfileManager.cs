@@ -237,7 +237,7 @@ namespace GartaLin.Classes
 
                         for (int i = 0; i < pnames.Length; i++)
                         {
-                            string profilePath = GetSaveDirectory() + Path.Combine(GetHash(pnames[i]), "profile.dat");
+                            string profilePath = GetSaveDirectory() + System.IO.Path.Combine(GetHash(pnames[i]), "profile.dat");
 
                             if (BinarySerializer.CheckDeserialize(profilePath))
                             {
@@ -272,7 +272,7 @@ namespace GartaLin.Classes
         public static string GetSaveDirectory()
         {
             string myDocuments = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            myDocuments = Path.Combine(myDocuments, "ZentevelStudio/KidsOfHellas_SE/");
+            myDocuments = System.IO.Path.Combine(myDocuments, "ZentevelStudio/KidsOfHellas_SE/");
 
             if (!Directory.Exists(myDocuments))
                 Directory.CreateDirectory(myDocuments);
@@ -291,8 +291,8 @@ namespace GartaLin.Classes
 
         public void RemoveProfile(int idx)
         {
-            File.Delete(GetSaveDirectory() + Path.Combine(GetHash(profiles[idx].name), "profile.dat"));
-            Directory.Delete(Path.Combine(GetSaveDirectory(), GetHash(profiles[idx].name)));
+            File.Delete(GetSaveDirectory() + System.IO.Path.Combine(GetHash(profiles[idx].name), "profile.dat"));
+            Directory.Delete(System.IO.Path.Combine(GetSaveDirectory(), GetHash(profiles[idx].name)));
             List<UserProfile> prs = new List<UserProfile>(profiles);
             prs.RemoveAt(idx);
             profiles = prs.ToArray();
@@ -320,7 +320,7 @@ namespace GartaLin.Classes
 
             for (int i = 0; i < profiles.Length; i++)
             {
-                BinarySerializer.Serialize(GetSaveDirectory() + Path.Combine(GetHash(profiles[i].name), "profile.dat"),
+                BinarySerializer.Serialize(GetSaveDirectory() + System.IO.Path.Combine(GetHash(profiles[i].name), "profile.dat"),
                     profiles[i]);
             }
             BinarySerializer.Serialize(GetSaveDirectory() + "settings.dat", storage);
@@ -364,7 +364,7 @@ namespace GartaLin.Classes
                 for (int i = 0; i < pnames.Length; i++)
                 {
                     profiles[i] =
-                        BinarySerializer.Deserialize(GetSaveDirectory() + Path.Combine(GetHash(pnames[i]), "profile.dat")) as
+                        BinarySerializer.Deserialize(GetSaveDirectory() + System.IO.Path.Combine(GetHash(pnames[i]), "profile.dat")) as
                             UserProfile;
                 }
             }
@@ -462,7 +462,7 @@ namespace GartaLin.Classes
 
             try
             {
-                string temp = Path.Combine(Path.GetTempPath(), Path.GetTempFileName() + ".jpg");
+                string temp = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetTempFileName() + ".jpg");
                 File.Copy(filePath, temp);
 
                 Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop", true);

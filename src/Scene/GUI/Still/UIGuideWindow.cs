@@ -9,7 +9,6 @@ using UnityEngine.UI;
 using GartaLin.Services;
 using System;
 using u = uFrame.Kernel;
-using uFrame.DataBinding;
 namespace GartaLin.Classes 
 {
     

@@ -13,7 +13,7 @@ namespace GartaLin.Classes
 		{
 			int currentLevel = int.Parse(Application.loadedLevelName.Split ('_') [1]);
 			
-			this.textMesh.text = GartaLin.TR._("puzzle_name_" + currentLevel);	
+			this.textMesh.text = TR._("puzzle_name_" + currentLevel);	
 		}
 
 		public void Back()

@@ -1,5 +1,4 @@
 using System.Linq;
-using Entitas;
 using GartaLin.Classes;
 using GartaLin.Services;
 using UnityEngine;

@@ -111,7 +111,7 @@ public class PandaEntity : ResourceMapEntity
 		return availableStatus;
 	}
 	
-	public override void SetupTask(GartaLin.Classes.CharacterActions.Brain brain)
+	public override void SetupTask(GartaLin.Brain brain)
     {
         var pandaHome = GameObject.FindObjectOfType<PandaHome>();
         brain.PushTask(new CharacterFunctionTask((x) =>

@@ -2,12 +2,10 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using uFrame.MVVM.Services;
 using System;
 using GartaLin.Services;
 using uFrame.Kernel;
-using SimpleJSON;
-using Invert.uFrame;
+using UniRx;
 using GartaLin.Classes.CharacterActions;
 using GartaLin.Components;
 using Random = UnityEngine.Random;
@@ -92,7 +90,7 @@ namespace GartaLin.Classes
         {
             base.Awake();
 
-            idleTimer = new Invert.uFrame.Timer(Random.Range(idleTimerMin, idleTimerMax), 1);
+            idleTimer = new Timer(Random.Range(idleTimerMin, idleTimerMax), 1);
 
             Transform shadow = transform.Find("Misc_Shadow");
 
@@ -567,7 +565,7 @@ namespace GartaLin.Classes
         }
 
         public int idleCount = 0;
-        private Invert.uFrame.Timer idleTimer;
+        private Timer idleTimer;
 
         public Sprite enableSlotIcon;
         public Sprite disableSlotIcon;

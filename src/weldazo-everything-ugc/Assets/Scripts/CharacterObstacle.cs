@@ -189,7 +189,7 @@ namespace GartaLin.Classes
         {
             base.OnTaskStatus(taskStatus);
 
-            if(taskStatus == Task.eTaskStatus.STARTED || taskStatus == Task.eTaskStatus.PENDING)
+            if(taskStatus == Task.eTaskStatus.ORDERED || taskStatus == Task.eTaskStatus.PENDING)
             {
                 mover.Clear();
                 state = eState.STAY;

@@ -8,6 +8,7 @@ namespace GartaLin
         public enum eTaskStatus
         {
             ORDERED,
+            PENDING_OR_ORDERED = ORDERED,
             PENDING,
             PREPARING,
             WAITING_OTHERS,

@@ -4,17 +4,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using GartaLin.Classes;
 using UnityEngine;
-using uFrame.Contexts;
 using uFrame.IOC;
 using uFrame.Kernel;
 using System.Xml.Serialization;
-using uFrame.Attributes;
-using uFrame.MVVM;
-using uFrame.MVVM.Services;
-using uFrame.Serialization;
 using UniRx;
 using GartaLin;
-using uFrame.Components;
 
 namespace GartaLin.Services
 {

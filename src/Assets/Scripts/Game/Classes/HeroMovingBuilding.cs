@@ -1,14 +1,11 @@
 using UnityEngine;
 
 using GartaLin.Classes;
-using GartaLin.Constants;
 using GartaLin.Interfaces;
 using GartaLin.Services;
-using GartaLin.States;
 using GartaLin.Utils;
 
 using uFrame.Kernel;
-using uFrame.Kernel.Events;
 using UniRx;
 using UnityEngine.UI;
 

@@ -3,17 +3,13 @@ using UnityEngine;
 
 using GartaLin.Classes;
 using GartaLin.Interfaces;
-using GartaLin.Constants;
 using GartaLin.Services;
 using GartaLin.Utils;
 
 using uFrame.Kernel;
-using uFrame.Kernel.Events;
 
 using UniRx;
-using UniRx.Subjects;
 
-using GartaLin.DalnoTix;
 
 namespace GartaLin.Classes
 {

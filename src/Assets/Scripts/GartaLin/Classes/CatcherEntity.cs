@@ -138,7 +138,7 @@ namespace GartaLin.Classes
         public override void OnTaskStatus(Task.eTaskStatus taskStatus)
         {
             base.OnTaskStatus(taskStatus);
-            if (taskStatus == Task.eTaskStatus.CREATED || taskStatus == Task.eTaskStatus.PENDING)
+            if (taskStatus == Task.eTaskStatus.ORDERED || taskStatus == Task.eTaskStatus.PENDING)
             {
                 interactButton.gameObject.SetActive(false);
             }

@@ -1,6 +1,5 @@
 #region usings
 
-using GartaLin.Attributes;
 using UnityEngine;
 using UniRx;
 using GartaLin.Services;

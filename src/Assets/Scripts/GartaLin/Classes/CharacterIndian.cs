@@ -1,7 +1,6 @@
 #region usings
 
 using System;
-using GartaLin.Attributes;
 using UnityEngine;
 using UniRx;
 using GartaLin.Services;

@@ -2,7 +2,6 @@
 
 using System;
 using System.Collections.Generic;
-using GartaLin.Attributes;
 using UnityEngine;
 using UniRx;
 using GartaLin.Services;

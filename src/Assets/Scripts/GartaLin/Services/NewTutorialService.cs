@@ -145,7 +145,7 @@ namespace GartaLin.Services
         public void OnInputEmptyEvent(InputHitEmptyEvent x)
         {
             if (currentTarget == null) return;
-            if (x.inputType == InputService.InputType.UPINPUT)
+            if (x.inputType == eInputType.NORMAL)
             {
                 if ((currentTarget != null) && (currentType == eTutorialType.ANYKEY))
                 {
@@ -166,7 +166,7 @@ namespace GartaLin.Services
         public void OnInputEvent(InputHitObjectEvent x)
         {
             if (currentTarget == null) return;
-            if (x.inputType == InputService.InputType.UPINPUT)
+            if (x.inputType == eInputType.NORMAL)
             {
                 if ((currentTarget != null) && (currentTarget.IsInput(x.gameObject)) && (currentType == eTutorialType.OBJECT))
                 {

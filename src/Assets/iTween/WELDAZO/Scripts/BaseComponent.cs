@@ -1,5 +1,4 @@
 using UnityEngine;
-using Entitas;
 using GartaLin.Services;
 using uFrame.Kernel;
 

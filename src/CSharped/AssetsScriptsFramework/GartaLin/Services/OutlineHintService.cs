@@ -6,7 +6,6 @@ using GartaLin.Classes;
 using UnityEngine;
 using uFrame.Kernel;
 using uFrame.IOC;
-using uFrame.Systems;
 using GartaLin.Events;
 using UniRx;
 
@@ -81,7 +80,7 @@ namespace GartaLin.Services
 
         void Show(IOutlineHintable target, bool dynamic = false)
         {
-            if (target.GetHintType() == OutlineHintType.None) return;
+            if (target.GetHintType() == eHintType.NONE) return;
             for (int i = 0; i < entities.Count; ++i)
             {
                 if (entities[i].target == target)

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using GartaLin.Services;
 using UnityEngine;
 using System.Linq;
+using UniRx;
 using GartaLin.Utils;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using GartaLin.Services;
 using GartaLin.Utils;
 using UnityEngine;
 using uFrame.Kernel;
-using uFrame.Kernel.GameObjects;
 using UniRx;
 
 namespace GartaLin.Components

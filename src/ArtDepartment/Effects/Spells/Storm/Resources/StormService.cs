@@ -1,4 +1,3 @@
-using Assets.Game.Modules.Levels.Scripts.Events;
 using System.Collections;
 using GartaLin;
 using GartaLin.Services;

@@ -1,6 +1,5 @@
 namespace GartaLin.Components
 {
-    using Assets.Scripts.Services;
     using GartaLin.Classes;
     using GartaLin.Services;
     using UnityEngine;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityHelpers;
 using uFrame.Kernel;
 using uFrame.IOC;
 using UniRx;

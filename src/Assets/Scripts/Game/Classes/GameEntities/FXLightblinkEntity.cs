@@ -3,20 +3,15 @@ using UnityEngine;
 using GartaLin.Interfaces;
 using GartaLin.Services;
 
-using GartaLin.Settings;
 using GartaLin.Utils;
 
 using uFrame.Kernel;
 
 using UniRx;
-using UniRx.Subjects;
 
-using GartaLin.Constants;
-using GartaLin.DalnoTix;
 
 using uFrame.IOC;
 
-using IDynamicText = GartaLin.Interfaces.IDynamicText;
 
 public class FXLightblink : GartaLin.Classes.FXEntity
 {	

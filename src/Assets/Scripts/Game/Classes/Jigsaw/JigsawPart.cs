@@ -2,9 +2,9 @@ using System;
 using System.Linq;
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 using uFrame.Kernel;
-using uFrame.Kernel.Events;
 
 using UniRx;
 

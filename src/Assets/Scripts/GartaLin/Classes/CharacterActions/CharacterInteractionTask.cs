@@ -86,7 +86,7 @@ namespace GartaLin.Classes.CharacterActions{
                 {
                     for (int i = 0; i < produce.Length; i++)
                     {
-                        if (produce[i].Type == Resource.eType.RESOURCE || produce[i].Type == Resource.eType.GOLD || produce[i].Type == Resource.eType.MATERIALS)
+                        if (produce[i].Type == Resource.eType.FOOD || produce[i].Type == Resource.eType.GOLD || produce[i].Type == Resource.eType.MATERIALS)
                         {
                             produce[i].Count += ConfigDatabase.instance.GetSection("globalsettings", "global").GetInt("spell.bag_bonus.count", 1);
                         }

@@ -9,7 +9,6 @@ using GartaLin.Components;
 using GartaLin.Interfaces;
 using uFrame.IOC;
 using uFrame.Kernel;
-using uFrame.MVVM;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

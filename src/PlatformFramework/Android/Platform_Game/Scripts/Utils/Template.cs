@@ -5,7 +5,7 @@ namespace GartaLin.Utils
 {
 	public static class Template
 	{
-		public static string _(string template, Dictionary<string, string> values)
+		public static string _(this string template, Dictionary<string, string> values)
 		{
 			if (template == null) 
 				return template;

@@ -4,7 +4,6 @@ using GartaLin.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using uFrame.Kernel;
-using uFrame.Kernel.UI;
 
 namespace GartaLin.Components
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using uFrame.Kernel;
-using uFrame.Kernel.UI;
 
 namespace GartaLin.Components
 {

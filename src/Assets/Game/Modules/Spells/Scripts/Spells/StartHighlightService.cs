@@ -1,18 +1,12 @@
 using UnityEngine;
 using System;
 using GartaLin.Classes;
-using uFrame.Contexts;
 using uFrame.IOC;
 using uFrame.Kernel;
 using System.Xml.Serialization;
-using uFrame.Attributes;
-using uFrame.MVVM;
-using uFrame.MVVM.Services;
-using uFrame.Serialization;
 using UniRx;
 using GartaLin;
 using Container = GartaLin.Container;
-using uFrame.Components;
 using GartaLin.Components;
 using Random = UnityEngine.Random;
 

@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using GartaLin.Host.Scenes;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace GartaLin.Host
+{
+	// Does Unity's part: runs frames, starts at "splash", and plays typed lines from stdin (see README).
+	public static class Program
+	{
+		const int SettleFrames = 10;
+
+		public static void Main()
+		{
+			SceneKit.RegisterAll();
+			SceneManager.LoadScene("splash");
+			for (float t = 0; t < 60f && Application.loadedLevelName != "mainmenu" && !EngineLoop.QuitRequested; t += 1f / 30f)
+				EngineLoop.Frame();
+			Settle();
+
+			string line;
+			while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line.Length == 0) continue;
+				Console.WriteLine("> " + line);
+				int space = line.IndexOf(' ');
+				string verb = space < 0 ? line : line.Substring(0, space);
+				string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
+				if (verb == "quit") break;
+				try { Command(verb, arg, line); }
+				catch (Exception e) { Console.WriteLine("error: " + e); }
+				Settle();
+			}
+		}
+
+		static void Settle()
+		{
+			for (int i = 0; i < SettleFrames && !EngineLoop.QuitRequested; i++)
+				EngineLoop.Frame();
+		}
+
+		static void Command(string verb, string arg, string line)
+		{
+			switch (verb)
+			{
+				case "click": Click(Find(arg)); break;
+				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
+				case "type": TypeText(arg); break;
+				case "wait": EngineLoop.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+				case "show": foreach (var root in EngineLoop.RootObjects) Show(root, 0); break;
+				default: ConsoleCommand(line); break;
+			}
+		}
+
+		// An active object by name, or by the end of its path ("window/create-button").
+		static GameObject Find(string name)
+		{
+			var found = EngineLoop.RootObjects.SelectMany(Active).FirstOrDefault(g => ("/" + Path(g)).EndsWith("/" + name));
+			if (found == null) throw new ArgumentException("no active object named " + name);
+			return found;
+		}
+
+		static IEnumerable<GameObject> Active(GameObject go)
+		{
+			if (!go.activeInHierarchy) yield break;
+			yield return go;
+			foreach (Transform child in go.transform)
+				foreach (var g in Active(child.gameObject)) yield return g;
+		}
+
+		static string Path(GameObject go)
+		{
+			return go.transform.parent == null ? go.name : Path(go.transform.parent.gameObject) + "/" + go.name;
+		}
+
+		// UI objects get the pointer events; anything else a left mouse click at its place on screen.
+		static void Click(GameObject go)
+		{
+			if (go.GetComponentInParent<IPointerClickHandler>() != null || go.GetComponentInParent<IPointerDownHandler>() != null)
+			{
+				EventSystem.SimulateClick(go);
+				return;
+			}
+			var rect = go.transform as RectTransform;
+			Vector3 screen;
+			if (rect != null)
+			{
+				var corners = new Vector3[4];
+				rect.GetWorldCorners(corners);
+				screen = (corners[0] + corners[2]) / 2;
+			}
+			else
+				screen = Camera.main.WorldToScreenPoint(go.transform.position);
+			Input.SetMousePosition(screen);
+			Input.PressMouseButton(0);
+		}
+
+		// Into the selected input field, else the first active one.
+		static void TypeText(string text)
+		{
+			var selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+			var field = selected != null ? selected.GetComponent<InputField>() : null;
+			if (field == null)
+				field = EngineLoop.RootObjects.SelectMany(Active).Select(g => g.GetComponent<InputField>()).FirstOrDefault(f => f != null);
+			if (field != null)
+				field.SimulateTyping(text);
+			Input.TypeString(text);
+		}
+
+		// One line an active object, indented by depth: name, then its text and values.
+		static void Show(GameObject go, int depth)
+		{
+			if (!go.activeInHierarchy) return;
+			var line = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
+			var text = go.GetComponent<Text>();
+			if (text != null) line.Append(" \"").Append(text.text).Append('"');
+			var image = go.GetComponent<Image>();
+			if (image != null && image.sprite != null && !string.IsNullOrEmpty(image.sprite.name)) line.Append(" <").Append(image.sprite.name).Append('>');
+			var input = go.GetComponent<InputField>();
+			if (input != null) line.Append(" [").Append(input.text).Append(']');
+			var toggle = go.GetComponent<Toggle>();
+			if (toggle != null) line.Append(toggle.isOn ? " (on)" : " (off)");
+			var slider = go.GetComponent<Slider>();
+			if (slider != null) line.Append(" = ").Append(slider.value);
+			var selectable = go.GetComponent<Selectable>();
+			if (selectable != null && !selectable.interactable) line.Append(" (disabled)");
+			System.Console.WriteLine(line);
+			foreach (Transform child in go.transform)
+				Show(child.gameObject, depth + 1);
+		}
+
+		// Anything else goes to the game's developer console (WBConsole, present when StreamingAssets/console.txt
+		// exists): the line is run as if typed there, and the console's new messages are printed.
+		static void ConsoleCommand(string line)
+		{
+			const BindingFlags any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+			var console = typeof(WBConsole).GetField("_instance", any).GetValue(null);
+			if (console == null)
+			{
+				System.Console.WriteLine("unknown command (the game's console is off: StreamingAssets/console.txt is missing)");
+				return;
+			}
+			typeof(WBConsole).GetField("currentInput", any).SetValue(console, line);
+			typeof(WBConsole).GetMethod("Execute", any).Invoke(console, null);
+			// Execute logs the command first, then what it printed.
+			var messages = (List<string>)typeof(WBConsole).GetField("messages", any).GetValue(null);
+			int start = messages.LastIndexOf("<b>><color=green>" + line + "</color></b>");
+			foreach (var message in messages.Skip(start + 1))
+				System.Console.WriteLine(Regex.Replace(message, "<[^>]*>", ""));
+		}
+	}
+}

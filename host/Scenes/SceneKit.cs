@@ -1,0 +1,87 @@
+using System;
+using GartaLin.Components;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace GartaLin.Host.Scenes
+{
+	// Helpers for the scene builders. A builder runs inside a scene load, where the engine wakes the new objects
+	// (Awake, OnEnable) only once the builder returns: so objects are made and wired first, as the editor's scene file has them.
+	public static class SceneKit
+	{
+		public static void RegisterAll()
+		{
+			EngineLoop.RegisterScene("splash", SplashScene.Build);
+			EngineLoop.RegisterScene("init", InitScene.Build);
+			EngineLoop.RegisterScene("mainmenu", MainMenuScene.Build);
+		}
+
+		public static GameObject Root(string name)
+		{
+			return new GameObject(name);
+		}
+
+		public static GameObject Child(GameObject parent, string name)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+
+		public static T Child<T>(GameObject parent, string name) where T : Component
+		{
+			return Child(parent, name).AddComponent<T>();
+		}
+
+		// A Text holding a translation key, translated by TextTranslated on Start.
+		public static Text Label(GameObject parent, string name, string key)
+		{
+			var text = Child<Text>(parent, name);
+			text.text = key;
+			text.gameObject.AddComponent<TextTranslated>();
+			return text;
+		}
+
+		// A button as the editor makes it (Image, Button, a "Text" label), its onClick wired to the call.
+		public static Button Button(GameObject parent, string name, UnityAction call, string key = null)
+		{
+			var go = Child(parent, name);
+			go.AddComponent<Image>();
+			var button = go.AddComponent<Button>();
+			if (call != null)
+				button.onClick.AddListener(call);
+			if (key != null)
+				Label(go, "Text", key);
+			return button;
+		}
+
+		// A window: CanvasGroup and the BaseWindow on the root, its contents under "window".
+		public static GameObject Window(GameObject parent, string name, out GameObject window)
+		{
+			var go = Child(parent, name);
+			go.AddComponent<CanvasGroup>();
+			window = Child(go, "window");
+			return go;
+		}
+
+		// The "window/list/Text" that UIPromptWindow and UIMessageWindow fill.
+		public static Text ListText(GameObject window)
+		{
+			return Child<Text>(Child(window, "list"), "Text");
+		}
+
+		public static Toggle Toggle(GameObject parent, string name, string key)
+		{
+			var toggle = Child<Toggle>(parent, name);
+			Label(toggle.gameObject, "Label", key);
+			return toggle;
+		}
+
+		// Types that the game keeps internal are bound by name, as the editor's scene file does.
+		public static Component AddByName(GameObject go, string typeName)
+		{
+			return go.AddComponent(typeof(BaseWindow).Assembly.GetType(typeName, true));
+		}
+	}
+}

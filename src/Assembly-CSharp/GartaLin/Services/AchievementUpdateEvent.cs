@@ -1,0 +1,6 @@
+namespace GartaLin.Services {
+
+    /** AchievementService's counters changed. */
+    public class AchievementUpdateEvent {
+    }
+}

@@ -1,0 +1,53 @@
+using GartaLin.Classes;
+using UnityEngine;
+
+namespace GartaLin
+{
+    // A map object that workers can be ordered to work on (TaskService, Task, WorkerEntity, markers and bars).
+    public interface ITaskTarget
+    {
+        GameObject GetGameObject();
+
+        Vector3 GetPosition();
+
+        Vector3 GetTaskMarkerPosition();
+
+        Vector3 GetProgressBarPosition();
+
+        WorkerEntity.eWorkerType GetWorkerType();
+
+        int GetWorkerCount();
+
+        Resource[] GetRequire();
+
+        Resource[] GetProduce();
+
+        bool CanOrderTask();
+
+        bool CanTransiteToPending();
+
+        bool IsWorkAvailable();
+
+        bool IsWorkAvailableForBot();
+
+        eAvailableStatus OnTryPushTask();
+
+        void OnTaskStatus(Task.eTaskStatus taskStatus);
+
+        void OnTaskProgress(float progress);
+
+        void SetupTask(Brain brain);
+
+        // Interaction time in seconds
+        float GetInteractCount();
+
+        // Worker animator "action_idx"
+        float GetInteractAction();
+
+        string GetInteractSoundKey();
+
+        eSoundMode GetInteractSoundMode();
+
+        void OnWorkerAnimatorEvent(string ev);
+    }
+}

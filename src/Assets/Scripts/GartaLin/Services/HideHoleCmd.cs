@@ -1,0 +1,7 @@
+namespace GartaLin.Services
+{
+    // Closes the tutorial's overlay hole.
+    public class HideHoleCmd
+    {
+    }
+}

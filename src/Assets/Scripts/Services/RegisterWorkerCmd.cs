@@ -1,0 +1,9 @@
+using GartaLin.Classes;
+
+namespace GartaLin.Services
+{
+    public class RegisterWorkerCmd
+    {
+        public WorkerEntity worker;
+    }
+}

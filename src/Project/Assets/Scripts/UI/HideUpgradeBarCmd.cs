@@ -1,0 +1,9 @@
+using GartaLin.Interfaces;
+
+namespace GartaLin.Services
+{
+    public class HideUpgradeBarCmd
+    {
+        public IHintable target;
+    }
+}

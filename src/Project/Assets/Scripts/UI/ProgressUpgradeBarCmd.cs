@@ -1,0 +1,10 @@
+using GartaLin.Interfaces;
+
+namespace GartaLin.Services
+{
+    public class ProgressUpgradeBarCmd
+    {
+        public IHintable target;
+        public float progress;
+    }
+}

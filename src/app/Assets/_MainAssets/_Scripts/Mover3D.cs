@@ -1,0 +1,34 @@
+using UnityEngine;
+
+namespace GartaLin.Classes
+{
+    // Moves its object in a straight line (x, y and z) to a target's entry point for a slot (TestVagon).
+    public class Mover3D : MonoBehaviour
+    {
+        public float speed = 1f;
+
+        private Vector3 destination;
+        private bool isHaveTarget;
+
+        public void MoveTo(GameObject target, int slot)
+        {
+            isHaveTarget = false;
+            if (target == null) return;
+
+            var entity = target.GetComponent<MapEntity>();
+            destination = entity != null && slot >= 0 ? entity.GetEntryPoint(slot) : target.transform.position;
+            isHaveTarget = true;
+        }
+
+        void Update()
+        {
+            if (!isHaveTarget) return;
+
+            transform.position = Vector3.MoveTowards(transform.position, destination, speed * Time.deltaTime);
+            if (Vector3.Distance(transform.position, destination) < 1e-3f)
+            {
+                isHaveTarget = false;
+            }
+        }
+    }
+}

@@ -1,0 +1,45 @@
+// Stand-in for UnityEngine's Application (Unity engine is not available here).
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
+
+	public class Application
+	{
+		static string Dir { get { return Path.GetDirectoryName(typeof(Application).Assembly.Location); } }
+
+		public static string loadedLevelName { get; internal set; } = "";
+		public static int loadedLevel { get { return EngineLoop.sceneOrder.IndexOf(loadedLevelName); } }
+		public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
+
+		public static string dataPath { get { return Dir; } }
+		public static string streamingAssetsPath
+		{
+			get
+			{
+				var p = Path.Combine(Dir, "StreamingAssets");
+				var b = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StreamingAssets");
+				return Directory.Exists(p) || !Directory.Exists(b) ? p : b;
+			}
+		}
+		public static string persistentDataPath
+		{
+			get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GartaLin"); }
+		}
+
+		public static bool isEditor { get { return false; } }
+		public static bool isPlaying { get { return true; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
+		public static bool runInBackground { get; set; }
+
+		public static void OpenURL(string url)
+		{
+			EngineLoop.openedUrls.Add(url);
+			Console.WriteLine("OpenURL: " + url);
+		}
+
+		public static void Quit() { EngineLoop.QuitRequested = true; }
+	}
+}

@@ -1,0 +1,193 @@
+// Stand-in for UnityEngine's coroutines and yield instructions, with the scheduler that the frame loop runs (Unity engine is not available here).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class YieldInstruction { }
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal readonly float seconds;
+		public WaitForSeconds(float seconds) { this.seconds = seconds; }
+	}
+
+	public sealed class WaitForEndOfFrame : YieldInstruction { }
+
+	public abstract class CustomYieldInstruction : IEnumerator
+	{
+		public abstract bool keepWaiting { get; }
+		public object Current { get { return null; } }
+		public bool MoveNext() { return keepWaiting; }
+		public virtual void Reset() { }
+	}
+
+	public class WaitForSecondsRealtime : CustomYieldInstruction
+	{
+		readonly float until;
+		public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
+		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
+	}
+
+	public sealed class WaitUntil : CustomYieldInstruction
+	{
+		readonly Func<bool> predicate;
+		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
+		public override bool keepWaiting { get { return !predicate(); } }
+	}
+
+	public sealed class WaitWhile : CustomYieldInstruction
+	{
+		readonly Func<bool> predicate;
+		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
+		public override bool keepWaiting { get { return predicate(); } }
+	}
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour owner;
+		internal IEnumerator routine;
+		internal string methodName;
+		internal bool done;
+		internal enum Wait { NextFrame, Seconds, EndOfFrame, Custom, Child }
+		internal Wait wait;
+		internal int frame;
+		internal float resumeAt;
+		internal CustomYieldInstruction custom;
+		internal readonly List<Coroutine> waiters = new List<Coroutine>();
+		internal Coroutine() { }
+	}
+
+	internal static class Coroutines
+	{
+		static readonly List<Coroutine> running = new List<Coroutine>();
+
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		{
+			var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+			running.Add(c);
+			Step(c);
+			return c;
+		}
+
+		static void Step(Coroutine c)
+		{
+			if (c.done) return;
+			bool more;
+			try { more = c.routine.MoveNext(); }
+			catch (Exception e) { Debug.LogException(e); more = false; }
+			if (c.done) return;
+			if (!more) { Finish(c); return; }
+			var y = c.routine.Current;
+			c.frame = Time.frameCount;
+			if (y is WaitForSeconds) { c.wait = Coroutine.Wait.Seconds; c.resumeAt = Time.time + ((WaitForSeconds)y).seconds; }
+			else if (y is WaitForEndOfFrame) c.wait = Coroutine.Wait.EndOfFrame;
+			else if (y is CustomYieldInstruction) { c.wait = Coroutine.Wait.Custom; c.custom = (CustomYieldInstruction)y; }
+			else if (y is Coroutine) WaitFor(c, (Coroutine)y);
+			else if (y is IEnumerator) WaitFor(c, Start(c.owner, (IEnumerator)y, null));
+			else c.wait = Coroutine.Wait.NextFrame;
+		}
+
+		static void WaitFor(Coroutine c, Coroutine child)
+		{
+			if (child.done) { c.wait = Coroutine.Wait.NextFrame; return; }
+			c.wait = Coroutine.Wait.Child;
+			child.waiters.Add(c);
+		}
+
+		static void Finish(Coroutine c)
+		{
+			c.done = true;
+			running.Remove(c);
+			foreach (var w in c.waiters.ToArray())
+				if (!w.done && w.wait == Coroutine.Wait.Child) Step(w);
+			c.waiters.Clear();
+		}
+
+		// endOfFrame: resumes the WaitForEndOfFrame ones; otherwise the ones waiting a frame, seconds or a custom instruction.
+		internal static void Run(bool endOfFrame)
+		{
+			foreach (var c in running.ToArray())
+			{
+				if (c.done) continue;
+				bool go;
+				switch (c.wait)
+				{
+					case Coroutine.Wait.EndOfFrame: go = endOfFrame; break;
+					case Coroutine.Wait.NextFrame: go = !endOfFrame && c.frame < Time.frameCount; break;
+					case Coroutine.Wait.Seconds: go = !endOfFrame && c.frame < Time.frameCount && Time.time >= c.resumeAt - 1e-5f; break;
+					case Coroutine.Wait.Custom:
+						go = false;
+						if (!endOfFrame && c.frame < Time.frameCount)
+						{
+							try { go = !c.custom.keepWaiting; }
+							catch (Exception e) { Debug.LogException(e); Stop(c); }
+						}
+						break;
+					default: go = false; break;
+				}
+				if (go) Step(c);
+			}
+		}
+
+		static void Stop(Coroutine c)
+		{
+			c.done = true;
+			running.Remove(c);
+		}
+
+		internal static void Stop(MonoBehaviour owner, Func<Coroutine, bool> which)
+		{
+			foreach (var c in running.Where(x => x.owner == (object)owner && which(x)).ToArray()) Stop(c);
+		}
+
+		internal static void Clear()
+		{
+			foreach (var c in running) c.done = true;
+			running.Clear();
+		}
+	}
+
+	internal static class Invokes
+	{
+		class Entry { internal MonoBehaviour owner; internal string method; internal float at, repeat; internal bool cancelled; }
+		static readonly List<Entry> entries = new List<Entry>();
+
+		internal static void Add(MonoBehaviour owner, string method, float time, float repeat)
+		{
+			entries.Add(new Entry { owner = owner, method = method, at = Time.time + time, repeat = repeat });
+		}
+
+		internal static void Cancel(MonoBehaviour owner, string method)
+		{
+			foreach (var e in entries.Where(x => x.owner == (object)owner && (method == null || x.method == method)).ToArray())
+			{
+				e.cancelled = true;
+				entries.Remove(e);
+			}
+		}
+
+		internal static bool Any(MonoBehaviour owner, string method)
+		{
+			return entries.Any(x => x.owner == (object)owner && (method == null || x.method == method));
+		}
+
+		internal static void Run()
+		{
+			foreach (var e in entries.ToArray())
+			{
+				if (e.cancelled || Time.time < e.at - 1e-5f) continue;
+				if (e.owner.destroyed) { entries.Remove(e); continue; }
+				if (e.repeat > 0f) e.at += e.repeat;
+				else entries.Remove(e);
+				var mi = Reflect.FindMethod(e.owner.GetType(), e.method, 0);
+				if (mi == null) Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
+				else Reflect.Invoke(mi, e.owner, null);
+			}
+		}
+
+		internal static void Clear() { entries.Clear(); }
+	}
+}

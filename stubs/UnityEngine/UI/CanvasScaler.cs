@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine.UI's CanvasScaler: keeps its settings (Unity engine is not available here).
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class CanvasScaler : UIBehaviour
+	{
+		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+		public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+
+		public ScaleMode uiScaleMode { get; set; }
+		public ScreenMatchMode screenMatchMode { get; set; }
+		public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
+		public float matchWidthOrHeight { get; set; }
+	}
+}

@@ -1,0 +1,27 @@
+// Stand-in for UnityEngine.UI's layout components (LayoutElement, ContentSizeFitter, layout groups, AspectRatioFitter): they keep their settings, nothing is laid out (Unity engine is not available here).
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class LayoutElement : UIBehaviour
+	{
+		public virtual float preferredWidth { get; set; } = -1f;
+		public virtual float preferredHeight { get; set; } = -1f;
+	}
+
+	public class ContentSizeFitter : UIBehaviour { }
+
+	public abstract class LayoutGroup : UIBehaviour { }
+
+	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+	{
+		public float spacing { get; set; }
+	}
+
+	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
+	public class AspectRatioFitter : UIBehaviour
+	{
+		public float aspectRatio { get; set; } = 1f;
+	}
+}
