@@ -36,7 +36,7 @@ namespace GartaLin.Host
 				string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
 				if (verb == "quit") break;
 				try { Command(verb, arg, line); }
-				catch (Exception e) { Console.WriteLine("error: " + e); }
+				catch (Exception e) { Console.WriteLine("error: " + (e is ArgumentException ? e.Message : e.ToString())); }
 				Settle();
 			}
 		}
@@ -55,7 +55,7 @@ namespace GartaLin.Host
 				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
 				case "type": TypeText(arg); break;
 				case "wait": EngineLoop.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
-				case "show": foreach (var root in EngineLoop.RootObjects) Show(root, 0); break;
+				case "show": foreach (var root in EngineLoop.RootObjects) Show(root, 0).ForEach(Console.WriteLine); break;
 				default: ConsoleCommand(line); break;
 			}
 		}
@@ -115,10 +115,12 @@ namespace GartaLin.Host
 			Input.TypeString(text);
 		}
 
-		// One line an active object, indented by depth: name, then its text and values.
-		static void Show(GameObject go, int depth)
+		// One line an active object, indented by depth: name, then its text and values. Runs of like siblings
+		// (the sound pool) are printed once, with their count.
+		static List<string> Show(GameObject go, int depth)
 		{
-			if (!go.activeInHierarchy) return;
+			var lines = new List<string>();
+			if (!go.activeInHierarchy) return lines;
 			var line = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
 			var text = go.GetComponent<Text>();
 			if (text != null) line.Append(" \"").Append(text.text).Append('"');
@@ -130,11 +132,30 @@ namespace GartaLin.Host
 			if (toggle != null) line.Append(toggle.isOn ? " (on)" : " (off)");
 			var slider = go.GetComponent<Slider>();
 			if (slider != null) line.Append(" = ").Append(slider.value);
+			var group = go.GetComponent<CanvasGroup>();
+			if (group != null && group.alpha <= 0) line.Append(" (hidden)");
 			var selectable = go.GetComponent<Selectable>();
 			if (selectable != null && !selectable.interactable) line.Append(" (disabled)");
-			System.Console.WriteLine(line);
+			lines.Add(line.ToString());
+			List<string> last = null;
+			int count = 0;
 			foreach (Transform child in go.transform)
-				Show(child.gameObject, depth + 1);
+			{
+				var block = Show(child.gameObject, depth + 1);
+				if (last != null && block.SequenceEqual(last)) { count++; continue; }
+				Flush(lines, last, count);
+				last = block;
+				count = 1;
+			}
+			Flush(lines, last, count);
+			return lines;
+		}
+
+		static void Flush(List<string> lines, List<string> block, int count)
+		{
+			if (block == null || block.Count == 0) return;
+			lines.Add(count > 1 ? block[0] + " x" + count : block[0]);
+			lines.AddRange(block.Skip(1));
 		}
 
 		// Anything else goes to the game's developer console (WBConsole, present when StreamingAssets/console.txt
@@ -145,7 +166,7 @@ namespace GartaLin.Host
 			var console = typeof(WBConsole).GetField("_instance", any).GetValue(null);
 			if (console == null)
 			{
-				System.Console.WriteLine("unknown command (the game's console is off: StreamingAssets/console.txt is missing)");
+				Console.WriteLine("unknown command (the game's console is off: StreamingAssets/console.txt is missing)");
 				return;
 			}
 			typeof(WBConsole).GetField("currentInput", any).SetValue(console, line);
@@ -154,7 +175,7 @@ namespace GartaLin.Host
 			var messages = (List<string>)typeof(WBConsole).GetField("messages", any).GetValue(null);
 			int start = messages.LastIndexOf("<b>><color=green>" + line + "</color></b>");
 			foreach (var message in messages.Skip(start + 1))
-				System.Console.WriteLine(Regex.Replace(message, "<[^>]*>", ""));
+				Console.WriteLine(Regex.Replace(message, "<[^>]*>", ""));
 		}
 	}
 }

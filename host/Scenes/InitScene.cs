@@ -20,9 +20,9 @@ namespace GartaLin.Host.Scenes
 
 		public static void Build()
 		{
-			SceneKit.Root("PreloaderService").AddComponent<PreloaderService>();
+			new GameObject("PreloaderService").AddComponent<PreloaderService>();
 
-			var sound = SceneKit.Root("SoundManager");
+			var sound = new GameObject("SoundManager");
 			var original = SceneKit.Child(sound, "sound");
 			original.AddComponent<AudioSource>().playOnAwake = false;
 			var poolable = original.AddComponent<AudioPoolable>();
@@ -37,8 +37,8 @@ namespace GartaLin.Host.Scenes
 			manager.sfxMixer = mixer.FindMatchingGroups("SFX")[0];
 			manager.testMixer = mixer.FindMatchingGroups("Test")[0];
 
-			SceneKit.Root("Cursor").AddComponent<CustomCursorComponent>();
-			SceneKit.Root("WBConsole").AddComponent<WBConsole>();
+			new GameObject("Cursor").AddComponent<CustomCursorComponent>();
+			new GameObject("WBConsole").AddComponent<WBConsole>();
 		}
 	}
 }

@@ -12,13 +12,13 @@ namespace GartaLin.Host.Scenes
 	{
 		public static void Build()
 		{
-			var eventSystem = SceneKit.Root("EventSystem");
+			var eventSystem = new GameObject("EventSystem");
 			eventSystem.AddComponent<EventSystem>();
 
 			// The cross-promotion service that MoreGamesButton and UIMoreGamesWindow ask (not ready: no games to show).
-			SceneKit.Root("PromoService").AddComponent<PromoService>();
+			new GameObject("PromoService").AddComponent<PromoService>();
 
-			var canvas = SceneKit.Root("Canvas");
+			var canvas = new GameObject("Canvas");
 			canvas.AddComponent<Canvas>();
 
 			var menu = SceneKit.Child(canvas, "menu");

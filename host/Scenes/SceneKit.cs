@@ -1,4 +1,3 @@
-using System;
 using GartaLin.Components;
 using UnityEngine;
 using UnityEngine.Events;
@@ -15,11 +14,9 @@ namespace GartaLin.Host.Scenes
 			EngineLoop.RegisterScene("splash", SplashScene.Build);
 			EngineLoop.RegisterScene("init", InitScene.Build);
 			EngineLoop.RegisterScene("mainmenu", MainMenuScene.Build);
-		}
-
-		public static GameObject Root(string name)
-		{
-			return new GameObject(name);
+			// The custom cursor's textures (CustomCursorComponent, OptionsManager.SystemCursor).
+			EngineLoop.RegisterResource("Cursor/mouse_cursor", () => new Texture2D(32, 32));
+			EngineLoop.RegisterResource("Cursor/mouse_cursor_small", () => new Texture2D(32, 32));
 		}
 
 		public static GameObject Child(GameObject parent, string name)

@@ -8,15 +8,15 @@ namespace GartaLin.Host.Scenes
 	{
 		public static void Build()
 		{
-			var camera = SceneKit.Root("Main Camera");
+			var camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>();
 
-			var canvas = SceneKit.Root("Canvas");
+			var canvas = new GameObject("Canvas");
 			canvas.AddComponent<Canvas>();
 			SceneKit.Child<Image>(canvas, "splash");
 
-			var player = SceneKit.Root("SplashPlayer");
+			var player = new GameObject("SplashPlayer");
 			player.AddComponent<SplashPlayer>();
 		}
 	}

@@ -48,7 +48,7 @@ namespace GartaLin.Components
                 if (i < pm.profiles.Length)
                 {
                     slots[i].gameObject.SetActive(true);
-                    slots[i].GetComponentInChildren<Text>().text = pm.profiles[i].name;
+                    slots[i].GetComponentInChildren<Text>(true).text = pm.profiles[i].name;
                 }
                 else
                 {
@@ -67,7 +67,7 @@ namespace GartaLin.Components
                 if (slots[i].gameObject.activeSelf)
                 {
                     slots[i].GetComponent<Image>().color = new Color(1f, 1f, 1f, ((selectedIndex == i) ? 1f : 0.3f));
-                    slots[i].GetComponentInChildren<Text>().color = ((selectedIndex == i) ? Color.black : Color.grey);
+                    slots[i].GetComponentInChildren<Text>(true).color = ((selectedIndex == i) ? Color.black : Color.grey);
                 }
             }
         }
