@@ -17,8 +17,10 @@ namespace GartaLin.Host
 	{
 		const int SettleFrames = 10;
 
-		public static void Main()
+		// "--editor": as in the editor's play mode (Application.isEditor), where the game's developer tools work.
+		public static void Main(string[] args)
 		{
+			EngineLoop.InEditor = args.Contains("--editor");
 			SceneKit.RegisterAll();
 			SceneManager.LoadScene("splash");
 			for (float t = 0; t < 60f && Application.loadedLevelName != "mainmenu" && !EngineLoop.QuitRequested; t += 1f / 30f)
@@ -52,8 +54,11 @@ namespace GartaLin.Host
 			switch (verb)
 			{
 				case "click": Click(Find(arg)); break;
+				case "rclick": Click(Find(arg), 1); break;
+				case "hover": Click(Find(arg), -1); break;
 				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
 				case "type": TypeText(arg); break;
+				case "slide": Slide(arg); break;
 				case "wait": EngineLoop.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 				case "show": foreach (var root in EngineLoop.RootObjects) Show(root, 0).ForEach(Console.WriteLine); break;
 				default: ConsoleCommand(line); break;
@@ -81,12 +86,18 @@ namespace GartaLin.Host
 			return go.transform.parent == null ? go.name : Path(go.transform.parent.gameObject) + "/" + go.name;
 		}
 
-		// UI objects get the pointer events; anything else a left mouse click at its place on screen.
-		static void Click(GameObject go)
+		// UI objects get the pointer events; anything else a mouse click at its place on screen (button 0 left,
+		// 1 right, -1 the mouse only moves there).
+		static void Click(GameObject go, int button = 0)
 		{
-			if (go.GetComponentInParent<IPointerClickHandler>() != null || go.GetComponentInParent<IPointerDownHandler>() != null)
+			if (button == 0 && (go.GetComponentInParent<IPointerClickHandler>() != null || go.GetComponentInParent<IPointerDownHandler>() != null))
 			{
 				EventSystem.SimulateClick(go);
+				return;
+			}
+			if (button < 0 && go.GetComponentInParent<IPointerEnterHandler>() != null)
+			{
+				EventSystem.SimulatePointerEnter(go);
 				return;
 			}
 			var rect = go.transform as RectTransform;
@@ -100,7 +111,17 @@ namespace GartaLin.Host
 			else
 				screen = Camera.main.WorldToScreenPoint(go.transform.position);
 			Input.SetMousePosition(screen);
-			Input.PressMouseButton(0);
+			if (button >= 0) Input.PressMouseButton(button);
+		}
+
+		// "slide NAME VALUE": drags a slider to that value and lets go of it.
+		static void Slide(string arg)
+		{
+			int space = arg.LastIndexOf(' ');
+			var go = Find(space < 0 ? arg : arg.Substring(0, space));
+			EventSystem.SimulatePointerDown(go);
+			go.GetComponent<Slider>().value = float.Parse(arg.Substring(space + 1), System.Globalization.CultureInfo.InvariantCulture);
+			EventSystem.SimulatePointerUp(go);
 		}
 
 		// Into the selected input field, else the first active one.
@@ -124,14 +145,21 @@ namespace GartaLin.Host
 			var line = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
 			var text = go.GetComponent<Text>();
 			if (text != null) line.Append(" \"").Append(text.text).Append('"');
+			if (text != null && text.color == Color.red) line.Append(" (red)");
+			var mesh = go.GetComponent<TextMesh>();
+			if (mesh != null && !string.IsNullOrEmpty(mesh.text)) line.Append(" \"").Append(mesh.text).Append('"');
 			var image = go.GetComponent<Image>();
 			if (image != null && image.sprite != null && !string.IsNullOrEmpty(image.sprite.name)) line.Append(" <").Append(image.sprite.name).Append('>');
+			if (image != null && image.fillAmount < 1f) line.Append(" fill ").Append(image.fillAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
+			if (image != null && (!image.enabled || image.color.a < 1)) line.Append(image.enabled && image.color.a > 0 ? " (faded)" : " (hidden)");
 			var input = go.GetComponent<InputField>();
 			if (input != null) line.Append(" [").Append(input.text).Append(']');
 			var toggle = go.GetComponent<Toggle>();
 			if (toggle != null) line.Append(toggle.isOn ? " (on)" : " (off)");
 			var slider = go.GetComponent<Slider>();
 			if (slider != null) line.Append(" = ").Append(slider.value);
+			var source = go.GetComponent<AudioSource>();
+			if (source != null && source.isPlaying) line.Append(" playing ").Append(source.clip.name);
 			var group = go.GetComponent<CanvasGroup>();
 			if (group != null && group.alpha <= 0) line.Append(" (hidden)");
 			var selectable = go.GetComponent<Selectable>();
@@ -160,7 +188,7 @@ namespace GartaLin.Host
 
 		// Anything else goes to the game's developer console (WBConsole, present when StreamingAssets/console.txt
 		// exists): the line is run as if typed there, and the console's new messages are printed.
-		static void ConsoleCommand(string line)
+		public static void ConsoleCommand(string line)
 		{
 			const BindingFlags any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 			var console = typeof(WBConsole).GetField("_instance", any).GetValue(null);

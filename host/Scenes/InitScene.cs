@@ -20,7 +20,7 @@ namespace GartaLin.Host.Scenes
 
 		public static void Build()
 		{
-			new GameObject("PreloaderService").AddComponent<PreloaderService>();
+			new GameObject("PreloaderService").AddComponent<PreloaderService>().guides = new[] { MetaParts.Guide(0, 2) };
 
 			var sound = new GameObject("SoundManager");
 			var original = SceneKit.Child(sound, "sound");

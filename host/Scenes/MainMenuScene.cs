@@ -15,7 +15,7 @@ namespace GartaLin.Host.Scenes
 			var eventSystem = new GameObject("EventSystem");
 			eventSystem.AddComponent<EventSystem>();
 
-			// The cross-promotion service that MoreGamesButton and UIMoreGamesWindow ask (not ready: no games to show).
+			// The cross-promotion service (a stand-in serving stubs/Promo/games.txt) that MoreGamesButton and UIMoreGamesWindow ask.
 			new GameObject("PromoService").AddComponent<PromoService>();
 
 			var canvas = new GameObject("Canvas");
@@ -30,9 +30,9 @@ namespace GartaLin.Host.Scenes
 			SceneKit.Button(menu, "exit", controller.Exit, "ui.mainmenu.exit");
 
 			var difficulty = SceneKit.Button(menu, "difficulty", controller.ChangeDifficulty).gameObject.AddComponent<DifficultyButton>();
-			difficulty.easy = Blank("easy");
-			difficulty.normal = Blank("normal");
-			difficulty.hard = Blank("hard");
+			difficulty.easy = SceneKit.Sprite("easy");
+			difficulty.normal = SceneKit.Sprite("normal");
+			difficulty.hard = SceneKit.Sprite("hard");
 
 			// MoreGamesButton wires its own click in Start.
 			var moreGames = SceneKit.Button(menu, "more-games", null, "ui.mainmenu.moregames").gameObject;
@@ -52,13 +52,18 @@ namespace GartaLin.Host.Scenes
 			BuildMoreGames(canvas);
 			BuildPrompt(canvas);
 			BuildMessage(canvas);
+			// Every text takes the current language's font (FontWrapper, from the FontDatabaseSettings asset).
+			foreach (var text in canvas.GetComponentsInChildren<Text>(true))
+				text.gameObject.AddComponent<FontWrapper>();
 		}
 
-		static Sprite Blank(string name)
+		// The FontDatabaseSettings asset: a font for English, a default for the rest.
+		public static FontDatabase Fonts()
 		{
-			var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-			sprite.name = name;
-			return sprite;
+			var fonts = ScriptableObject.CreateInstance<FontDatabase>();
+			fonts.defaultFont = new Font("default");
+			fonts.Fonts.Add(new FontTranslationPair { Translation = "en", Font = new Font("latin") });
+			return fonts;
 		}
 
 		static void BuildProfileCreate(GameObject canvas)
@@ -103,14 +108,14 @@ namespace GartaLin.Host.Scenes
 			SceneKit.Button(window, "hard", mode.SelectHard, "ui.modeselect.hard");
 		}
 
-		static void BuildOptions(GameObject canvas)
+		internal static void BuildOptions(GameObject canvas)
 		{
 			var root = SceneKit.Window(canvas, "options-window", out var window);
 			SceneKit.Label(window, "header", "ui.options.header");
 			var options = root.AddComponent<UIOptionsWindow>();
 			options.musicSlider = Slider(window, "music", "ui.options.music");
 			options.sfxSlider = Slider(window, "sfx", "ui.options.sfx");
-			options.soundToggle = SceneKit.Toggle(window, "sound", "ui.options.sound");
+			options.soundToggle = SceneKit.Toggle(window, "sound-on", "ui.options.sound");
 			options.fullscreenToggle = SceneKit.Toggle(window, "fullscreen", "ui.options.fullscreen");
 			options.tutorialToggle = SceneKit.Toggle(window, "tutorial", "ui.options.tutorial");
 			options.systemCursorToggle = SceneKit.Toggle(window, "system-cursor", "ui.options.systemcursor");
@@ -152,7 +157,7 @@ namespace GartaLin.Host.Scenes
 			SceneKit.Button(window, "more-games-close", moreGames.Hide, "ui.common.close");
 		}
 
-		static void BuildPrompt(GameObject canvas)
+		internal static void BuildPrompt(GameObject canvas)
 		{
 			var root = SceneKit.Window(canvas, "prompt-window", out var window);
 			SceneKit.ListText(window);

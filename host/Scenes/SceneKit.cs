@@ -14,9 +14,13 @@ namespace GartaLin.Host.Scenes
 			EngineLoop.RegisterScene("splash", SplashScene.Build);
 			EngineLoop.RegisterScene("init", InitScene.Build);
 			EngineLoop.RegisterScene("mainmenu", MainMenuScene.Build);
+			EngineLoop.RegisterScene("map", MapScene.Build); ComicsScene.Register(); EngineLoop.RegisterScene("castle", CastleScene.Build); EngineLoop.RegisterScene("leaderboards", LeaderboardsScene.Build); EngineLoop.RegisterScene("puzzle_0", PuzzleScene.Build);
+			EngineLoop.RegisterScene("level0", Level0Scene.Build);
+			Level0Buildings.Register();
 			// The custom cursor's textures (CustomCursorComponent, OptionsManager.SystemCursor).
 			EngineLoop.RegisterResource("Cursor/mouse_cursor", () => new Texture2D(32, 32));
 			EngineLoop.RegisterResource("Cursor/mouse_cursor_small", () => new Texture2D(32, 32));
+			EngineLoop.RegisterResource("FontDatabaseSettings", MainMenuScene.Fonts);
 		}
 
 		public static GameObject Child(GameObject parent, string name)
@@ -73,6 +77,14 @@ namespace GartaLin.Host.Scenes
 			var toggle = Child<Toggle>(parent, name);
 			Label(toggle.gameObject, "Label", key);
 			return toggle;
+		}
+
+		// A blank sprite named after the art it stands for.
+		public static Sprite Sprite(string name)
+		{
+			var sprite = UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+			sprite.name = name;
+			return sprite;
 		}
 
 		// Types that the game keeps internal are bound by name, as the editor's scene file does.

@@ -15,6 +15,7 @@ namespace GartaLin.Components
 
 		public virtual void Show () {
             gameObject.SetActive(true);
+            iTween.Stop(gameObject);
 
 			group.alpha = 0;
 			iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "onupdate", "OnAlphaUpdate", "time", 0.1f));

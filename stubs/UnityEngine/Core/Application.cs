@@ -29,7 +29,7 @@ namespace UnityEngine
 			get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GartaLin"); }
 		}
 
-		public static bool isEditor { get { return false; } }
+		public static bool isEditor { get { return EngineLoop.InEditor; } }
 		public static bool isPlaying { get { return true; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
 		public static bool runInBackground { get; set; }

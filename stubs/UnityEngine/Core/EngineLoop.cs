@@ -27,6 +27,8 @@ namespace UnityEngine
 		}
 		public static void RegisterResource(string path, Func<Object> make) { resourceMakers[path] = make; }
 		public static bool QuitRequested { get; internal set; }
+		// The game runs as in the editor's play mode (Application.isEditor): its editor-only tools work. Reset clears it.
+		public static bool InEditor { get; set; }
 		public static IList<string> OpenedUrls { get { return openedUrls; } }
 		public static IEnumerable<GameObject> RootObjects
 		{
@@ -98,6 +100,7 @@ namespace UnityEngine
 			Input.Clear();
 			Application.loadedLevelName = "";
 			QuitRequested = false;
+			InEditor = false;
 			openedUrls.Clear();
 		}
 

@@ -3,6 +3,7 @@ using GartaLin.Utils;
 using System.Collections.Generic;
 using uFrame.Kernel;
 using System.Xml;
+using UniRx;
 
 namespace GartaLin.Services {
     class AchievementService : SystemServiceMonoBehavior {
@@ -45,6 +46,26 @@ namespace GartaLin.Services {
             LoadRules();
             LoadTimers();
             LoadReseters();
+
+            OnEvent<AchievementCounterEvent>().Subscribe(e => ProcessEvent(e.ev, new object[] { e.count }));
+            OnEvent<AchievementUpdateEvent>().Subscribe(e => CheckAchievements());
+        }
+
+        /** Unlocks, once a profile, each achievement whose counter reached its count (<achievement name counter count/> in achievements.xml). */
+        public void CheckAchievements() {
+
+            var profile = GartaLin.Classes.UserProfileManager.GetInstance().GetCurrentProfile(false);
+
+            foreach (XmlNode node in m_Document.DocumentElement.SelectNodes("achievement")) {
+
+                string name = node.GetStringAttribute("name", string.Empty);
+
+                if (profile != null && !profile.IsAchievementUnlocked(name) && GetCount(node.GetStringAttribute("counter", name)) >= int.Parse(node.GetStringAttribute("count", "1"))) {
+                    profile.UnlockAchievement(name);
+                    GartaLin.Classes.UserProfileManager.GetInstance().Save();
+                    Publish(new AchievementUnlockedEvent { name = name });
+                }
+            }
         }
 
         public void Update() {

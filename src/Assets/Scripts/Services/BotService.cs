@@ -76,6 +76,8 @@ namespace GartaLin.Services {
                     
                 } else if (inputService.GetCurrentFrame() == "ui-briefing") {
                     FindObjectOfType<UIBriefingPanel>().Close();
+                } else if (inputService.GetCurrentFrame() == "ui-equipment-unlocked") {
+                    FindObjectOfType<UIEquipmentUnlockedWindow>().Close();
                 }
             }
 

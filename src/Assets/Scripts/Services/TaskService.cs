@@ -306,7 +306,7 @@ namespace GartaLin
                 {
                     SoundManager.GetInstance().PlaySound("assign");
 
-                    taskList.Add(new Task(taskTarget, i, taskTarget.GetRequire(), isAvailableOrder));
+                    taskList.Add(new Task(taskTarget, i, i == 0 ? taskTarget.GetRequire() : new Resource[0], isAvailableOrder)); // popped once below: refunded once
                 }
 
                 Publish (new PopResourcesCmd ()

@@ -26,9 +26,10 @@ namespace GartaLin.Classes
                 price = config.GetResources("price") ?? new Resource[0];
         }
 
-        public override void OnLevelInitialize()
+        // Once the config (the price) is read
+        public override void OnSceneLoaded()
         {
-            base.OnLevelInitialize();
+            base.OnSceneLoaded();
             ShowCommand();
         }
 

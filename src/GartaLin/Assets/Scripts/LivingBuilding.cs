@@ -34,7 +34,7 @@ namespace GartaLin.Classes
         {
             base.OnLevelInitialize();
 
-            for (int existing = UnityEngine.Object.FindObjectsOfType<WorkerEntity>().Where(x => x.workerType == workerPrefab.GetComponent<WorkerEntity>().workerType && (workerPrefab.GetComponent<WorkerEntity>().home == null || workerPrefab.GetComponent<WorkerEntity>().home ==this)).Count(), i = 0; i < level - existing; i ++)
+            for (int existing = UnityEngine.Object.FindObjectsOfType<WorkerEntity>().Where(x => x.workerType == workerPrefab.GetComponent<WorkerEntity>().workerType && (x.home == null || x.home ==this)).Count(), i = 0; i < level - existing; i ++)
             {
                 CreateWorker(i);
             }

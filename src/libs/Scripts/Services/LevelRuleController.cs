@@ -63,6 +63,7 @@ namespace GartaLin.Services
                 .Subscribe(e =>
                 {
                     // OnLose
+                    uiLosePanel.Show();
                 });
         
             OnEvent<LevelGameWin>()

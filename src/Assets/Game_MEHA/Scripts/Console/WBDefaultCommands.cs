@@ -25,7 +25,7 @@ public static class WBDefaultCommands
 		}
 	}
 
-	[WBCommand(@"(?<class>[a-zA-Z0-9\_]+)\.(?<method>[a-zA-Z0-9\_]+)\((?<args>.*)\)", "Call method\ncall class.function arg1 arg2", true)]
+	[WBCommand(@"(?<class>[a-zA-Z0-9_]+)\.(?<method>[a-zA-Z0-9_]+)\((?<args>.*)\)", "Call method\ncall class.function arg1 arg2", true)]
 	public static void Call(Match regexMatch)
 	{
 		try
@@ -83,7 +83,7 @@ public static class WBDefaultCommands
 		}
 	}
 
-	[WBCommand(@"((?<class>[a-zA-Z0-9\_]+)\.)?(?<variable>[a-zA-Z0-9\_]+)\=(?<value>.*)", "Setup variable\nset class.variable=true", true)]
+	[WBCommand(@"((?<class>[a-zA-Z0-9_]+)\.)?(?<variable>[a-zA-Z0-9_]+)\=(?<value>.*)", "Setup variable\nset class.variable=true", true)]
 	public static void Set(Match regexMatch)
 	{
 		try

@@ -103,6 +103,7 @@ namespace GartaLin.Classes
 			
 			leftWorker.GetComponent<Animator>().SetBool("action", false);
 			rightWorker.GetComponent<Animator>().SetBool("action", false);
+			leftWorker.FreeWorker(); rightWorker.FreeWorker();
 
 			leftCup.gameObject.SetActive(false);
 			leftCupThrow.gameObject.SetActive(true);

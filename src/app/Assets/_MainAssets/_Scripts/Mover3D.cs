@@ -2,7 +2,8 @@ using UnityEngine;
 
 namespace GartaLin.Classes
 {
-    // Moves its object in a straight line (x, y and z) to a target's entry point for a slot (TestVagon).
+    // Moves its object in a straight line to a target's entry point for a slot (TestVagon); z stays the object's depth,
+    // which a MapEntity sets from y each frame.
     public class Mover3D : MonoBehaviour
     {
         public float speed = 1f;
@@ -24,8 +25,10 @@ namespace GartaLin.Classes
         {
             if (!isHaveTarget) return;
 
-            transform.position = Vector3.MoveTowards(transform.position, destination, speed * Time.deltaTime);
-            if (Vector3.Distance(transform.position, destination) < 1e-3f)
+            var position = transform.position;
+            destination.z = position.z;
+            transform.position = Vector3.MoveTowards(position, destination, speed * Time.deltaTime);
+            if (Vector2.Distance(transform.position, destination) < 1e-3f)
             {
                 isHaveTarget = false;
             }

@@ -145,6 +145,7 @@ namespace GartaLin.Components
 			SoundManager.GetInstance().PlaySound("assign");
             UserProfileManager.instance.SelectProfile(UserProfileManager.instance.profiles[this.selectedIndex]);
             UIProfileDisplay.instance.Refresh();
+            FindObjectOfType<DifficultyButton>().Setup();
             UserProfileManager .GetInstance().Save();
             this.Hide();
         }

@@ -43,11 +43,11 @@ namespace GartaLin.Components
         {
             closeCallback = callback;
 
-            transform.Find("main_container/header_text").GetComponentInChildren<Text>().text = header;
+            transform.Find("main_container/header_text").GetComponentInChildren<Text>(true).text = header;
             Transform goalHolder = transform.Find("main_container/container/goals");
             for (int i = 0; i < goalHolder.childCount; i++) {
                 if (i < goals.Length) {
-                    goalHolder.GetChild(i).GetComponentInChildren<Text>().text = goals[i];
+                    goalHolder.GetChild(i).GetComponentInChildren<Text>(true).text = goals[i];
                 } else {
                     goalHolder.GetChild(i).gameObject.SetActive(false);
                 }

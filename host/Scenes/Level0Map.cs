@@ -1,0 +1,149 @@
+using GartaLin.Classes;
+using GartaLin.Components;
+using GartaLin.Services;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace GartaLin.Host.Scenes
+{
+	// level0's map for the core loop, as the editor placed it: the main building, a house and a storage, two trees, a bush,
+	// a spring (spell points), a mine and a rock to work on, the workers' prefab, the hero's wagon and the exit, a wolf
+	// that scares workers near the rock, the dog; path points join them to the level's path. The task services (markers,
+	// time and restore bars) go to the kernel.
+	public static class Level0Map
+	{
+		public static void Build(GameObject root, PathData path)
+		{
+			var kernel = GameObject.Find("kernel");
+			if (kernel.GetComponentInChildren<TaskService>() == null)
+			{
+				SceneKit.Child<TaskService>(kernel, "TaskService");
+				var markers = SceneKit.Child<TaskMarkerService>(kernel, "TaskMarkerService");
+				markers.original = Marker<TaskMarkerEntity>(markers.gameObject, "task-marker");
+				markers.originalError = Marker<TaskMarkerNoEntity>(markers.gameObject, "task-marker-no");
+				var timebars = SceneKit.Child<TimebarService>(kernel, "TimebarService");
+				timebars.original = Bar<TimebarEntity>(timebars.gameObject, "timebar");
+				timebars.original.fill = timebars.original.transform.Find("fill").GetComponent<Image>();
+				var simplebars = SceneKit.Child<SimplebarService>(kernel, "SimplebarService");
+				simplebars.original = Bar<SimplebarEntity>(simplebars.gameObject, "simplebar");
+			}
+
+			var worker = EngineLoop.CreateAsset(() => Character<WorkerEntity>(null, "worker", Vector3.zero));
+			worker.enableSlotIcon = SceneKit.Sprite("worker_slot_on");
+			worker.disableSlotIcon = SceneKit.Sprite("worker_slot_off");
+			var main = root.GetComponentInChildren<MainBuilding>() ?? Entity<MainBuilding>(root, "mainbuilding", -4f, -1f, "level0", "level1");
+			main.level = 1;
+			main.workerPrefab = worker.gameObject;
+			Slots(main.transform.Find("level1").gameObject, 2);
+			var house = Entity<LivingBuilding>(root, "hut", -2f, 1.5f, "level0", "level1", "level2", "level3");
+			house.level = 1;
+			house.workerPrefab = worker.gameObject;
+			Slots(house.transform.Find("level1").gameObject, 4);
+			// The hero's wagon: his home, that drives him off the map at the win (to the exit marker).
+			var hero = EngineLoop.CreateAsset(() => Character<WorkerEntity>(null, "hero", Vector3.zero));
+			hero.workerType = WorkerEntity.eWorkerType.MAINHERO;
+			var wagon = Entity<HeroMovingBuilding>(root, "wagon", -4f, 2f, "level0", "level1");
+			wagon.level = 1;
+			wagon.workerPrefab = hero.gameObject;
+			wagon.gameObject.AddComponent<Mover>();
+			var exit = SceneKit.Child(root, "exit").AddComponent<MapEntity>();
+			exit.transform.position = new Vector3(5f, 1f, 0f);
+			exit.guid = "exitmarker";
+			Entity<StorageBuilding>(root, "storage", 2f, 1.5f, "level0", "level1", "level2", "level3");
+			Entity<ResourceRestoreable>(root, "tree", 0f, -2.5f, "stump", "sapling", "tree");
+			Entity<ResourceRestoreable>(root, "tree2", 1.5f, -2.5f, "stump", "sapling", "tree").id = "tree";
+			Entity<ResourceRestoreable>(root, "bush", -1.5f, -2.5f, "bare", "flowers", "berries");
+			Entity<ResourceMapEntity>(root, "rock", 4f, -2.5f);
+			Entity<ManaRestoreable>(root, "spring", -0.5f, 1.5f, "dry", "trickle", "full", "broken");
+			var mine = Entity<MinerRestoreable>(root, "mine", 0.5f, 2.5f, "ready", "empty", "refill", "dig0", "dig1");
+			mine.ReadyState = mine.transform.Find("ready");
+			mine.RestoreState = mine.transform.Find("empty");
+			mine.FinalAnimationState = mine.transform.Find("refill");
+			mine.InteractionStates = new[] { mine.transform.Find("dig0"), mine.transform.Find("dig1") };
+			var wolf = SceneKit.Child(root, "wolf");
+			wolf.transform.position = new Vector3(4.5f, -1.5f, 0f);
+			wolf.AddComponent<ScaryCollider>().radius = 1f;
+			var dog = Character<DogEntity>(root, "dog", new Vector3(-3.5f, -2f, 0f));
+			dog.workerType = WorkerEntity.eWorkerType.CUSTOM1;
+			dog.isNeedHideHome = false;
+			dog.idleCount = 2;
+
+			// The level's points run along y = -1 from x = -2 to 2; the buildings' doors and the far end join them.
+			var points = path.GetComponentsInChildren<PathPoint>();
+			Point(path, "point-main", main.transform.position, points[0], false);
+			Point(path, "point-hut", new Vector3(-2f, 0.8f, 0f), points[0], true);
+			Point(path, "point-storage", new Vector3(2f, 0.8f, 0f), points[points.Length - 1], false);
+			Point(path, "point-wagon", wagon.transform.position, path.transform.Find("point-hut").GetComponent<PathPoint>(), false);
+			Point(path, "point-exit", exit.transform.position, path.transform.Find("point-storage").GetComponent<PathPoint>(), false);
+			Point(path, "point-rock", new Vector3(4f, -1f, 0f), points[points.Length - 1], false);
+			points[points.Length / 2].isDogPoint = true;
+		}
+
+		// The house's worker icons (UIClipSlot: "enabled" and "disabled" sprites), on its state sprite.
+		static void Slots(GameObject state, int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				var slot = SceneKit.Child(state, "slot" + i);
+				SceneKit.Child<SpriteRenderer>(slot, "enabled");
+				SceneKit.Child<SpriteRenderer>(slot, "disabled");
+				slot.AddComponent<UIClipSlot>();
+			}
+		}
+
+		static void Point(PathData path, string name, Vector3 position, PathPoint link, bool isDogPoint)
+		{
+			var point = SceneKit.Child<PathPoint>(path.gameObject, name);
+			point.transform.position = position;
+			point.links.Add(link);
+			point.isDogPoint = isDogPoint;
+		}
+
+		// A clickable map object: a collider on it, a sprite child for each of its states.
+		static T Entity<T>(GameObject root, string id, float x, float y, params string[] states) where T : ResourceMapEntity
+		{
+			var go = SceneKit.Child(root, id);
+			go.transform.position = new Vector3(x, y, 0f);
+			go.AddComponent<BoxCollider2D>();
+			foreach (var state in states)
+				SceneKit.Child<SpriteRenderer>(go, state).sprite = SceneKit.Sprite(id + "_" + state);
+			if (states.Length == 0)
+				go.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite(id);
+			var entity = go.AddComponent<T>();
+			entity.id = id;
+			return entity;
+		}
+
+		static T Character<T>(GameObject root, string id, Vector3 position) where T : WorkerEntity
+		{
+			var go = root != null ? SceneKit.Child(root, id) : new GameObject(id);
+			go.transform.position = position;
+			go.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite(id);
+			go.AddComponent<Animator>();
+			go.AddComponent<Mover>();
+			var character = go.AddComponent<T>();
+			character.id = id;
+			return character;
+		}
+
+		static T Marker<T>(GameObject parent, string name) where T : TaskMarkerEntity
+		{
+			var go = SceneKit.Child(parent, name);
+			go.AddComponent<SpriteRenderer>();
+			go.AddComponent<Animator>();
+			SceneKit.Child<TextMesh>(go, "index");
+			var marker = go.AddComponent<T>();
+			marker.normal = SceneKit.Sprite("task_marker");
+			marker.queued = SceneKit.Sprite("task_marker_queued");
+			return marker;
+		}
+
+		static T Bar<T>(GameObject parent, string name) where T : Component
+		{
+			var go = SceneKit.Child(parent, name);
+			go.AddComponent<RectTransform>();
+			SceneKit.Child<Image>(go, "fill");
+			return go.AddComponent<T>();
+		}
+	}
+}

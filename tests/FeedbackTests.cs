@@ -1,0 +1,355 @@
+using System.Linq;
+using Assets.Game.Classes;
+using Assets.Game.Services;
+using GartaLin.Classes;
+using GartaLin.Components;
+using GartaLin.Events;
+using GartaLin.Host.Scenes;
+using GartaLin.Services;
+using uFrame.Kernel;
+using UniRx;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace GartaLin.Tests
+{
+	// G1-G9: what level0's feedback services show (which object is active where, with which text or value).
+	public class FeedbackTests : GameTest
+	{
+		static void StartLevel()
+		{
+			SceneKit.RegisterAll();
+			var profiles = UserProfileManager.GetInstance();
+			profiles.CreateProfile("Anna");
+			profiles.SelectProfile(profiles.GetProfile("anna"));
+			SceneManager.LoadScene("init");
+			for (int i = 0; i < 100 && Application.loadedLevelName != "mainmenu"; i++)
+				EngineLoop.Frame();
+			PreloaderService.instance.LoadScene("level0");
+			EngineLoop.Run(1f);
+			foreach (var button in new[] { "briefing-start", "spell-tutorial-close" })
+			{
+				EventSystem.SimulateClick(GameObject.Find(button));
+				EngineLoop.Run(0.5f);
+			}
+			Press(new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f));
+		}
+
+		static void Press(Vector3 screen)
+		{
+			Input.SetMousePosition(screen);
+			EngineLoop.Frame();
+			Input.PressMouseButton(0);
+			EngineLoop.Run(0.5f);
+		}
+
+		static Vector3 OnScreen(string name) => Camera.main.WorldToScreenPoint(GameObject.Find(name).transform.position);
+		static void Hover(string name) { Input.SetMousePosition(OnScreen("root/" + name)); EngineLoop.Run(0.5f); }
+		static void Click(string name) => Press(OnScreen("root/" + name));
+		static T Service<T>() where T : class => uFrameKernel.Container.Resolve<T>();
+		static void Publish(object message) => uFrameKernel.EventAggregator.Publish(message);
+		static T Map<T>(string name) where T : Component => GameObject.Find("root/" + name).GetComponent<T>();
+		static Text Text(string path) => GameObject.Find(path).GetComponent<Text>();
+		static int Count(Resource.eType type) => Service<ResourceManager>().GetCount(type);
+		static Resource[] Of(Resource.eType type, int count) => new[] { new Resource(type, count) };
+		static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector2.Distance(expected, actual) < 0.01f, expected + " != " + actual);
+		static Vector3[] Arrows() => Shown<Entity>().Where(e => e.name == "arrow").Select(e => e.transform.position).ToArray();
+		static T[] Shown<T>() where T : Component => Object.FindObjectsOfType<T>().Where(x => x.gameObject.activeInHierarchy).ToArray();
+
+		[Fact]
+		public void G1_AHoveredObjectShowsItsHintRedWhereShortAndTheHintFollowsIt()
+		{
+			StartLevel();
+			Hover("rock");
+			Assert.Equal(1f, GameObject.Find("ui-hint").GetComponent<CanvasGroup>().alpha);
+			var rock = Map<ResourceMapEntity>("rock");
+			Assert.Equal("Rock", Text("ui-hint/header").text);
+			Assert.Equal(rock.GetDescription(), Text("ui-hint/description").text);
+			var need = Text("ui-hint/container/require/slot0/count");
+			Assert.Equal("3", need.text);
+			Assert.Equal(Color.red, need.color);
+			Assert.Equal("gold", GameObject.Find("ui-hint/container/require/slot0/icon").GetComponent<Image>().sprite.name);
+			Assert.Equal("5", Text("ui-hint/container/produce/slot0/count").text);
+			Assert.False(GameObject.Find("ui-hint/container/require").transform.Find("slot1").gameObject.activeSelf);
+
+			// An order that needs a worker the level lacks shows it first, in red, as one missing.
+			Publish(new ShowHintCmd { target = rock, overrideRequire = Of(Resource.eType.FOOD, 1), workerType = WorkerEntity.eWorkerType.CUSTOM2, click = true });
+			Assert.Equal("custom2", GameObject.Find("ui-hint/container/require/slot0/icon").GetComponent<Image>().sprite.name);
+			Assert.Equal(new[] { "-1", "1" }, new[] { need.text, Text("ui-hint/container/require/slot1/count").text });
+			Assert.Equal(Color.red, need.color);
+
+			rock.transform.position += Vector3.left;
+			Publish(new EventObjectMoved { target = rock });
+			Assert.Equal(rock.GetHintPosition(), GameObject.Find("ui-hint").transform.position);
+
+			// A disabled object says why in red and points at what to do first; a HUD icon shows its own hint.
+			Hover("ruins");
+			Click("ruins");
+			Assert.Equal("Build the alchemist's hut first", Text("ui-hint/header").text);
+			Assert.Null(GameObject.Find("ui-hint/container/require"));
+			Assert.Contains(Arrows(), a => a == Map<AlchemyBuilding>("alchemy").GetProgressBarPosition());
+			EventSystem.SimulatePointerEnter(GameObject.Find("decor/ui-info"));
+			EngineLoop.Run(0.5f);
+			Assert.Equal("Your resources", Text("ui-info/hint/Text").text);
+			Assert.Equal(1f, GameObject.Find("ui-info/hint").GetComponent<CanvasGroup>().alpha);
+		}
+
+		[Fact]
+		public void G2_QueuedTasksAreNumberedAndRunningOnesShowTheirProgress()
+		{
+			StartLevel();
+			// The town hall's worker icon is lit while its worker is at home.
+			var slots = Object.FindObjectOfType<MainBuilding>().GetComponentsInChildren<UIClipSlot>(true);
+			Assert.Equal(new[] { true, false }, slots.Select(c => c.gameObject.activeSelf));
+			Assert.True(slots[0].transform.Find("enabled").gameObject.activeSelf);
+			Click("tree");
+			Click("tree2");
+			Click("bush");
+			var bush = Map<ResourceRestoreable>("bush");
+			Assert.True(slots[0].transform.Find("disabled").gameObject.activeSelf && !slots[0].transform.Find("enabled").gameObject.activeSelf);
+			var markers = Shown<TaskMarkerEntity>().Where(m => m.target != null).ToArray();
+			Assert.Equal(3, markers.Length);
+			var queued = markers.Single(m => m.target == bush);
+			Assert.Equal("1", queued.GetComponentInChildren<TextMesh>().text);
+			Assert.Equal(bush.GetTaskMarkerPosition(), queued.transform.position);
+			Assert.All(markers.Where(m => m != queued), m => Assert.Equal("", m.GetComponentInChildren<TextMesh>().text));
+
+			EngineLoop.Run(2f);
+			var bar = Shown<TimebarEntity>().Single(b => b.target == Map<ResourceRestoreable>("tree"));
+			Assert.InRange(bar.fill.fillAmount, 0.05f, 0.95f);
+		}
+
+		[Fact]
+		public void G3_OutlinesAttentionArrowsAndTheFootstepsToABlocker()
+		{
+			StartLevel();
+			var main = Object.FindObjectOfType<MainBuilding>();
+			Assert.Contains(Arrows(), a => a == main.GetProgressBarPosition());
+			Hover("tree");
+			var tree = Map<ResourceRestoreable>("tree");
+			var outline = Shown<OutlineHintEntity>().Single();
+			Assert.Same(tree, outline.target);
+			Assert.Equal("outline_small_normal", outline.GetComponent<SpriteRenderer>().sprite.name);
+			Hover("rock");
+			Assert.Equal("outline_small_unavailable", Shown<OutlineHintEntity>().Single().GetComponent<SpriteRenderer>().sprite.name);
+			Hover("alchemy");
+			EngineLoop.Run(1f);
+			Assert.True(Map<SpriteRenderer>("alchemy/level1").material.GetFloat("_Flash") > 0.1f);
+
+			Publish(new ShowAttentionCmd { target = tree });
+			Assert.Equal(tree.GetProgressBarPosition(), Shown<AttentionEntity>().Single().transform.position);
+			Publish(new ClearAttentionCmd());
+			Assert.Empty(Shown<AttentionEntity>());
+
+			// The ruins lie on the way to the rock: the order fails, footsteps lead to them and an arrow points at them.
+			var ruins = Map<ResourceMapEntity>("ruins");
+			GameObject.Find("PathData/point2").GetComponent<PathPoint>().objectLinks.Add(ruins.gameObject);
+			Publish(new PushResourcesCmd { resources = Of(Resource.eType.GOLD, 3) });
+			Hover("rock");
+			Click("rock");
+			Assert.Equal("No way there", Text("ui-hint/header").text);
+			Assert.Contains(Arrows(), a => a == ruins.GetProgressBarPosition());
+			var steps = Shown<FootstepEntity>();
+			Assert.True(steps.Length > 3);
+			Assert.All(steps, f => Assert.InRange(f.transform.position.x, main.transform.position.x - 0.01f, 2f));
+			EngineLoop.Run(6f);
+			Assert.Empty(Shown<FootstepEntity>());
+		}
+
+		[Fact]
+		public void G4_EffectsAndFloatingNumbersComeFromThePoolAndGoBack()
+		{
+			StartLevel();
+			var at = new Vector3(1f, 2f, 0f);
+			Publish(new PlayFXCmd { fxName = "fx-build-up", position = at, timeout = 1f });
+			var fx = Shown<FXEntity>().Single(f => f.name == "fx-build-up");
+			Assert.Equal(at, fx.transform.position);
+			Assert.True(fx.IsEmissionEnabled());
+			EngineLoop.Run(8f);
+			Assert.False(fx.gameObject.activeSelf);
+			Publish(new PlayFXCmd { fxName = "fx-lightblink", position = at });
+			Assert.Equal(1, Camera.main.GetComponent<LightBlinkEffect>().blinkCount);
+
+			Publish(new ShowFloatResources { resources = Of(Resource.eType.FOOD, 3), position = at, prefix = "+" });
+			Publish(new ShowFloatText { text = "Well done", position = at });
+			var number = Shown<FloatResourceEntity>().Single(f => f.GetComponent<CanvasGroup>().alpha == 1f);
+			Assert.Equal("+3", number.GetComponentInChildren<Text>().text);
+			Assert.Equal("food", number.transform.Find("Image").GetComponent<Image>().sprite.name);
+			var text = Shown<FloatTextEntity>().Single(f => f.GetComponent<CanvasGroup>().alpha == 1f);
+			Assert.Equal("Well done", text.GetComponentInChildren<Text>().text);
+			EngineLoop.Run(1f);
+			Assert.True(number.transform.position.y > at.y && text.transform.position.y > at.y);
+			EngineLoop.Run(2f);
+			Assert.False(number.gameObject.activeSelf || text.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void G5_ADialogueShowsItsLinesOneClickAtATimeThenCloses()
+		{
+			StartLevel();
+			Publish(new ShowDialogueCmd { name = "level_0_start" });
+			Assert.Equal("dialogue", Service<InputService>().GetCurrentFrame());
+			Assert.True(GameObject.Find("dialogue-left").activeInHierarchy);
+			Assert.Null(GameObject.Find("dialogue-right"));
+			Assert.Equal("Winter is near. We need wood!", Text("dialogue-left/back/Text").text);
+			Assert.Equal("hero", GameObject.Find("dialogue-left/icon/Image").GetComponent<Image>().sprite.name);
+			var window = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f - 300f);
+			Press(window);
+			Assert.Equal("Then cut the trees, young one.", Text("dialogue-right/back/Text").text);
+			Assert.Null(GameObject.Find("dialogue-left"));
+			Press(window);
+			Assert.Null(GameObject.Find("dialogues-panel"));
+			Assert.Null(Service<InputService>().GetCurrentFrame());
+			Assert.Contains("DIALOGUE_CLOSED", GameObject.Find("StormService").GetComponent<PlayMakerFSM>().ReceivedEvents);
+		}
+
+		[Fact]
+		public void G6_TheTutorialSpotlightsItsTargetUntilItIsClicked()
+		{
+			StartLevel();
+			OptionsManager.Tutorial = true;
+			var trap = Map<CatcherEntity>("catcher");
+			Service<NewTutorialService>().ShowTutorial(new TutorialTargetResourceMapEntity(trap, "tutorial.level_0.catcher"), NewTutorialService.eTutorialType.OBJECT);
+			EngineLoop.Run(1f);
+			Assert.Equal("Set the fish trap", Text("tutorial-window/Text").text);
+			Assert.Same(trap.gameObject, Service<InputService>().filter);
+			Assert.Contains(Arrows(), a => a == trap.GetProgressBarPosition());
+			var hole = GameObject.Find("tutorial-hole").GetComponent<SpriteRenderer>();
+			Assert.Equal(Camera.main.WorldToViewportPoint(trap.GetFXPosition()).x, hole.material.GetFloat("_PosX1"), 3);
+			Assert.InRange(hole.color.a, 0.6f, 0.7f);
+			var black = GameObject.Find("tutorial-black");
+			black.GetComponent<TutorialBlackScreen>().TargetAlpha = 1f;
+			EngineLoop.Run(0.5f);
+			Assert.Equal(1f, black.GetComponent<SpriteRenderer>().color.a);
+			Click("tree");
+			Assert.NotNull(GameObject.Find("tutorial-window"));
+			Click("catcher");
+			EngineLoop.Run(1f);
+			Assert.Null(GameObject.Find("tutorial-window"));
+			Assert.Null(GameObject.Find("tutorial-hole"));
+			Assert.Null(Service<InputService>().filter);
+		}
+
+		[Fact]
+		public void G7_StormsStartAndStopOnTheLevelsTimers()
+		{
+			StartLevel();
+			StartSnowStormEvent started = null;
+			int stopped = 0;
+			uFrameKernel.EventAggregator.GetEvent<StartSnowStormEvent>().Subscribe(x => started = x);
+			uFrameKernel.EventAggregator.GetEvent<StopSnowStormEvent>().Subscribe(x => stopped++);
+			var fsm = GameObject.Find("StormService").GetComponent<PlayMakerFSM>();
+			EngineLoop.Run(56f, 0.1f);
+			Assert.Empty(Shown<FXEntity>().Where(f => f.name == "fx-blizzard-storm"));
+			EngineLoop.Run(3f, 0.1f);
+			Assert.Single(Shown<FXEntity>(), f => f.name == "fx-blizzard-storm");
+			Assert.Null(started);
+			EngineLoop.Run(2f, 0.1f);
+			Assert.Equal(3, started.tapCount);
+			Assert.Equal("snow", started.type);
+			Assert.Contains("STORM_STARTED", fsm.ReceivedEvents);
+			EngineLoop.Run(18f, 0.1f);
+			Assert.Equal(1, stopped);
+			Assert.Equal("STORM_STOPPED", fsm.ReceivedEvents.Last());
+			EngineLoop.Run(1f, 0.1f);
+			Assert.Empty(Shown<FXEntity>().Where(f => f.name == "fx-blizzard-storm"));
+		}
+
+		[Fact]
+		public void G8_TheAlchemyButtonSellsItsBrewAndTheTrapHasItsOwnButton()
+		{
+			StartLevel();
+			var alchemy = Map<AlchemyBuilding>("alchemy");
+			var popup = Shown<UIAlchemyEntity>().Single();
+			Assert.Same(alchemy, popup.target);
+			Near(alchemy.GetHintPosition(), popup.transform.position);
+			Assert.Equal("alchemy_icon", popup.button.transform.Find("icon").GetComponent<Image>().sprite.name);
+			Assert.True(popup.button.interactable);
+			Publish(new PopResourcesCmd { resources = Of(Resource.eType.FOOD, 1) });
+			Assert.False(popup.button.interactable);
+			Publish(new PushResourcesCmd { resources = Of(Resource.eType.FOOD, 1) });
+			EventSystem.SimulatePointerEnter(popup.button.gameObject);
+			Assert.Equal("2", Text("ui-hint/container/require/slot0/count").text);
+
+			EventSystem.SimulateClick(popup.button.gameObject);
+			Assert.Equal(0, Count(Resource.eType.FOOD));
+			Assert.False(popup.gameObject.activeSelf);
+			Assert.Contains(Shown<FloatResourceEntity>(), f => f.GetComponentInChildren<Text>().text == "-2");
+			EngineLoop.Run(2.5f);
+			Assert.InRange(Shown<SimplebarEntity>().Single(b => b.target == (object)alchemy).transform.Find("fill").GetComponent<Image>().fillAmount, 0.4f, 0.6f);
+			EngineLoop.Run(3f);
+			Assert.Equal(1, Count(Resource.eType.GOLD));
+			Assert.Same(alchemy, Shown<UIAlchemyEntity>().Single().target);
+
+			var trap = Map<CatcherEntity>("catcher");
+			Publish(new PushResourcesCmd { resources = Of(Resource.eType.FOOD, 1) });
+			var button = Shown<UIInteractButton>().Single();
+			Assert.Same(trap, button.target);
+			Near(trap.GetHintPosition(), button.transform.position);
+			Assert.Equal("catcher_empty", button.GetComponent<Image>().sprite.name);
+			Assert.True(button.GetComponent<Button>().interactable);
+			EventSystem.SimulateClick(button.gameObject);
+			Assert.NotNull(Service<TaskService>().GetTaskForTarget(trap));
+			Assert.False(button.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void G9_SceneryAndDecorationsSetTheirValues()
+		{
+			StartLevel();
+			var camera = Camera.main;
+			Assert.Equal(0.9f, camera.GetComponent<NightEffect>().brightness);
+			Assert.Equal(5f, camera.orthographicSize);
+			var rock = GameObject.Find("root/rock").transform.position;
+			Assert.Equal(-100f + rock.y - 60f, rock.z);
+			Assert.Equal(-1000f, GameObject.Find("darkness").transform.position.z);
+			Assert.InRange(GameObject.Find("smoke").GetComponent<Animator>().speed, 0.85f, 1.15f);
+			Assert.Equal(new Vector4(0, 0, 1, 1), GameObject.Find("pine").GetComponent<SpriteRenderer>().material.GetVector("_SpriteBounds"));
+			Assert.Null(GameObject.Find("collectors-edition"));
+			Assert.Equal(new Vector2(1920, 1080), GameObject.Find("Canvas").GetComponent<CanvasScaler>().referenceResolution);
+			Assert.Equal(1.777f, GameObject.Find("decor").GetComponent<AspectRatioFitter>().aspectRatio);
+			var blink = GameObject.Find("ui-blink").GetComponent<Image>();
+			Assert.Equal(Mathf.Sin(Time.realtimeSinceStartup + 1f) / 2f + 0.5f, blink.color.a, 3);
+			Assert.True(GameObject.Find("ui-highlight").GetComponent<Image>().material.GetFloat("_HighlightVisibility") > 0f);
+
+			GameObject.Find("scenery").GetComponentInChildren<NightEntity>().Setup2();
+			GameObject.Find("darkness").GetComponent<DarknessEntity>().Hide();
+			GameObject.Find("roof").GetComponent<RoofEntity>().Remove();
+			GameObject.Find("scenery").transform.Find("flowers").GetComponent<ResourceGroupEntity>().Show();
+			var daytime = GameObject.Find("ui-daytime/fill").GetComponent<UIImageFlash>();
+			daytime.Flash();
+			EventSystem.SimulatePointerEnter(GameObject.Find("ui-hover"));
+			camera.SendMessage("Shake");
+			var position = camera.transform.position;
+			EngineLoop.Run(0.3f);
+			Assert.True(daytime.IsFlashing());
+			Assert.NotEqual(position, camera.transform.position);
+			Assert.True(GameObject.Find("ui-hover").GetComponent<Animator>().GetBool("show"));
+			EngineLoop.Run(1.2f);
+			Assert.Equal(0.6f, camera.GetComponent<NightEffect>().brightness);
+			Assert.False(GameObject.Find("darkness").GetComponent<Collider2D>().enabled);
+			Assert.True(GameObject.Find("darkness").GetComponent<SpriteRenderer>().color.a < 0.01f);
+			Assert.Null(GameObject.Find("roof"));
+			Assert.All(GameObject.Find("flowers").GetComponentsInChildren<SpriteRenderer>(), r => Assert.Equal(1f, r.color.a));
+			Assert.False(daytime.IsFlashing());
+			Assert.Equal(position, camera.transform.position);
+
+			// Each of these acts at a random moment within its own timeout (the bubble's is up to 25 s).
+			var flag = GameObject.Find("flag").transform;
+			var acted = new bool[5];
+			for (int i = 0; i < 900 && !acted.All(x => x); i++)
+			{
+				EngineLoop.Frame();
+				acted[0] |= flag.rotation != Quaternion.identity;
+				acted[1] |= Map<SpriteRenderer>("alchemy/level1").material.GetFloat("_Flash") > 0.1f;
+				acted[2] |= GameObject.Find("bird").GetComponent<Animator>().GetBool("action_idle");
+				acted[3] |= GameObject.Find("ui-goat").GetComponent<Animator>().GetBool("play");
+				acted[4] |= GameObject.Find("bubble").GetComponent<SpriteRenderer>().color.a < 1f;
+			}
+			Assert.All(acted, Assert.True);
+		}
+	}
+}

@@ -1,0 +1,267 @@
+using System;
+using System.IO;
+using System.Linq;
+using GartaLin.Classes;
+using GartaLin.Components;
+using GartaLin.Host;
+using GartaLin.Host.Scenes;
+using GartaLin.Services;
+using uFrame.Kernel;
+using UniRx;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityStandardAssets.ImageEffects;
+using Xunit;
+
+namespace GartaLin.Tests
+{
+	// C1-C8, D12, H1: level0 opened as the map opens it, played through its HUD, services and console.
+	public class LevelTests : GameTest
+	{
+		static void OpenLevel(eGameMode mode = eGameMode.UNKNOWN)
+		{
+			SceneKit.RegisterAll();
+			var profiles = UserProfileManager.GetInstance();
+			profiles.CreateProfile("Anna");
+			profiles.SelectProfile(profiles.GetProfile("anna"));
+			profiles.GetCurrentProfile().storage["gamemode"] = (int)mode;
+			SceneManager.LoadScene("init");
+			for (int i = 0; i < 100 && Application.loadedLevelName != "mainmenu"; i++)
+				EngineLoop.Frame();
+			PreloaderService.instance.LoadScene("level0");
+			EngineLoop.Run(1f);
+		}
+
+		static void StartLevel(eGameMode mode = eGameMode.UNKNOWN)
+		{
+			OpenLevel(mode);
+			Click("briefing-start");
+			Click("spell-tutorial-close");
+			ClickScreen(new Vector3(Screen.width / 2f, Screen.height / 2f), 0);
+		}
+
+		static void Click(string name)
+		{
+			EventSystem.SimulateClick(GameObject.Find(name));
+			EngineLoop.Run(0.5f);
+		}
+
+		static void ClickScreen(Vector3 position, int button)
+		{
+			Input.SetMousePosition(position);
+			Input.PressMouseButton(button);
+			EngineLoop.Run(0.5f);
+		}
+
+		static bool Active(string name)
+		{
+			var go = GameObject.Find(name);
+			return go != null && go.activeInHierarchy && (go.GetComponent<CanvasGroup>() == null || go.GetComponent<CanvasGroup>().alpha > 0);
+		}
+
+		static string Text(string path) => GameObject.Find(path).GetComponent<Text>().text;
+		static T Service<T>() where T : class => uFrameKernel.Container.Resolve<T>();
+		static void Publish(object message) => uFrameKernel.EventAggregator.Publish(message);
+		static Resource[] Food(int count) => new[] { new Resource(Resource.eType.FOOD, count) };
+
+		// The win sequence shows the unlocked achievements one by one before the win panel.
+		static void RunToWinPanel()
+		{
+			for (int i = 0; i < 40 && !Active("ui-win-panel"); i++)
+			{
+				if (Active("ui-achievements")) Click("achievements-close");
+				EngineLoop.Run(1f);
+			}
+			EngineLoop.Run(20f);
+		}
+
+		[Fact]
+		public void BriefingThenSpellTutorialThenAClickStartsTheClockWhoseTimeGivesTheStars()
+		{
+			var started = 0;
+			uFrameKernel.EventAggregator.GetEvent<LevelGameStart>().Subscribe(_ => started++);
+			OpenLevel();
+			Assert.Equal("The first village", Text("header_text"));
+			Assert.Equal("Gather food: 2/10", Text("goals/goal0/Text"));
+			Assert.Equal("Repair the well", Text("goals/goal1/Text"));
+			Assert.False(Active("goals/goal2"));
+			Click("briefing-start");
+			Assert.Equal("New spell!", Text("ui-spell-tutorial/window/header"));
+			Click("spell-tutorial-close");
+			Assert.True(Active("ui-start-panel"));
+			EngineLoop.Run(5f);
+			var time = Service<LevelTimeService>();
+			Assert.Equal(0, time.GetLevelTime());
+			ClickScreen(new Vector3(Screen.width / 2f, Screen.height / 2f), 0);
+			Assert.Equal(1, started);
+			Assert.False(Active("ui-start-panel"));
+
+			EngineLoop.Run(150f, 0.5f);
+			Assert.InRange(time.GetLevelTime(), 150, 151);
+			Assert.InRange(GameObject.Find("level-time-panel/fill").GetComponent<Image>().fillAmount, 0.49f, 0.51f);
+			Assert.Equal(3, time.GetStarsCount());
+			Assert.True(GameObject.Find("ui-daytime/fill").GetComponent<Image>().fillAmount < 1f);
+			EngineLoop.Run(40f, 0.5f);
+			Assert.Equal(2, time.GetStarsCount());
+		}
+
+		[Fact]
+		public void RelaxHidesTheClockAndChallengeGivesMoreTime()
+		{
+			StartLevel(eGameMode.RELAX);
+			Assert.False(Active("level-time-panel"));
+			EngineLoop.Reset();
+			StartLevel(eGameMode.CHALLENGE);
+			EngineLoop.Run(200f, 0.5f);
+			Assert.Equal(3, Service<LevelTimeService>().GetStarsCount());
+		}
+
+		[Fact]
+		public void CompletedGoalsWinTheLevelSaveTheScoreAndUnlockTheNextLevel()
+		{
+			StartLevel();
+			Publish(new PushResourcesCmd { resources = Food(8) });
+			EngineLoop.Run(6f);
+			var goals = GameObject.Find("goals-panel").GetComponentsInChildren<UIGoalEntity>().Select(g => g.transform.Find("Text").GetComponent<Text>().text);
+			Assert.Equal(new[] { "Repair the well", "Upgrade the hut" }, goals.OrderBy(t => t));
+			var won = 0;
+			uFrameKernel.EventAggregator.GetEvent<LevelGameWin>().Subscribe(_ => won++);
+			Publish(new GoalEventCmd { ev = "TASK_FINISHED", data = new object[] { "well" } });
+			Publish(new GoalEventCmd { ev = "TASK_FINISHED_1", data = new object[] { "storage" } });
+			Assert.Equal(0, won);
+			Publish(new GoalEventCmd { ev = "TASK_FINISHED_1", data = new object[] { "hut" } });
+			Assert.Equal(1, won);
+
+			RunToWinPanel();
+			var time = Service<LevelTimeService>();
+			Assert.Equal(3, GameObject.Find("ui-win-panel").GetComponentsInChildren<Image>().Count(i => i.name.StartsWith("star")));
+			Assert.Equal((time.GetTimePoints() + time.GetResourcesPoints()).ToString(), Text("all-points"));
+			var profile = UserProfileManager.GetInstance().GetCurrentProfile();
+			var scores = profile.GetStorageObject<ScoreData[]>(profile.MODE_PREFIX("level_0"));
+			Assert.Equal(3, scores.Single().starsCount);
+			Assert.Equal(3, profile.GetStars(0));
+			Assert.True((bool)profile.storage[profile.MODE_PREFIX("level_1_avalible")]);
+		}
+
+		[Fact]
+		public void BestResultsKeepTheMostStarsAndPointsAndTheShortestTime()
+		{
+			OpenLevel();
+			Publish(new ScoreData { starsCount = 3, time = 100, pointsCount = 500 });
+			Publish(new ScoreData { starsCount = 1, time = 80, pointsCount = 700 });
+			var profile = UserProfileManager.GetInstance().GetCurrentProfile();
+			Assert.Equal(new[] { 1, 2 }, profile.GetStorageObject<ScoreData[]>(profile.MODE_PREFIX("level_0")).Select(s => s.record));
+			Assert.Equal(3, profile.GetStars(0));
+			Assert.Equal(80, profile.GetTime(0));
+			Assert.Equal(700, profile.GetScore(0));
+		}
+
+		[Fact]
+		public void PauseStopsTheLevelAndItsButtonsContinueRestartOrSkip()
+		{
+			StartLevel();
+			var time = Service<LevelTimeService>();
+			Input.PressKey(KeyCode.Escape);
+			EngineLoop.Run(5f);
+			Assert.True(Active("ui-pause-panel"));
+			Assert.True(Camera.main.GetComponent<Blur>().enabled);
+			Assert.False(Active("goals-panel"));
+			Assert.Equal(0, time.GetLevelTime());
+			Click("pause-continue");
+			Assert.False(Active("ui-pause-panel"));
+			Assert.True(Active("goals-panel"));
+
+			Click("ui-menu-button");
+			Click("pause-restart");
+			Click("prompt-ok");
+			EngineLoop.Run(1f);
+			Assert.True(Active("ui-briefing"));
+			Assert.NotSame(time, Service<LevelTimeService>());
+
+			Click("ui-menu-button");
+			Click("pause-skip");
+			EngineLoop.Run(1f);
+			Assert.Equal("map", Application.loadedLevelName);
+			var profile = UserProfileManager.GetInstance().GetCurrentProfile();
+			Assert.True((bool)profile.storage[profile.MODE_PREFIX("level_1_avalible")]);
+		}
+
+		[Fact]
+		public void ClicksReachTheMapObjectUnderTheMouseOrItsProxyOwnerUnlessAWindowIsOpen()
+		{
+			StartLevel();
+			var rock = GameObject.Find("rock");
+			var proxy = new GameObject("rock-proxy");
+			proxy.transform.position = rock.transform.position + new Vector3(0f, 3f, 0f);
+			proxy.AddComponent<BoxCollider2D>();
+			proxy.AddComponent<ProxyCollider>().parent = rock;
+			InputHitObjectEvent hit = null;
+			uFrameKernel.EventAggregator.GetEvent<InputHitObjectEvent>().Subscribe(e => hit = e);
+			ClickScreen(Camera.main.WorldToScreenPoint(proxy.transform.position), 1);
+			Assert.Same(rock, hit.gameObject);
+			Assert.Equal(eInputType.ALTERNATE, hit.inputType);
+
+			hit = null;
+			Click("ui-menu-button");
+			ClickScreen(Camera.main.WorldToScreenPoint(rock.transform.position), 0);
+			Assert.Null(hit);
+		}
+
+		[Fact]
+		public void WhenTheClockRunsOutTheLosePanelTellsAndTheLevelGoesOnForOneStar()
+		{
+			StartLevel();
+			EngineLoop.Run(301f, 0.5f);
+			Assert.True(Active("ui-lose-panel"));
+			Assert.Equal("ui-start-panel", Service<InputService>().GetCurrentFrame());
+			ClickScreen(new Vector3(Screen.width / 2f, Screen.height / 2f), 0);
+			Assert.Null(Service<InputService>().GetCurrentFrame());
+			Assert.Equal(1, Service<LevelTimeService>().GetStarsCount());
+		}
+
+		[Fact]
+		public void ResourceSlotsShowTheStockAsItIsPushedAndPopped()
+		{
+			StartLevel();
+			Assert.Equal("2", Text("resources/slot0/Text"));
+			Publish(new PushResourcesCmd { resources = Food(5) });
+			Publish(new PopResourcesCmd { resources = new[] { new Resource(Resource.eType.FOOD, 3), new Resource(Resource.eType.GOLD, 1) } });
+			Assert.Equal("4", Text("resources/slot0/Text"));
+			Assert.Equal("0", Text("resources/slot2/Text"));
+			var manager = Service<ResourceManager>();
+			Assert.Equal(Resource.eType.FOOD, manager.GetNotEnoughResources(Food(5)).Single().Type);
+			Assert.True(manager.HasResources(Food(4)));
+			Assert.Equal(1, ResourceManager.SelectIndexByPriorities(0f, 2f, 0f));
+		}
+
+		[Fact]
+		public void TheConsoleCallsMethodsSetsFieldsAndWinsTheLevel()
+		{
+			var file = Path.Combine(Application.streamingAssetsPath, "console.txt");
+			File.WriteAllText(file, "");
+			try
+			{
+				StartLevel();
+				var output = new StringWriter();
+				var stdout = Console.Out;
+				Console.SetOut(output);
+				Program.ConsoleCommand("help");
+				Program.ConsoleCommand("ss.powerValue=2.5");
+				Program.ConsoleCommand("ResourceManager.SetMax()");
+				Console.SetOut(stdout);
+				Assert.Contains("Win level", output.ToString());
+				Assert.Equal(2.5f, Service<SpellService>().powerValue);
+				Assert.Equal("10", Text("resources/slot0/Text"));
+				Program.ConsoleCommand("win");
+				RunToWinPanel();
+				Assert.True(Active("ui-win-panel"));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+	}
+}

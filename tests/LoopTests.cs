@@ -1,0 +1,233 @@
+using System.Linq;
+using GartaLin.Classes;
+using GartaLin.Host.Scenes;
+using GartaLin.Services;
+using uFrame.Kernel;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UniRx;
+using Xunit;
+
+namespace GartaLin.Tests
+{
+	// D1-D3, D5-D7, E1: the core loop on level0's map, driven by mouse clicks on the map objects.
+	public class LoopTests : GameTest
+	{
+		// From the start to a running level0 (profile made, briefing, spell tutorial and start panel passed).
+		static void StartLevel()
+		{
+			SceneKit.RegisterAll();
+			SceneManager.LoadScene("splash");
+			for (int i = 0; i < 600 && Application.loadedLevelName != "mainmenu"; i++)
+				EngineLoop.Frame();
+			EngineLoop.Run(0.5f);
+			GameObject.Find("name-input").GetComponent<InputField>().SimulateTyping("Anna");
+			EventSystem.SimulateClick(GameObject.Find("create-button"));
+			SceneManager.LoadScene("level0");
+			EngineLoop.Run(1f);
+			foreach (var button in new[] { "briefing-start", "spell-tutorial-close" })
+			{
+				var go = GameObject.Find(button);
+				if (go != null && go.activeInHierarchy) EventSystem.SimulateClick(go);
+				EngineLoop.Run(0.5f);
+			}
+			Input.PressMouseButton(0);
+			EngineLoop.Run(0.5f);
+			Assert.Null(Kernel<InputService>().GetCurrentFrame());
+		}
+
+		static T Kernel<T>() where T : class { return uFrameKernel.Container.Resolve<T>(); }
+
+		static T Map<T>(string name) where T : Component { return GameObject.Find("root/" + name).GetComponent<T>(); }
+
+		// The mouse moves onto the object (its hint shows), then the button is pressed.
+		static void Click(string name, int button = 0)
+		{
+			Input.SetMousePosition(Camera.main.WorldToScreenPoint(GameObject.Find("root/" + name).transform.position));
+			EngineLoop.Frame();
+			Input.PressMouseButton(button);
+			EngineLoop.Frame();
+		}
+
+		static int Count(Resource.eType type) { return Kernel<ResourceManager>().GetCount(type); }
+
+		static void Give(params Resource[] resources) { uFrameKernel.EventAggregator.Publish(new PushResourcesCmd { resources = resources }); }
+
+		static string Text(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
+
+		static void RunUntil(System.Func<bool> done, float seconds = 30f)
+		{
+			for (float t = 0; t < seconds && !done(); t += 0.25f)
+				EngineLoop.Run(0.25f);
+			Assert.True(done());
+		}
+
+		static WorkerEntity[] Workers(WorkerEntity.eWorkerType type)
+		{
+			return Kernel<WorkerManager>().GetAllWorkers().Where(w => w.workerType == type).ToArray();
+		}
+
+		[Fact]
+		public void D1_AClickOnATreeOrdersATaskAndAnUnaffordableOrderSaysWhyNot()
+		{
+			StartLevel();
+			var tree = Map<ResourceRestoreable>("tree");
+			Click("tree");
+			Assert.Equal(1, Count(Resource.eType.FOOD));
+			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(tree));
+			Assert.Contains(GameObject.FindObjectsOfType<TaskMarkerEntity>(), m => m.target == tree && m.gameObject.activeInHierarchy);
+
+			Click("rock");
+			Assert.Equal("Not enough resources", Text("ui-hint/header"));
+			Assert.Null(Kernel<TaskService>().GetTaskForTarget(Map<ResourceMapEntity>("rock")));
+			Assert.Contains(GameObject.Find("SoundManager").GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip.name == "impossible_task");
+		}
+
+		[Fact]
+		public void D2_AWorkerFetchesWoodIntoTheHudAndGoesHome()
+		{
+			StartLevel();
+			Click("tree");
+			var worker = Kernel<WorkerManager>().GetWorkersForTask(Kernel<TaskService>().GetTaskForTarget(Map<ResourceRestoreable>("tree"))).Single();
+			EngineLoop.Run(1f);
+			Assert.True(worker.GetComponent<SpriteRenderer>().enabled && worker.mover.IsMoving());
+			RunUntil(() => worker.GetCurrentTask() != null && worker.GetCurrentTask().status == Task.eTaskStatus.RUNNING);
+			Assert.Contains(GameObject.FindObjectsOfType<TimebarEntity>(), b => b.target == worker.GetCurrentTask().target && b.gameObject.activeInHierarchy);
+			RunUntil(() => Count(Resource.eType.MATERIALS) == 2);
+			Assert.Equal("2", Text("resources/slot1/Text"));
+			RunUntil(() => worker.IsFree() && !worker.GetComponent<SpriteRenderer>().enabled);
+		}
+
+		// The second order is the rock's, for two workers: one is sent, the other slot waits; its price is refunded once.
+		[Fact]
+		public void D3_ARightClickOnASecondOrderRefundsItAndFreesItsWorker()
+		{
+			StartLevel();
+			Click("tree");
+			Give(new Resource(Resource.eType.GOLD, 3));
+			Click("rock");
+			Assert.Equal(0, Count(Resource.eType.GOLD));
+			var rock = Map<ResourceMapEntity>("rock");
+			var worker = Kernel<WorkerManager>().GetWorkersForTask(Kernel<TaskService>().GetTaskForTarget(rock)).Single();
+			EngineLoop.Run(0.5f);
+			Click("rock", 1);
+			Assert.Equal(3, Count(Resource.eType.GOLD));
+			EngineLoop.Run(0.5f);
+			Assert.Null(Kernel<TaskService>().GetTaskForTarget(rock));
+			Assert.True(worker.IsFree() && worker.GetCurrentTask() == null);
+		}
+
+		[Fact]
+		public void D5_HousesGiveWorkersForTheirLevel()
+		{
+			StartLevel();
+			var hut = Map<LivingBuilding>("hut");
+			Assert.Equal(2, Workers(WorkerEntity.eWorkerType.WORKER).Length);
+			Assert.Single(Workers(WorkerEntity.eWorkerType.WORKER), w => w.home == hut);
+			Assert.Equal(Map<HeroMovingBuilding>("wagon"), Workers(WorkerEntity.eWorkerType.MAINHERO).Single().home);
+
+			Give(new Resource(Resource.eType.MATERIALS, 3));
+			Click("hut");
+			EngineLoop.Run(3.5f);
+			Assert.Equal(2, hut.level);
+			Assert.Equal(2, Workers(WorkerEntity.eWorkerType.WORKER).Count(w => w.home == hut));
+		}
+
+		[Fact]
+		public void D6_ABuiltStorageRaisesTheCap()
+		{
+			StartLevel();
+			Give(new Resource(Resource.eType.FOOD, 30), new Resource(Resource.eType.MATERIALS, 2));
+			Assert.Equal(10, Count(Resource.eType.FOOD));
+			Click("storage");
+			EngineLoop.Run(3.5f);
+			Assert.Equal(1, Map<StorageBuilding>("storage").level);
+			Give(new Resource(Resource.eType.FOOD, 30));
+			Assert.Equal(20, Count(Resource.eType.FOOD));
+		}
+
+		[Fact]
+		public void D7_ATakenTreeRegrowsAndGivesScore()
+		{
+			StartLevel();
+			var tree = Map<ResourceRestoreable>("tree");
+			Click("tree");
+			RunUntil(() => tree.state == ResourceRestoreable.eState.RESTORE);
+			Assert.Equal("10", Text("ui-score-text"));
+			Assert.Contains(GameObject.FindObjectsOfType<SimplebarEntity>(), b => b.target == tree && b.gameObject.activeInHierarchy);
+			Click("tree");
+			Assert.Null(Kernel<TaskService>().GetTaskForTarget(tree));
+			RunUntil(() => tree.state == ResourceRestoreable.eState.READY, 11f);
+			Give(new Resource(Resource.eType.FOOD, 1));
+			Click("tree");
+			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(tree));
+		}
+
+		[Fact]
+		public void D7_ARepairedSpringGivesSpellPointsAndAMineFillsAgain()
+		{
+			StartLevel();
+			var spring = Map<ManaRestoreable>("spring");
+			var mine = Map<MinerRestoreable>("mine");
+			Give(new Resource(Resource.eType.MATERIALS, 2));
+			Click("spring");
+			Click("mine");
+			RunUntil(() => spring.state == ManaRestoreable.eState.READY && Count(Resource.eType.GOLD) == 1);
+			Assert.Equal(MinerRestoreable.EState.Restore, mine.State);
+			float points = 0;
+			uFrameKernel.EventAggregator.GetEvent<PushPointsEvent>().Subscribe(x => points += x.points);
+			Click("spring");
+			RunUntil(() => spring.state == ManaRestoreable.eState.RESTORE);
+			Assert.Equal(spring.points, points);
+			RunUntil(() => mine.State == MinerRestoreable.EState.Ready, 13f);
+		}
+
+		[Fact]
+		public void E1_WorkersLiveAtHomeWalkFreeRunBusyAndFleeTheWolf()
+		{
+			StartLevel();
+			var workers = Workers(WorkerEntity.eWorkerType.WORKER);
+			Assert.All(workers, w => Assert.False(w.GetComponent<SpriteRenderer>().enabled));
+			Assert.Single(Workers(WorkerEntity.eWorkerType.CUSTOM1).OfType<DogEntity>());
+			Assert.All(workers, w => Assert.Equal(w.walkSpeed, w.GetCurrentSpeed()));
+
+			Give(new Resource(Resource.eType.GOLD, 3));
+			Click("rock");
+			Assert.Equal(0, Count(Resource.eType.GOLD));
+			Assert.All(workers, w => Assert.Equal(w.runSpeed, w.GetCurrentSpeed()));
+			RunUntil(() => Count(Resource.eType.GOLD) == 3);
+			Assert.Null(Kernel<TaskService>().GetTaskForTarget(Map<ResourceMapEntity>("rock")));
+			RunUntil(() => workers.All(w => w.IsFree() && !w.GetComponent<SpriteRenderer>().enabled));
+		}
+
+		[Fact]
+		public void E1_AtTheWinTheHeroDrivesHisWagonToTheExit()
+		{
+			StartLevel();
+			bool finished = false;
+			uFrameKernel.EventAggregator.GetEvent<HeroAnimationWinFinish>().Subscribe(x => finished = true);
+			uFrameKernel.EventAggregator.Publish(new LevelGameWin());
+			RunUntil(() => finished);
+			Assert.Equal(GameObject.Find("root/exit").transform.position.x, Map<HeroMovingBuilding>("wagon").transform.position.x, 2);
+		}
+
+		// A plain object done (here without a worker, as path cleaners do) gives its score, leaves the map and its path point.
+		[Fact]
+		public void AFinishedObjectLeavesTheMapAndThePath()
+		{
+			StartLevel();
+			var rock = Map<ResourceMapEntity>("rock");
+			var point = GameObject.Find("point-rock").GetComponent<PathPoint>();
+			point.objectLinks.Add(rock.gameObject);
+			bool completed = false;
+			uFrameKernel.EventAggregator.GetEvent<EventTaskCompleted>().Subscribe(x => completed = x.target == rock);
+			rock.SimulateTaskComplete();
+			EngineLoop.Frame();
+			Assert.True(completed && !rock.gameObject.activeSelf && !rock.isEnabled);
+			Assert.Empty(point.objectLinks);
+			Assert.Equal("20", Text("ui-score-text"));
+		}
+	}
+}
