@@ -15,26 +15,6 @@ namespace GartaLin.Tests
 	// D4, D8-D11: level0's tower and well, and the objects other levels hold, made in the running level as its scene holds them.
 	public class BuildingsTests : GameTest
 	{
-		static void StartLevel()
-		{
-			SceneKit.RegisterAll();
-			var profiles = UserProfileManager.GetInstance();
-			profiles.CreateProfile("Anna");
-			profiles.SelectProfile(profiles.GetProfile("anna"));
-			SceneManager.LoadScene("init");
-			for (int i = 0; i < 100 && Application.loadedLevelName != "mainmenu"; i++)
-				EngineLoop.Frame();
-			PreloaderService.instance.LoadScene("level0");
-			EngineLoop.Run(1f);
-			foreach (var button in new[] { "briefing-start", "spell-tutorial-close" })
-			{
-				EventSystem.SimulateClick(GameObject.Find(button));
-				EngineLoop.Run(0.5f);
-			}
-			Input.PressMouseButton(0);
-			EngineLoop.Run(0.5f);
-		}
-
 		static T Kernel<T>() where T : class { return uFrameKernel.Container.Resolve<T>(); }
 
 		static T Map<T>(string name) where T : Component { return GameObject.Find("root/" + name).GetComponent<T>(); }

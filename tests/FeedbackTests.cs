@@ -19,25 +19,6 @@ namespace GartaLin.Tests
 	// G1-G9: what level0's feedback services show (which object is active where, with which text or value).
 	public class FeedbackTests : GameTest
 	{
-		static void StartLevel()
-		{
-			SceneKit.RegisterAll();
-			var profiles = UserProfileManager.GetInstance();
-			profiles.CreateProfile("Anna");
-			profiles.SelectProfile(profiles.GetProfile("anna"));
-			SceneManager.LoadScene("init");
-			for (int i = 0; i < 100 && Application.loadedLevelName != "mainmenu"; i++)
-				EngineLoop.Frame();
-			PreloaderService.instance.LoadScene("level0");
-			EngineLoop.Run(1f);
-			foreach (var button in new[] { "briefing-start", "spell-tutorial-close" })
-			{
-				EventSystem.SimulateClick(GameObject.Find(button));
-				EngineLoop.Run(0.5f);
-			}
-			Press(new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f));
-		}
-
 		static void Press(Vector3 screen)
 		{
 			Input.SetMousePosition(screen);

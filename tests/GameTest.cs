@@ -1,7 +1,11 @@
 using System;
 using System.IO;
 using GartaLin.Classes;
+using GartaLin.Host.Scenes;
+using GartaLin.Services;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -22,6 +26,34 @@ namespace GartaLin.Tests
 			ConfigDatabase.instance = null;
 			UserProfileManager.instance = null;
 			TranslationsDataBase.lang = null;
+		}
+
+		// A profile "Anna" playing in that mode, the start through init, then level0 opened as the map opens it (briefing shown).
+		protected static void OpenLevel(eGameMode mode = eGameMode.UNKNOWN)
+		{
+			SceneKit.RegisterAll();
+			var profiles = UserProfileManager.GetInstance();
+			profiles.CreateProfile("Anna");
+			profiles.SelectProfile(profiles.GetProfile("anna"));
+			profiles.GetCurrentProfile().storage["gamemode"] = (int)mode;
+			SceneManager.LoadScene("init");
+			for (int i = 0; i < 100 && Application.loadedLevelName != "mainmenu"; i++)
+				EngineLoop.Frame();
+			PreloaderService.instance.LoadScene("level0");
+			EngineLoop.Run(1f);
+		}
+
+		// Then the briefing and the spell tutorial closed and the start panel clicked: the level runs.
+		protected static void StartLevel(eGameMode mode = eGameMode.UNKNOWN)
+		{
+			OpenLevel(mode);
+			foreach (var name in new[] { "briefing-start", "spell-tutorial-close" })
+			{
+				EventSystem.SimulateClick(GameObject.Find(name));
+				EngineLoop.Run(0.5f);
+			}
+			Input.PressMouseButton(0);
+			EngineLoop.Run(0.5f);
 		}
 
 		public void Dispose()

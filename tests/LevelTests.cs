@@ -20,28 +20,6 @@ namespace GartaLin.Tests
 	// C1-C8, D12, H1: level0 opened as the map opens it, played through its HUD, services and console.
 	public class LevelTests : GameTest
 	{
-		static void OpenLevel(eGameMode mode = eGameMode.UNKNOWN)
-		{
-			SceneKit.RegisterAll();
-			var profiles = UserProfileManager.GetInstance();
-			profiles.CreateProfile("Anna");
-			profiles.SelectProfile(profiles.GetProfile("anna"));
-			profiles.GetCurrentProfile().storage["gamemode"] = (int)mode;
-			SceneManager.LoadScene("init");
-			for (int i = 0; i < 100 && Application.loadedLevelName != "mainmenu"; i++)
-				EngineLoop.Frame();
-			PreloaderService.instance.LoadScene("level0");
-			EngineLoop.Run(1f);
-		}
-
-		static void StartLevel(eGameMode mode = eGameMode.UNKNOWN)
-		{
-			OpenLevel(mode);
-			Click("briefing-start");
-			Click("spell-tutorial-close");
-			ClickScreen(new Vector3(Screen.width / 2f, Screen.height / 2f), 0);
-		}
-
 		static void Click(string name)
 		{
 			EventSystem.SimulateClick(GameObject.Find(name));

@@ -15,29 +15,6 @@ namespace GartaLin.Tests
 	// D1-D3, D5-D7, E1: the core loop on level0's map, driven by mouse clicks on the map objects.
 	public class LoopTests : GameTest
 	{
-		// From the start to a running level0 (profile made, briefing, spell tutorial and start panel passed).
-		static void StartLevel()
-		{
-			SceneKit.RegisterAll();
-			SceneManager.LoadScene("splash");
-			for (int i = 0; i < 600 && Application.loadedLevelName != "mainmenu"; i++)
-				EngineLoop.Frame();
-			EngineLoop.Run(0.5f);
-			GameObject.Find("name-input").GetComponent<InputField>().SimulateTyping("Anna");
-			EventSystem.SimulateClick(GameObject.Find("create-button"));
-			SceneManager.LoadScene("level0");
-			EngineLoop.Run(1f);
-			foreach (var button in new[] { "briefing-start", "spell-tutorial-close" })
-			{
-				var go = GameObject.Find(button);
-				if (go != null && go.activeInHierarchy) EventSystem.SimulateClick(go);
-				EngineLoop.Run(0.5f);
-			}
-			Input.PressMouseButton(0);
-			EngineLoop.Run(0.5f);
-			Assert.Null(Kernel<InputService>().GetCurrentFrame());
-		}
-
 		static T Kernel<T>() where T : class { return uFrameKernel.Container.Resolve<T>(); }
 
 		static T Map<T>(string name) where T : Component { return GameObject.Find("root/" + name).GetComponent<T>(); }

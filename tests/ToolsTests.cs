@@ -18,26 +18,6 @@ namespace GartaLin.Tests
 	// H2, H3: DebugService's console commands, the autoplay bot, analytics, in a started level0.
 	public class ToolsTests : GameTest
 	{
-		static void StartLevel()
-		{
-			SceneKit.RegisterAll();
-			var profiles = UserProfileManager.GetInstance();
-			profiles.CreateProfile("Anna");
-			profiles.SelectProfile(profiles.GetProfile("anna"));
-			SceneManager.LoadScene("init");
-			for (int i = 0; i < 100 && Application.loadedLevelName != "mainmenu"; i++)
-				EngineLoop.Frame();
-			PreloaderService.instance.LoadScene("level0");
-			EngineLoop.Run(1f);
-			foreach (var name in new[] { "briefing-start", "spell-tutorial-close" })
-			{
-				EventSystem.SimulateClick(GameObject.Find(name));
-				EngineLoop.Run(0.5f);
-			}
-			Input.PressMouseButton(0);
-			EngineLoop.Run(0.5f);
-		}
-
 		// The console's lines, returned as printed.
 		static string Console(params string[] lines)
 		{
