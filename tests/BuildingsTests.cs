@@ -56,7 +56,7 @@ namespace GartaLin.Tests
 
 		static T Place<T>(GameObject holder, string id, float x, float y, params string[] states) where T : MapEntity
 		{
-			return Level0Buildings.Place<T>(holder, id, x, y, states);
+			return SceneKit.Place<T>(holder, id, x, y, states);
 		}
 
 		[Fact]

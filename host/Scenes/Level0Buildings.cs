@@ -37,9 +37,9 @@ namespace GartaLin.Host.Scenes
 			foundation.parachute = SceneKit.Child(foundation.gameObject, "parachute");
 			foundation.parachute.AddComponent<SpriteRenderer>();
 			foundation.parachute.AddComponent<Animator>();
-			Place<RadioTower>(root, "tower", 2.8f, -4.3f, "level0", "level1", "level2", "block-icon",
+			SceneKit.Place<RadioTower>(root, "tower", 2.8f, -4.3f, "level0", "level1", "level2", "block-icon",
 				"build-marker-enabled", "build-marker-disabled", "upgrade-marker-enabled", "upgrade-marker-disabled");
-			var well = Place<ResourceRepairable>(root, "well", 6.2f, -4.3f, "broken", "fixed");
+			var well = SceneKit.Place<ResourceRepairable>(root, "well", 6.2f, -4.3f, "broken", "fixed");
 			well.tag = "Well";
 			well.guid = "well";
 
@@ -54,24 +54,8 @@ namespace GartaLin.Host.Scenes
 				foreach (var size in new[] { "", "_middle", "_big", "_very_big" })
 				{
 					var id = type + size;
-					EngineLoop.RegisterResource("SimpleResources/" + id, () => EngineLoop.CreateAsset(() => Place<ResourceMapEntity>(null, id, 0f, 0f).gameObject));
+					EngineLoop.RegisterResource("SimpleResources/" + id, () => EngineLoop.CreateAsset(() => SceneKit.Place<ResourceMapEntity>(null, id, 0f, 0f).gameObject));
 				}
-		}
-
-		// A map object: a collider on it, a sprite child for each of its states (or a sprite on it). Objects made in a
-		// running level are made under an inactive holder and woken together once wired, as a scene's objects are.
-		public static T Place<T>(GameObject root, string id, float x, float y, params string[] states) where T : MapEntity
-		{
-			var go = root != null ? SceneKit.Child(root, id) : new GameObject(id);
-			go.transform.position = new Vector3(x, y, 0f);
-			go.AddComponent<BoxCollider2D>();
-			foreach (var state in states)
-				SceneKit.Child<SpriteRenderer>(go, state).sprite = SceneKit.Sprite(id + "_" + state);
-			if (states.Length == 0)
-				go.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite(id);
-			var entity = go.AddComponent<T>();
-			entity.id = id;
-			return entity;
 		}
 
 		// A path point joined to a point of the level's path by name.

@@ -18,7 +18,7 @@ namespace GartaLin.Host.Scenes
 			cutscenes.top = Bar(canvas, "cutscene-top", 100f);
 			cutscenes.bottom = Bar(canvas, "cutscene-bottom", -100f);
 
-			var tree = Entity<ResourceRestoreable>(root, "tree3", -2.2f, -4.4f, "stump", "sapling", "tree");
+			var tree = SceneKit.Place<ResourceRestoreable>(root, "tree3", -2.2f, -4.4f, "stump", "sapling", "tree");
 			tree.id = "tree";
 			var thief = Character<Thief>(root, "thief", -3.5f, -4.4f);
 			thief.targets = new ResourceMapEntity[] { tree };
@@ -27,7 +27,7 @@ namespace GartaLin.Host.Scenes
 			thief.maxCheckTimeout = 60f;
 			Point(path, "point-thief", -2.8f, -3.9f, path.GetComponentsInChildren<PathPoint>()[0]);
 
-			var trader = Entity<TraderEntity>(root, "trader", -2f, 2.8f);
+			var trader = SceneKit.Place<TraderEntity>(root, "trader", -2f, 2.8f);
 			trader.gameObject.AddComponent<Animator>();
 			trader.FadeOut = false;
 			trader.interactAnimationName = "trade";
@@ -38,7 +38,7 @@ namespace GartaLin.Host.Scenes
 			trader.flagComponent.bigFlag = Flag(flags, "big-flag", "requare_0", "requare_1", "produce_0");
 			Point(path, "point-trader", -2.6f, 2.6f, path.transform.Find("point-hut").GetComponent<PathPoint>());
 
-			var game = Entity<Cutscene03>(root, "shellgame", 4f, 2.8f);
+			var game = SceneKit.Place<Cutscene03>(root, "shellgame", 4f, 2.8f);
 			game.gameObject.AddComponent<Animator>();
 			game.FadeOut = false;
 			game.guid = "shellgame";
@@ -55,20 +55,6 @@ namespace GartaLin.Host.Scenes
 			var bar = SceneKit.Child<Image>(canvas, name);
 			bar.rectTransform.anchoredPosition = new Vector2(0f, y);
 			return bar.gameObject;
-		}
-
-		static T Entity<T>(GameObject root, string id, float x, float y, params string[] states) where T : ResourceMapEntity
-		{
-			var go = SceneKit.Child(root, id);
-			go.transform.position = new Vector3(x, y, 0f);
-			go.AddComponent<BoxCollider2D>();
-			foreach (var state in states)
-				SceneKit.Child<SpriteRenderer>(go, state).sprite = SceneKit.Sprite(id + "_" + state);
-			if (states.Length == 0)
-				go.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite(id);
-			var entity = go.AddComponent<T>();
-			entity.id = id;
-			return entity;
 		}
 
 		static T Character<T>(GameObject root, string id, float x, float y) where T : CharacterEntity

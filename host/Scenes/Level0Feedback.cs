@@ -29,19 +29,22 @@ namespace GartaLin.Host.Scenes
 			HintSlots(canvas);
 			Services(kernel, canvas);
 
-			var alchemy = Entity<AlchemyBuilding>(root, "alchemy", 3.3f, 0.2f, "level0", "level1");
+			var alchemy = SceneKit.Place<AlchemyBuilding>(root, "alchemy", 3.3f, 0.2f, "level0", "level1");
 			alchemy.level = 1;
 			alchemy.buttonHeader = "ui.alchemy.button";
 			alchemy.icon = SceneKit.Sprite("alchemy_icon");
-			var catcher = Entity<CatcherEntity>(root, "catcher", -5.5f, 0.5f, "empty", "full");
+			var catcher = SceneKit.Place<CatcherEntity>(root, "catcher", -5.5f, 0.5f, "empty", "full");
 			catcher.uiStates = new[] { SceneKit.Sprite("catcher_empty"), SceneKit.Sprite("catcher_full") };
 			var main = path.transform.Find("point-main").GetComponent<PathPoint>();
 			alchemy.gameObject.AddComponent<Highlighter>();
 			alchemy.gameObject.AddComponent<AccidentallyHighlight>();
 			// Ruins that can't be worked on: a click says why in red, and points at the alchemist's hut.
-			var ruins = Entity<ResourceMapEntity>(root, "ruins", 5.6f, -0.2f, "ruins");
+			var ruins = SceneKit.Place<ResourceMapEntity>(root, "ruins", 5.6f, -0.2f, "ruins");
 			ruins.isEnabled = false;
 			ruins.eventOnDisabled = true;
+			alchemy.guid = "alchemy";
+			catcher.guid = "catcher";
+			ruins.guid = "ruins";
 			var notification = ruins.gameObject.AddComponent<DisableNotification>();
 			notification.target = alchemy.gameObject;
 			notification.hintText = "game.message.ruins";
@@ -268,18 +271,5 @@ namespace GartaLin.Host.Scenes
 			point.links.Add(link);
 		}
 
-		// A clickable map object: a collider on it, a sprite child for each of its states.
-		static T Entity<T>(GameObject root, string id, float x, float y, params string[] states) where T : ResourceMapEntity
-		{
-			var go = SceneKit.Child(root, id);
-			go.transform.position = new Vector3(x, y, 0f);
-			go.AddComponent<BoxCollider2D>();
-			foreach (var state in states)
-				SceneKit.Child<SpriteRenderer>(go, state).sprite = SceneKit.Sprite(id + "_" + state);
-			var entity = go.AddComponent<T>();
-			entity.id = id;
-			entity.guid = id;
-			return entity;
-		}
 	}
 }

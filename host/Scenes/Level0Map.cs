@@ -31,31 +31,31 @@ namespace GartaLin.Host.Scenes
 			var worker = EngineLoop.CreateAsset(() => Character<WorkerEntity>(null, "worker", Vector3.zero));
 			worker.enableSlotIcon = SceneKit.Sprite("worker_slot_on");
 			worker.disableSlotIcon = SceneKit.Sprite("worker_slot_off");
-			var main = root.GetComponentInChildren<MainBuilding>() ?? Entity<MainBuilding>(root, "mainbuilding", -4f, -1f, "level0", "level1");
+			var main = root.GetComponentInChildren<MainBuilding>() ?? SceneKit.Place<MainBuilding>(root, "mainbuilding", -4f, -1f, "level0", "level1");
 			main.level = 1;
 			main.workerPrefab = worker.gameObject;
 			Slots(main.transform.Find("level1").gameObject, 2);
-			var house = Entity<LivingBuilding>(root, "hut", -2f, 1.5f, "level0", "level1", "level2", "level3");
+			var house = SceneKit.Place<LivingBuilding>(root, "hut", -2f, 1.5f, "level0", "level1", "level2", "level3");
 			house.level = 1;
 			house.workerPrefab = worker.gameObject;
 			Slots(house.transform.Find("level1").gameObject, 4);
 			// The hero's wagon: his home, that drives him off the map at the win (to the exit marker).
 			var hero = EngineLoop.CreateAsset(() => Character<WorkerEntity>(null, "hero", Vector3.zero));
 			hero.workerType = WorkerEntity.eWorkerType.MAINHERO;
-			var wagon = Entity<HeroMovingBuilding>(root, "wagon", -4f, 2f, "level0", "level1");
+			var wagon = SceneKit.Place<HeroMovingBuilding>(root, "wagon", -4f, 2f, "level0", "level1");
 			wagon.level = 1;
 			wagon.workerPrefab = hero.gameObject;
 			wagon.gameObject.AddComponent<Mover>();
 			var exit = SceneKit.Child(root, "exit").AddComponent<MapEntity>();
 			exit.transform.position = new Vector3(5f, 1f, 0f);
 			exit.guid = "exitmarker";
-			Entity<StorageBuilding>(root, "storage", 2f, 1.5f, "level0", "level1", "level2", "level3");
-			Entity<ResourceRestoreable>(root, "tree", 0f, -2.5f, "stump", "sapling", "tree");
-			Entity<ResourceRestoreable>(root, "tree2", 1.5f, -2.5f, "stump", "sapling", "tree").id = "tree";
-			Entity<ResourceRestoreable>(root, "bush", -1.5f, -2.5f, "bare", "flowers", "berries");
-			Entity<ResourceMapEntity>(root, "rock", 4f, -2.5f);
-			Entity<ManaRestoreable>(root, "spring", -0.5f, 1.5f, "dry", "trickle", "full", "broken");
-			var mine = Entity<MinerRestoreable>(root, "mine", 0.5f, 2.5f, "ready", "empty", "refill", "dig0", "dig1");
+			SceneKit.Place<StorageBuilding>(root, "storage", 2f, 1.5f, "level0", "level1", "level2", "level3");
+			SceneKit.Place<ResourceRestoreable>(root, "tree", 0f, -2.5f, "stump", "sapling", "tree");
+			SceneKit.Place<ResourceRestoreable>(root, "tree2", 1.5f, -2.5f, "stump", "sapling", "tree").id = "tree";
+			SceneKit.Place<ResourceRestoreable>(root, "bush", -1.5f, -2.5f, "bare", "flowers", "berries");
+			SceneKit.Place<ResourceMapEntity>(root, "rock", 4f, -2.5f);
+			SceneKit.Place<ManaRestoreable>(root, "spring", -0.5f, 1.5f, "dry", "trickle", "full", "broken");
+			var mine = SceneKit.Place<MinerRestoreable>(root, "mine", 0.5f, 2.5f, "ready", "empty", "refill", "dig0", "dig1");
 			mine.ReadyState = mine.transform.Find("ready");
 			mine.RestoreState = mine.transform.Find("empty");
 			mine.FinalAnimationState = mine.transform.Find("refill");
@@ -97,21 +97,6 @@ namespace GartaLin.Host.Scenes
 			point.transform.position = position;
 			point.links.Add(link);
 			point.isDogPoint = isDogPoint;
-		}
-
-		// A clickable map object: a collider on it, a sprite child for each of its states.
-		static T Entity<T>(GameObject root, string id, float x, float y, params string[] states) where T : ResourceMapEntity
-		{
-			var go = SceneKit.Child(root, id);
-			go.transform.position = new Vector3(x, y, 0f);
-			go.AddComponent<BoxCollider2D>();
-			foreach (var state in states)
-				SceneKit.Child<SpriteRenderer>(go, state).sprite = SceneKit.Sprite(id + "_" + state);
-			if (states.Length == 0)
-				go.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite(id);
-			var entity = go.AddComponent<T>();
-			entity.id = id;
-			return entity;
 		}
 
 		static T Character<T>(GameObject root, string id, Vector3 position) where T : WorkerEntity

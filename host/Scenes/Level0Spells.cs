@@ -20,13 +20,13 @@ namespace GartaLin.Host.Scenes
 			var kernel = GameObject.Find("kernel");
 			SceneKit.Child<StarGeneratorService>(kernel, "StarGeneratorService").original = EngineLoop.CreateAsset(Star);
 
-			var shrine = Map<SpellRestoreEntity>(root, "shrine", -6.5f, -3f, "broken", "repaired");
+			var shrine = SceneKit.Place<SpellRestoreEntity>(root, "shrine", -6.5f, -3f, "broken", "repaired");
 			shrine.spellStarPrefab = EngineLoop.CreateAsset(SpellStar);
-			var fish = Map<GoldFishEntity>(root, "goldfish", -6.5f, 3.5f, "open", "closed");
+			var fish = SceneKit.Place<GoldFishEntity>(root, "goldfish", -6.5f, 3.5f, "open", "closed");
 			fish.openState = fish.transform.Find("open").gameObject;
 			fish.closeState = fish.transform.Find("closed").gameObject;
 			fish.trail = Trail(fish.gameObject);
-			Map<EquipmentEntity>(root, "chest", 7f, 3f, "chest").equipmentType = EquipmentService.eEquipmentType.CLOCK;
+			SceneKit.Place<EquipmentEntity>(root, "chest", 7f, 3f, "chest").equipmentType = EquipmentService.eEquipmentType.CLOCK;
 			Point(path, "point-shrine", new Vector3(-6.5f, -1.5f, 0f), "point-main");
 			Point(path, "point-chest", new Vector3(6.5f, 2f, 0f), "point-exit");
 
@@ -76,17 +76,6 @@ namespace GartaLin.Host.Scenes
 		static FXEntity Trail(GameObject parent)
 		{
 			return SceneKit.Child<ParticleSystem>(parent, "trail").gameObject.AddComponent<FXEntity>();
-		}
-
-		// A clickable map object: a collider on it, a sprite child for each of its states.
-		static T Map<T>(GameObject root, string id, float x, float y, params string[] states) where T : ResourceMapEntity
-		{
-			var go = SceneKit.Child(root, id);
-			go.transform.position = new Vector3(x, y, 0f);
-			go.AddComponent<BoxCollider2D>();
-			foreach (var state in states)
-				SceneKit.Child<SpriteRenderer>(go, state).sprite = SceneKit.Sprite(id + "_" + state);
-			return go.AddComponent<T>();
 		}
 
 		static void Point(PathData path, string name, Vector3 position, string link)

@@ -92,5 +92,21 @@ namespace GartaLin.Host.Scenes
 		{
 			return go.AddComponent(typeof(BaseWindow).Assembly.GetType(typeName, true));
 		}
+
+		// A map object: a collider on it, a sprite child for each of its states (or a sprite on it). Objects made in a
+		// running level are made under an inactive holder and woken together once wired, as a scene's objects are.
+		public static T Place<T>(GameObject root, string id, float x, float y, params string[] states) where T : MapEntity
+		{
+			var go = root != null ? Child(root, id) : new GameObject(id);
+			go.transform.position = new Vector3(x, y, 0f);
+			go.AddComponent<BoxCollider2D>();
+			foreach (var state in states)
+				Child<SpriteRenderer>(go, state).sprite = Sprite(id + "_" + state);
+			if (states.Length == 0)
+				go.AddComponent<SpriteRenderer>().sprite = Sprite(id);
+			var entity = go.AddComponent<T>();
+			entity.id = id;
+			return entity;
+		}
 	}
 }
