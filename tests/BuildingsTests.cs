@@ -15,10 +15,6 @@ namespace GartaLin.Tests
 	// D4, D8-D11: level0's tower and well, and the objects other levels hold, made in the running level as its scene holds them.
 	public class BuildingsTests : GameTest
 	{
-		static T Kernel<T>() where T : class { return uFrameKernel.Container.Resolve<T>(); }
-
-		static T Map<T>(string name) where T : Component { return GameObject.Find("root/" + name).GetComponent<T>(); }
-
 		static void Click(Component target, int button = 0)
 		{
 			Input.SetMousePosition(Camera.main.WorldToScreenPoint(target.transform.position));

@@ -44,8 +44,6 @@ namespace GartaLin.Tests
 			EngineLoop.Run(0.5f);
 		}
 
-		static T Kernel<T>() where T : class => uFrameKernel.Container.Resolve<T>();
-		static T Map<T>(string name) where T : Component => GameObject.Find("root/" + name).GetComponent<T>();
 		static int Food => Kernel<ResourceManager>().GetCount(Resource.eType.FOOD);
 		static bool Near(Component c, GameObject place) => Vector2.Distance(c.transform.position, place.transform.position) < 0.1f;
 

@@ -32,7 +32,6 @@ namespace GartaLin.Tests
 		static void Click(string name) => Press(OnScreen("root/" + name));
 		static T Service<T>() where T : class => uFrameKernel.Container.Resolve<T>();
 		static void Publish(object message) => uFrameKernel.EventAggregator.Publish(message);
-		static T Map<T>(string name) where T : Component => GameObject.Find("root/" + name).GetComponent<T>();
 		static Text Text(string path) => GameObject.Find(path).GetComponent<Text>();
 		static int Count(Resource.eType type) => Service<ResourceManager>().GetCount(type);
 		static Resource[] Of(Resource.eType type, int count) => new[] { new Resource(type, count) };

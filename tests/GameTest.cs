@@ -3,6 +3,7 @@ using System.IO;
 using GartaLin.Classes;
 using GartaLin.Host.Scenes;
 using GartaLin.Services;
+using uFrame.Kernel;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -55,6 +56,11 @@ namespace GartaLin.Tests
 			Input.PressMouseButton(0);
 			EngineLoop.Run(0.5f);
 		}
+
+		protected static T Kernel<T>() where T : class { return uFrameKernel.Container.Resolve<T>(); }
+
+		// A map object of the running level by name.
+		protected static T Map<T>(string name) where T : Component { return GameObject.Find("root/" + name).GetComponent<T>(); }
 
 		public void Dispose()
 		{

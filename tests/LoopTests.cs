@@ -15,10 +15,6 @@ namespace GartaLin.Tests
 	// D1-D3, D5-D7, E1: the core loop on level0's map, driven by mouse clicks on the map objects.
 	public class LoopTests : GameTest
 	{
-		static T Kernel<T>() where T : class { return uFrameKernel.Container.Resolve<T>(); }
-
-		static T Map<T>(string name) where T : Component { return GameObject.Find("root/" + name).GetComponent<T>(); }
-
 		// The mouse moves onto the object (its hint shows), then the button is pressed.
 		static void Click(string name, int button = 0)
 		{
