@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using GartaLin.Host.Scenes;
@@ -33,14 +32,21 @@ namespace GartaLin.Host
 				line = line.Trim();
 				if (line.Length == 0) continue;
 				Console.WriteLine("> " + line);
-				int space = line.IndexOf(' ');
-				string verb = space < 0 ? line : line.Substring(0, space);
-				string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
-				if (verb == "quit") break;
-				try { Command(verb, arg, line); }
+				if (line == "quit") break;
+				try { Line(line); }
 				catch (Exception e) { Console.WriteLine("error: " + (e is ArgumentException ? e.Message : e.ToString())); }
-				Settle();
 			}
+		}
+
+		// One typed line (see README), then a few frames for the game to answer it.
+		public static void Line(string line)
+		{
+			try
+			{
+				int space = line.IndexOf(' ');
+				Command(space < 0 ? line : line.Substring(0, space), space < 0 ? "" : line.Substring(space + 1).Trim(), line);
+			}
+			finally { Settle(); }
 		}
 
 		static void Settle()
@@ -56,11 +62,15 @@ namespace GartaLin.Host
 				case "click": Click(Find(arg)); break;
 				case "rclick": Click(Find(arg), 1); break;
 				case "hover": Click(Find(arg), -1); break;
+				case "drag": Drag(Find(arg.Substring(0, arg.LastIndexOf(' '))), Find(arg.Substring(arg.LastIndexOf(' ') + 1))); break;
 				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
 				case "type": TypeText(arg); break;
 				case "slide": Slide(arg); break;
 				case "wait": EngineLoop.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
-				case "show": foreach (var root in EngineLoop.RootObjects) Show(root, 0).ForEach(Console.WriteLine); break;
+				case "show":
+					foreach (var root in EngineLoop.RootObjects) Show(root, 0).ForEach(Console.WriteLine);
+					foreach (var drawn in EngineLoop.GuiDrawn) Console.WriteLine("GUI: " + Regex.Replace(drawn, "<[^>]*>", "").Replace("\n", "\n     "));
+					break;
 				default: ConsoleCommand(line); break;
 			}
 		}
@@ -87,7 +97,7 @@ namespace GartaLin.Host
 		}
 
 		// UI objects get the pointer events; anything else a mouse click at its place on screen (button 0 left,
-		// 1 right, -1 the mouse only moves there).
+		// 1 right, -1 the mouse only moves there): the pointer moves there, a frame runs, then the button is pressed.
 		static void Click(GameObject go, int button = 0)
 		{
 			if (button == 0 && (go.GetComponentInParent<IPointerClickHandler>() != null || go.GetComponentInParent<IPointerDownHandler>() != null))
@@ -100,18 +110,35 @@ namespace GartaLin.Host
 				EventSystem.SimulatePointerEnter(go);
 				return;
 			}
-			var rect = go.transform as RectTransform;
-			Vector3 screen;
-			if (rect != null)
-			{
-				var corners = new Vector3[4];
-				rect.GetWorldCorners(corners);
-				screen = (corners[0] + corners[2]) / 2;
-			}
-			else
-				screen = Camera.main.WorldToScreenPoint(go.transform.position);
-			Input.SetMousePosition(screen);
+			Input.SetMousePosition(ScreenPoint(go));
+			EngineLoop.Frame();
 			if (button >= 0) Input.PressMouseButton(button);
+		}
+
+		static Vector3 ScreenPoint(GameObject go)
+		{
+			var rect = go.transform as RectTransform;
+			if (rect == null) return Camera.main.WorldToScreenPoint(go.transform.position);
+			var corners = new Vector3[4];
+			rect.GetWorldCorners(corners);
+			return (corners[0] + corners[2]) / 2;
+		}
+
+		// "drag NAME TARGET": the pointer moves onto NAME, the left button is pressed, the pointer moves onto TARGET
+		// over a few frames with the button held, and lets go there.
+		static void Drag(GameObject from, GameObject to)
+		{
+			Vector3 start = ScreenPoint(from), end = ScreenPoint(to);
+			Input.SetMousePosition(start);
+			EngineLoop.Frame();
+			Input.PressMouseButton(0);
+			EngineLoop.Frame();
+			for (int i = 1; i <= 5; i++)
+			{
+				Input.SetMousePosition(Vector3.Lerp(start, end, i / 5f));
+				Input.HoldMouseButton(0);
+				EngineLoop.Frame();
+			}
 		}
 
 		// "slide NAME VALUE": drags a slider to that value and lets go of it.
@@ -187,23 +214,37 @@ namespace GartaLin.Host
 		}
 
 		// Anything else goes to the game's developer console (WBConsole, present when StreamingAssets/console.txt
-		// exists): the line is run as if typed there, and the console's new messages are printed.
-		public static void ConsoleCommand(string line)
+		// exists or with --editor), typed there as a person does: BackQuote opens it, the line is typed, Return runs it,
+		// what the console then shows after the line is printed, and BackQuote closes it again.
+		static void ConsoleCommand(string line)
 		{
-			const BindingFlags any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-			var console = typeof(WBConsole).GetField("_instance", any).GetValue(null);
-			if (console == null)
+			bool open = ConsoleOpen();
+			if (!open) Key(KeyCode.BackQuote);
+			if (!ConsoleOpen())
 			{
 				Console.WriteLine("unknown command (the game's console is off: StreamingAssets/console.txt is missing)");
 				return;
 			}
-			typeof(WBConsole).GetField("currentInput", any).SetValue(console, line);
-			typeof(WBConsole).GetMethod("Execute", any).Invoke(console, null);
-			// Execute logs the command first, then what it printed.
-			var messages = (List<string>)typeof(WBConsole).GetField("messages", any).GetValue(null);
-			int start = messages.LastIndexOf("<b>><color=green>" + line + "</color></b>");
-			foreach (var message in messages.Skip(start + 1))
-				Console.WriteLine(Regex.Replace(message, "<[^>]*>", ""));
+			Input.TypeString(line);
+			EngineLoop.Frame();
+			Key(KeyCode.Return);
+			EngineLoop.Frame();
+			var shown = Regex.Replace(EngineLoop.GuiDrawn.First(d => !d.StartsWith("[")), "<[^>]*>", "").Split('\n');
+			foreach (var message in shown.Skip(Array.LastIndexOf(shown, ">" + line) + 1))
+				Console.WriteLine(message);
+			if (!open) Key(KeyCode.BackQuote);
+		}
+
+		// The console's text field is drawn, as "[text]".
+		static bool ConsoleOpen()
+		{
+			return EngineLoop.GuiDrawn.Any(d => d.StartsWith("[") && d.EndsWith("]"));
+		}
+
+		static void Key(KeyCode key)
+		{
+			Input.PressKey(key);
+			EngineLoop.Frame();
 		}
 	}
 }

@@ -222,17 +222,17 @@ namespace GartaLin.Tests
 			try
 			{
 				StartLevel();
-				var output = new StringWriter();
-				var stdout = Console.Out;
-				Console.SetOut(output);
-				Program.ConsoleCommand("help");
-				Program.ConsoleCommand("ss.powerValue=2.5");
-				Program.ConsoleCommand("ResourceManager.SetMax()");
-				Console.SetOut(stdout);
-				Assert.Contains("Win level", output.ToString());
-				Assert.Equal(2.5f, Service<SpellService>().powerValue);
+				// Opened with the back quote, typed into and run with Return, as a person does; the answer is shown.
+				foreach (var line in new[] { "key BackQuote", "type help", "key Return" })
+					Program.Line(line);
+				Assert.Contains("Win level", EngineLoop.GuiDrawn.First());
+				Program.Line("key BackQuote");
+				Assert.Empty(EngineLoop.GuiDrawn);
+				Program.Line("bs.timeScale=2.5");
+				Program.Line("ResourceManager.SetMax()");
+				Assert.Equal(2.5f, Service<BotService>().timeScale);
 				Assert.Equal("10", Text("resources/slot0/Text"));
-				Program.ConsoleCommand("win");
+				Program.Line("win");
 				RunToWinPanel();
 				Assert.True(Active("ui-win-panel"));
 			}

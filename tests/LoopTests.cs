@@ -1,5 +1,6 @@
 using System.Linq;
 using GartaLin.Classes;
+using GartaLin.Host;
 using GartaLin.Host.Scenes;
 using GartaLin.Services;
 using uFrame.Kernel;
@@ -52,7 +53,7 @@ namespace GartaLin.Tests
 			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(tree));
 			Assert.Contains(GameObject.FindObjectsOfType<TaskMarkerEntity>(), m => m.target == tree && m.gameObject.activeInHierarchy);
 
-			Click("rock");
+			Program.Line("click rock");
 			Assert.Equal("Not enough resources", Text("ui-hint/header"));
 			Assert.Null(Kernel<TaskService>().GetTaskForTarget(Map<ResourceMapEntity>("rock")));
 			Assert.Contains(GameObject.Find("SoundManager").GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip.name == "impossible_task");

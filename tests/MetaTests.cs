@@ -2,6 +2,7 @@ using System.Collections;
 using System.Linq;
 using Assets.Game.Components;
 using GartaLin.Classes;
+using GartaLin.Host;
 using GartaLin.Host.Scenes;
 using GartaLin.Services;
 using uFrame.Kernel;
@@ -147,21 +148,6 @@ namespace GartaLin.Tests
 			Assert.Equal("600", Text("scores/2"));
 		}
 
-		// Hold the mouse on a piece, move it and let go.
-		static void Drag(Vector3 from, Vector3 to)
-		{
-			Input.SetMousePosition(Camera.main.WorldToScreenPoint(from));
-			Input.PressMouseButton(0);
-			EngineLoop.Frame();
-			for (int i = 0; i < 3; i++)
-			{
-				Input.SetMousePosition(Camera.main.WorldToScreenPoint(to));
-				Input.HoldMouseButton(0);
-				EngineLoop.Frame();
-			}
-			EngineLoop.Frame();
-		}
-
 		[Fact]
 		public void PuzzlePieceDraggedNextToItsNeighbourSnapsJoinsTheGroupAndCompletesThePuzzle()
 		{
@@ -179,7 +165,7 @@ namespace GartaLin.Tests
 			Assert.Equal(0f, GameObject.Find("full-image").GetComponent<SpriteRenderer>().color.a);
 
 			var last = GameObject.Find("0_9");
-			Drag(last.transform.position, PuzzleScene.Solved(9) + new Vector3(0.3f, 0.2f, 0));
+			Program.Line("drag 0_9 0_8/slot-9");
 			Assert.Equal((Vector2)PuzzleScene.Solved(9), (Vector2)last.transform.position);
 			Assert.True(profile.IsPuzzleCompleted(0));
 			Assert.Equal(9, ((string[])((Hashtable)profile.storage["puzzle_0_jigsaw_0_9"])["group"]).Length);

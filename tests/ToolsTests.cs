@@ -25,7 +25,7 @@ namespace GartaLin.Tests
 			var stdout = System.Console.Out;
 			System.Console.SetOut(output);
 			foreach (var line in lines)
-				Program.ConsoleCommand(line);
+				Program.Line(line);
 			System.Console.SetOut(stdout);
 			return output.ToString();
 		}
@@ -104,7 +104,10 @@ namespace GartaLin.Tests
 				var first = ((Vector3Serializable[])BinarySerializer.Deserialize(record))[0].ToVector3();
 				PreloaderService.instance.LoadScene("level0");
 				EngineLoop.Run(1f);
+				// The Return that runs "guide" starts the first page at once; the next Return saves it.
 				Console("guide");
+				Program.Line("key Return");
+				Assert.True(File.Exists(Path.Combine(Application.streamingAssetsPath, "../../Guides/0_0.png")));
 				Input.PressKey(KeyCode.RightArrow);
 				EngineLoop.Run(0.5f);
 				var marker = GameObject.FindObjectsOfType<TaskMarkerEntity>().Single(m => m.gameObject.activeInHierarchy && m.target != null);

@@ -64,6 +64,7 @@ namespace UnityEngine
 				Coroutines.Run(false);
 				foreach (var b in behaviours.ToArray())
 					if (b.started && b.enableCalled && !b.destroyed) Reflect.Call(b, "LateUpdate");
+				OnGUI();
 				Coroutines.Run(true);
 				RunDestroys();
 				if (pendingScene != null)
@@ -79,6 +80,25 @@ namespace UnityEngine
 				Input.EndFrame();
 			}
 		}
+
+		// A KeyDown event for each key pressed and each character typed this frame, then a Repaint, each to every OnGUI.
+		static void OnGUI()
+		{
+			var events = Input.KeysDown.Select(k => new Event { type = EventType.KeyDown, keyCode = k })
+				.Concat(Input.inputString.Select(c => new Event { type = EventType.KeyDown, character = c }))
+				.Concat(new[] { new Event { type = EventType.Repaint } });
+			GUI.drawn.Clear();
+			foreach (var e in events)
+				foreach (var b in behaviours.ToArray())
+					if (b.started && b.enableCalled && !b.destroyed && Reflect.FindMethod(b.GetType(), "OnGUI", 0) != null)
+					{
+						Event.current = e;
+						Reflect.Call(b, "OnGUI");
+					}
+		}
+
+		// What the GUI drew in the last frame (OnGUI's boxes, labels and text fields), for the host to print.
+		public static IList<string> GuiDrawn { get { return GUI.drawn; } }
 
 		public static void Run(float seconds, float deltaTime = 1f / 30f)
 		{

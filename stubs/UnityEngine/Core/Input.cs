@@ -19,6 +19,7 @@ namespace UnityEngine
 		public static bool anyKey { get { return keyHeld.Count > 0 || mouseHeld.Count > 0; } }
 		public static bool anyKeyDown { get { return keyDown.Count > 0 || mouseDown.Count > 0; } }
 		public static string inputString { get { return typed; } }
+		internal static IEnumerable<KeyCode> KeysDown { get { return keyDown; } }
 
 		// Host feeding: a press (down and held) lasts the next frame; Hold keeps it held one more frame (a drag);
 		// the button/key is "up" on the first frame after that.

@@ -1,4 +1,8 @@
-// Stand-in for UnityEngine's immediate-mode GUI (GUI, GUILayout, GUISkin, Event, EventType) and Gizmos: nothing is drawn; GUILayout.TextField returns its text (Unity engine is not available here).
+// Stand-in for UnityEngine's immediate-mode GUI (GUI, GUILayout, GUISkin, Event, EventType) and Gizmos: nothing is drawn; the loop calls
+// OnGUI with a KeyDown event for each key and character of the frame, then a Repaint, where what Box, Label and TextField draw is kept
+// for the host to print; the focused GUILayout.TextField takes the typed characters (Unity engine is not available here).
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12 }
@@ -7,7 +11,7 @@ namespace UnityEngine
 	{
 		static Event s_Current = new Event();
 
-		// The event being handled by OnGUI; the host sets it before calling OnGUI.
+		// The event being handled by OnGUI; the loop sets it before calling OnGUI.
 		public static Event current { get { return s_Current; } set { s_Current = value ?? new Event(); } }
 
 		public EventType type { get; set; } = EventType.Layout;
@@ -30,10 +34,31 @@ namespace UnityEngine
 
 	public class GUI
 	{
+		internal static readonly List<string> drawn = new List<string>();
+		static string nextControlName, focusedControl;
+
 		public static GUISkin skin { get; set; }
-		public static void Box(Rect position, string text) { }
-		public static void SetNextControlName(string name) { }
-		public static void FocusControl(string name) { }
+		public static void Box(Rect position, string text) { Draw(text); }
+		public static void SetNextControlName(string name) { nextControlName = name; }
+		public static void FocusControl(string name) { focusedControl = name; }
+
+		internal static void Draw(string text)
+		{
+			if (Event.current.type == EventType.Repaint && !string.IsNullOrEmpty(text)) drawn.Add(text);
+		}
+
+		internal static string TextField(string text)
+		{
+			var e = Event.current;
+			if (nextControlName != null && nextControlName == focusedControl && e.type == EventType.KeyDown && e.character != 0)
+			{
+				text += e.character;
+				e.Use();
+			}
+			nextControlName = null;
+			Draw("[" + text + "]");
+			return text;
+		}
 	}
 
 	public class GUILayout
@@ -47,8 +72,8 @@ namespace UnityEngine
 		public static void EndScrollView() { }
 		public static void BeginVertical(params GUILayoutOption[] options) { }
 		public static void EndVertical() { }
-		public static void Label(string text, params GUILayoutOption[] options) { }
-		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
+		public static void Label(string text, params GUILayoutOption[] options) { GUI.Draw(text); }
+		public static string TextField(string text, params GUILayoutOption[] options) { return GUI.TextField(text); }
 	}
 
 	public class Gizmos
