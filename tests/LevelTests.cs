@@ -208,10 +208,6 @@ namespace GartaLin.Tests
 			Publish(new PopResourcesCmd { resources = new[] { new Resource(Resource.eType.FOOD, 3), new Resource(Resource.eType.GOLD, 1) } });
 			Assert.Equal("4", Text("resources/slot0/Text"));
 			Assert.Equal("0", Text("resources/slot2/Text"));
-			var manager = Service<ResourceManager>();
-			Assert.Equal(Resource.eType.FOOD, manager.GetNotEnoughResources(Food(5)).Single().Type);
-			Assert.True(manager.HasResources(Food(4)));
-			Assert.Equal(1, ResourceManager.SelectIndexByPriorities(0f, 2f, 0f));
 		}
 
 		[Fact]

@@ -1,8 +1,6 @@
-namespace GartaLin.Classes
-{
-    // An AppearEnemy starts to show itself after delay seconds.
-    public class AppearEnemyShowEvent
-    {
-        public float delay;
-    }
+namespace GartaLin.Classes {
+	public class AppearEnemyShowEvent {
+		
+		public float delay;
+	}
 }

@@ -7,7 +7,6 @@ namespace GartaLin.Components
     public class UIMessageWindow : BaseWindow
     {
         public static UIMessageWindow instance;
-        private System.Action okCallback;
 
         public override void Awake()
         {
@@ -20,13 +19,11 @@ namespace GartaLin.Components
         {
             SoundManager.GetInstance().PlaySound("assign");
             Hide();
-            if (okCallback != null) okCallback();
         }
 
-        public void ShowDialog(string text, System.Action okCallback = null)
+        public void ShowDialog(string text, System.Action okCallback)
         {
             Show();
-            this.okCallback = okCallback;
             transform.Find("window/list/Text").GetComponent<Text>().text = text;
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GartaLin.Services;
+using GartaLin.Utils;
 using uFrame.IOC;
 using uFrame.Kernel;
 using UniRx;
@@ -34,7 +35,7 @@ namespace GartaLin.Classes
             base.Setup();
 
             OnEvent<LevelSettingsServiceLoadedEvent>().Subscribe(x => OnLevelSettingsLoaded());
-            OnEvent<PushResourcesCmd>().Subscribe(x => Push(x.resources, x.isPlayerAchievement));
+            OnEvent<PushResourcesCmd>().Subscribe(x => Push(x.resources));
             OnEvent<PopResourcesCmd>().Subscribe(x => Pop(x.resources));
             OnEvent<AddMaxResourcesCmd>().Subscribe(x => addedMax += x.maxResources);
             // By the start the level's objects have their costs and paths: announce the counts again for their markers and buttons
@@ -73,7 +74,7 @@ namespace GartaLin.Classes
             Publish(new EventResourcesChanged() { Type = type, Count = count });
         }
 
-        private void Push(Resource[] list, bool isPlayerAchievement)
+        private void Push(Resource[] list)
         {
             if (list == null)
                 return;
@@ -89,9 +90,6 @@ namespace GartaLin.Classes
                     Publish(new EventMaxResourcesReached() { type = resource.Type });
                 }
                 SetCount(resource.Type, count);
-
-                if (isPlayerAchievement && resource.Count > 0)
-                    Publish(new AchievementCounterEvent() { ev = "RESOURCE_" + resource.Type, count = resource.Count });
             }
         }
 
@@ -163,21 +161,9 @@ namespace GartaLin.Classes
             return c_secret_types[SelectIndexByPriorities(priorities)];
         }
 
-        // Random index, each with a chance proportional to its priority
         public static int SelectIndexByPriorities(params float[] priorities)
         {
-            var sum = priorities.Sum();
-            if (sum <= 0f)
-                return 0;
-
-            var value = UnityEngine.Random.Range(0f, sum);
-            for (int i = 0; i < priorities.Length; i++)
-            {
-                if (value < priorities[i])
-                    return i;
-                value -= priorities[i];
-            }
-            return priorities.Length - 1;
+            return MathfHelper.SelectIndexByPriorities(priorities);
         }
     }
 }
