@@ -7,7 +7,6 @@ namespace uFrame.IOC
 	public class InjectAttribute : Attribute
 	{
 		public InjectAttribute() { }
-		public InjectAttribute(string name) { Name = name; }
 
 		public string Name { get; set; }
 	}

@@ -18,7 +18,6 @@ namespace uFrame.Kernel
 	public interface IScene
 	{
 		string Name { get; set; }
-		ISceneSettings _SettingsObject { get; set; }
 	}
 
 	public class SceneLoaderEvent

@@ -28,7 +28,6 @@ namespace uFrame.Kernel
 		public virtual void KernelLoaded() { }
 
 		public ObservableStream<T> OnEvent<T>() => EventAggregator.GetEvent<T>().OwnedBy(this);
-		public void Publish(object message) => EventAggregator.Publish(message);
 		public void Publish<T>(T message) => EventAggregator.Publish(message);
 
 		// The kernel that registered it calls this when it goes away: its subscriptions end.
@@ -54,7 +53,6 @@ namespace uFrame.Kernel
 	public class SystemLoader : MonoBehaviour, ISystemLoader
 	{
 		public IUFrameContainer Container => uFrameKernel.Container;
-		public IEventAggregator EventAggregator => uFrameKernel.EventAggregator;
 
 		public virtual void Load() { }
 	}

@@ -13,7 +13,6 @@ namespace uFrame.Kernel
 
 		// Subscriptions made through OnEvent end when this component is destroyed.
 		public ObservableStream<T> OnEvent<T>() => uFrameKernel.EventAggregator.GetEvent<T>().OwnedBy(this);
-		public void Publish(object message) => uFrameKernel.EventAggregator.Publish(message);
 		public void Publish<T>(T message) => uFrameKernel.EventAggregator.Publish(message);
 
 		protected virtual IEnumerator Start()

@@ -40,7 +40,6 @@ namespace uFrame.Kernel
 			}
 		}
 
-		public void Publish(object message) => EventAggregator.Publish(message);
 		public void Publish<T>(T message) => EventAggregator.Publish(message);
 
 		// A scene that brings its own kernel replaces the one before it.

@@ -4,17 +4,13 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
-
 	public class Application
 	{
 		static string Dir { get { return Path.GetDirectoryName(typeof(Application).Assembly.Location); } }
 
 		public static string loadedLevelName { get; internal set; } = "";
-		public static int loadedLevel { get { return EngineLoop.sceneOrder.IndexOf(loadedLevelName); } }
 		public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
 
-		public static string dataPath { get { return Dir; } }
 		public static string streamingAssetsPath
 		{
 			get
@@ -31,8 +27,6 @@ namespace UnityEngine
 
 		public static bool isEditor { get { return EngineLoop.InEditor; } }
 		public static bool isPlaying { get { return true; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
-		public static bool runInBackground { get; set; }
 
 		public static void OpenURL(string url)
 		{

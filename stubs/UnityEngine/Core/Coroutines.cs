@@ -16,46 +16,16 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public virtual void Reset() { }
-	}
-
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float until;
-		public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
-
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
 		internal string methodName;
 		internal bool done;
-		internal enum Wait { NextFrame, Seconds, EndOfFrame, Custom, Child }
+		internal enum Wait { NextFrame, Seconds, EndOfFrame, Child }
 		internal Wait wait;
 		internal int frame;
 		internal float resumeAt;
-		internal CustomYieldInstruction custom;
 		internal readonly List<Coroutine> waiters = new List<Coroutine>();
 		internal Coroutine() { }
 	}
@@ -84,7 +54,6 @@ namespace UnityEngine
 			c.frame = Time.frameCount;
 			if (y is WaitForSeconds) { c.wait = Coroutine.Wait.Seconds; c.resumeAt = Time.time + ((WaitForSeconds)y).seconds; }
 			else if (y is WaitForEndOfFrame) c.wait = Coroutine.Wait.EndOfFrame;
-			else if (y is CustomYieldInstruction) { c.wait = Coroutine.Wait.Custom; c.custom = (CustomYieldInstruction)y; }
 			else if (y is Coroutine) WaitFor(c, (Coroutine)y);
 			else if (y is IEnumerator) WaitFor(c, Start(c.owner, (IEnumerator)y, null));
 			else c.wait = Coroutine.Wait.NextFrame;
@@ -106,7 +75,7 @@ namespace UnityEngine
 			c.waiters.Clear();
 		}
 
-		// endOfFrame: resumes the WaitForEndOfFrame ones; otherwise the ones waiting a frame, seconds or a custom instruction.
+		// endOfFrame: resumes the WaitForEndOfFrame ones; otherwise the ones waiting a frame or seconds.
 		internal static void Run(bool endOfFrame)
 		{
 			foreach (var c in running.ToArray())
@@ -118,14 +87,6 @@ namespace UnityEngine
 					case Coroutine.Wait.EndOfFrame: go = endOfFrame; break;
 					case Coroutine.Wait.NextFrame: go = !endOfFrame && c.frame < Time.frameCount; break;
 					case Coroutine.Wait.Seconds: go = !endOfFrame && c.frame < Time.frameCount && Time.time >= c.resumeAt - 1e-5f; break;
-					case Coroutine.Wait.Custom:
-						go = false;
-						if (!endOfFrame && c.frame < Time.frameCount)
-						{
-							try { go = !c.custom.keepWaiting; }
-							catch (Exception e) { Debug.LogException(e); Stop(c); }
-						}
-						break;
 					default: go = false; break;
 				}
 				if (go) Step(c);

@@ -22,7 +22,6 @@ namespace UnityEngine
 			set { lpos = new Vector3(value.x, value.y, lpos.z); }
 		}
 		public Vector2 sizeDelta { get { return size; } set { size = value; } }
-		public Vector2 pivot { get { return pivotPoint; } set { pivotPoint = value; } }
 		public Rect rect { get { return new Rect(-pivotPoint.x * size.x, -pivotPoint.y * size.y, size.x, size.y); } }
 
 		public void SetSizeWithCurrentAnchors(Axis axis, float value)

@@ -42,14 +42,6 @@ namespace UnityEngine
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 		static readonly Dictionary<(Type, string, Type), MethodInfo> cache = new Dictionary<(Type, string, Type), MethodInfo>();
 
-		internal static void Broadcast(GameObject go, string name, object value, SendMessageOptions options)
-		{
-			bool any = false;
-			foreach (var g in go.SelfAndDescendants())
-				if (g.activeInHierarchy) any |= Deliver(g, name, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + name + " has no receiver!");
-		}
-
 		internal static void Send(GameObject go, string name, object value, SendMessageOptions options)
 		{
 			bool any = go.activeInHierarchy && Deliver(go, name, value);

@@ -4,8 +4,6 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public int buildIndex { get { return EngineLoop.sceneOrder.IndexOf(name); } }
-		public bool isLoaded { get { return name == Application.loadedLevelName; } }
 	}
 
 	public class SceneManager

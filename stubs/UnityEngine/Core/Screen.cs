@@ -47,12 +47,10 @@ namespace UnityEngine
 	}
 
 	public enum CursorMode { Auto = 0, ForceSoftware = 2 }
-	public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
 
 	public class Cursor
 	{
 		public static bool visible { get; set; } = true;
-		public static CursorLockMode lockState { get; set; }
 		public static Texture2D texture { get; private set; }
 
 		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { Cursor.texture = texture; }

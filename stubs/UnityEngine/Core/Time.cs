@@ -11,7 +11,6 @@ namespace UnityEngine
 		public static float unscaledTime { get { return (float)realTime; } }
 		public static float realtimeSinceStartup { get { return (float)realTime; } }
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static int frameCount { get; private set; }
 
 		internal static void Advance(float dt)

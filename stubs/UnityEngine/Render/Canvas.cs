@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine's Canvas and CanvasGroup: they keep their settings (Unity engine is not available here).
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+	public enum RenderMode { ScreenSpaceOverlay = 0 }
 
 	[RequireComponent(typeof(RectTransform))]
 	public class Canvas : Behaviour
@@ -9,8 +9,6 @@ namespace UnityEngine
 		public RenderMode renderMode { get; set; }
 		public Camera worldCamera { get; set; }
 		public int sortingOrder { get; set; }
-		public bool overrideSorting { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 		public bool isRootCanvas { get { var p = transform.parent; return p == null || p.GetComponentInParent<Canvas>() == null; } }
 		public static void ForceUpdateCanvases() { }
 

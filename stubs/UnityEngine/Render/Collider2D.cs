@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Collider2D, BoxCollider2D and CircleCollider2D: world bounds from the transform, used by Physics2D (Unity engine is not available here).
+// Stand-in for UnityEngine's Collider2D and BoxCollider2D: world bounds from the transform, used by Physics2D (Unity engine is not available here).
 using System;
 
 namespace UnityEngine
@@ -6,7 +6,6 @@ namespace UnityEngine
 	public class Collider2D : Behaviour
 	{
 		public Vector2 offset { get; set; }
-		public bool isTrigger { get; set; }
 
 		protected Vector3 WorldCenter
 		{
@@ -36,19 +35,5 @@ namespace UnityEngine
 		{
 			get { var s = WorldScale; return new Bounds(WorldCenter, new Vector3(size.x * s.x, size.y * s.y, 0f)); }
 		}
-	}
-
-	public class CircleCollider2D : Collider2D
-	{
-		public float radius { get; set; } = 0.5f;
-
-		float WorldRadius { get { var s = WorldScale; return radius * Math.Max(s.x, s.y); } }
-
-		public override Bounds bounds
-		{
-			get { float d = WorldRadius * 2f; return new Bounds(WorldCenter, new Vector3(d, d, 0f)); }
-		}
-
-		public override bool OverlapPoint(Vector2 point) { return Vector2.Distance(point, WorldCenter) <= WorldRadius; }
 	}
 }

@@ -36,10 +36,6 @@ namespace UnityEngine
 			emissionOn = on;
 		}
 
-		public bool isPlaying { get { return playing && Now < EmissionEnd + startLifetime; } }
-		public bool isStopped { get { return !playing && particleCount == 0; } }
-		public bool isEmitting { get { return playing && emissionOn && Now < EmissionEnd; } }
-
 		public int particleCount
 		{
 			get
@@ -65,14 +61,10 @@ namespace UnityEngine
 			playStart = Now;
 		}
 
-		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren) { ForAll(withChildren, ps => { if (ps.playing) { ps.EndEmission(); ps.playing = false; } }); }
 
-		public void Clear() { Clear(true); }
 		public void Clear(bool withChildren) { ForAll(withChildren, ps => ps.clearedAt = ps.Now); }
 
-		public void Simulate(float t) { Simulate(t, true, true); }
-		public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
 		public void Simulate(float t, bool withChildren, bool restart)
 		{
 			ForAll(withChildren, ps =>

@@ -21,25 +21,21 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		Material m_Material, m_Shared;
+		Material m_Material;
 		bool m_Instanced;
 
 		public bool enabled { get; set; } = true;
 		public int sortingLayerID { get; set; }
 		public string sortingLayerName { get { return SortingLayer.IDToName(sortingLayerID); } set { sortingLayerID = SortingLayer.NameToID(value); } }
-		public int sortingOrder { get; set; }
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 
-		public Material sharedMaterial { get { return m_Instanced ? m_Material : m_Shared; } set { m_Shared = value; m_Material = null; m_Instanced = false; } }
-
-		// As in Unity, reading material gives this renderer its own copy of the shared one.
+		// As in Unity, reading material gives this renderer its own instance.
 		public Material material
 		{
 			get
 			{
 				if (!m_Instanced)
 				{
-					m_Material = m_Shared != null ? new Material(m_Shared) { name = m_Shared.name + " (Instance)" } : new Material(Shader.Find("Sprites/Default")) { name = "Default (Instance)" };
+					m_Material = new Material(Shader.Find("Sprites/Default")) { name = "Default (Instance)" };
 					m_Instanced = true;
 				}
 				return m_Material;
@@ -54,8 +50,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 
 		public override Bounds bounds
 		{
@@ -65,8 +59,6 @@ namespace UnityEngine
 				var b = sprite.bounds;
 				var s = transform.lossyScale;
 				var c = b.center;
-				if (flipX) c.x = -c.x;
-				if (flipY) c.y = -c.y;
 				return new Bounds(transform.position + Vector3.Scale(c, s), new Vector3(Math.Abs(b.size.x * s.x), Math.Abs(b.size.y * s.y), 0f));
 			}
 		}
@@ -76,8 +68,6 @@ namespace UnityEngine
 
 	public class TrailRenderer : Renderer
 	{
-		public float time { get; set; } = 5f;
-		public bool emitting { get; set; } = true;
 		public void Clear() { }
 	}
 }

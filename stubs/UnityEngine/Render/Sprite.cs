@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine's Sprite (Unity engine is not available here).
 namespace UnityEngine
 {
-	public enum SpriteMeshType { FullRect = 0, Tight = 1 }
+	public enum SpriteMeshType { Tight = 1 }
 
 	public sealed class Sprite : Object
 	{
@@ -9,7 +9,6 @@ namespace UnityEngine
 		Rect m_Rect;
 		Vector2 m_Pivot;   // in pixels from the rect's bottom-left corner
 		float m_PixelsPerUnit = 100f;
-		Vector4 m_Border;
 
 		// A blank sprite (a missing asset): 100 x 100 clear pixels, pivot in the centre.
 		Sprite()
@@ -20,9 +19,6 @@ namespace UnityEngine
 		}
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f, 0, SpriteMeshType.Tight, Vector4.zero); }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero); }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude) { return Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero); }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) { return Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero); }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
 		{
 			if (texture == null) return null;
@@ -32,17 +28,13 @@ namespace UnityEngine
 				m_Rect = rect,
 				m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
 				m_PixelsPerUnit = pixelsPerUnit,
-				m_Border = border,
 				name = texture.name
 			};
 		}
 
 		public Texture2D texture { get { return m_Texture; } }
-		public Rect rect { get { return m_Rect; } }
 		public Rect textureRect { get { return m_Rect; } }
 		public Vector2 pivot { get { return m_Pivot; } }
-		public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
-		public Vector4 border { get { return m_Border; } }
 
 		// Local bounds in world units around the pivot.
 		public Bounds bounds

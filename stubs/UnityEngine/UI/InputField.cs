@@ -1,17 +1,15 @@
 // Stand-in for UnityEngine.UI's InputField (Unity engine is not available here).
 using System;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class InputField : Selectable, IPointerClickHandler
+	public class InputField : Selectable
 	{
 		[Serializable]
 		public class OnChangeEvent : UnityEvent<string> { }
 
 		string m_Text = string.Empty;
-		[NonSerialized] bool m_Focused;
 		OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
 		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
@@ -28,15 +26,6 @@ namespace UnityEngine.UI
 				m_OnValueChanged.Invoke(m_Text);
 			}
 		}
-
-		public bool isFocused { get { return m_Focused; } }
-		public void ActivateInputField() { if (IsActive() && IsInteractable()) m_Focused = true; }
-		public void DeactivateInputField() { m_Focused = false; }
-
-		public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); ActivateInputField(); }
-		public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
-		public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) ActivateInputField(); }
-		protected override void OnDisable() { m_Focused = false; base.OnDisable(); }
 
 		// Host/test API: types the characters one by one ('\b' erases the last one), each change firing onValueChanged.
 		public void SimulateTyping(string input)

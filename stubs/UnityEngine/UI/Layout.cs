@@ -6,17 +6,13 @@ namespace UnityEngine.UI
 	public class LayoutElement : UIBehaviour
 	{
 		public virtual float preferredWidth { get; set; } = -1f;
-		public virtual float preferredHeight { get; set; } = -1f;
 	}
 
 	public class ContentSizeFitter : UIBehaviour { }
 
 	public abstract class LayoutGroup : UIBehaviour { }
 
-	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-	{
-		public float spacing { get; set; }
-	}
+	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup { }
 
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 

@@ -4,13 +4,11 @@ namespace UnityEngine.EventSystems
 	public struct RaycastResult
 	{
 		public GameObject gameObject { get; set; }
-		public float distance;
 		public int index;
 		public int depth;
 		public int sortingOrder;
 		public Vector3 worldPosition;
 		public Vector2 screenPosition;
-		public bool isValid { get { return gameObject != null; } }
 		public override string ToString() { return "Name: " + (gameObject != null ? gameObject.name : "null") + " index: " + index; }
 	}
 }

@@ -6,10 +6,8 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
 	{
 		bool m_Interactable = true;
-		[System.NonSerialized] bool isPointerInside, isPointerDown, hasSelection;
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-		public Graphic targetGraphic { get; set; }
 
 		// Interactable itself and not switched off by a CanvasGroup above it.
 		public virtual bool IsInteractable()
@@ -25,9 +23,6 @@ namespace UnityEngine.UI
 			return true;
 		}
 
-		protected bool IsPressed() { return IsActive() && isPointerInside && isPointerDown; }
-		protected bool IsHighlighted() { return IsActive() && (isPointerInside || hasSelection); }
-
 		public virtual void Select()
 		{
 			var es = EventSystem.current;
@@ -38,18 +33,12 @@ namespace UnityEngine.UI
 		{
 			if (eventData.button != PointerEventData.InputButton.Left) return;
 			if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-			isPointerDown = true;
 		}
 
-		public virtual void OnPointerUp(PointerEventData eventData)
-		{
-			if (eventData.button != PointerEventData.InputButton.Left) return;
-			isPointerDown = false;
-		}
-
-		public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
-		public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
-		public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
-		public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
+		public virtual void OnPointerUp(PointerEventData eventData) { }
+		public virtual void OnPointerEnter(PointerEventData eventData) { }
+		public virtual void OnPointerExit(PointerEventData eventData) { }
+		public virtual void OnSelect(BaseEventData eventData) { }
+		public virtual void OnDeselect(BaseEventData eventData) { }
 	}
 }

@@ -7,6 +7,5 @@ namespace UnityEngine.UI
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
 		public Font font { get; set; }
 		public FontStyle fontStyle { get; set; }
-		public int fontSize { get; set; } = 14;
 	}
 }

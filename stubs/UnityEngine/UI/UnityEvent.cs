@@ -7,7 +7,6 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	[Serializable]
 	public abstract class UnityEventBase
@@ -17,8 +16,6 @@ namespace UnityEngine.Events
 		List<Delegate> Listeners { get { return runtime.GetValue(this, e => new List<Delegate>()); } }
 
 		protected void Add(Delegate d) { if (d != null) Listeners.Add(d); }
-		protected void Remove(Delegate d) { var l = Listeners; int i = l.LastIndexOf(d); if (i >= 0) l.RemoveAt(i); }
-		public void RemoveAllListeners() { Listeners.Clear(); }
 		protected Delegate[] Snapshot() { return Listeners.ToArray(); }
 	}
 
@@ -26,7 +23,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { Add(call); }
-		public void RemoveListener(UnityAction call) { Remove(call); }
 		public void Invoke() { foreach (UnityAction a in Snapshot()) a(); }
 	}
 
@@ -34,15 +30,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Snapshot()) a(arg0); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-		public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in Snapshot()) a(arg0, arg1); }
 	}
 }
