@@ -1,7 +1,6 @@
 using System.Linq;
 using GartaLin.Classes;
 using GartaLin.Components;
-using GartaLin.Host.Scenes;
 using GartaLin.Services;
 using uFrame.Kernel;
 using UnityEngine;
@@ -12,7 +11,7 @@ using Xunit;
 
 namespace GartaLin.Tests
 {
-	// D4, D8-D11: level0's tower and well, and the objects other levels hold, made in the running level as its scene holds them.
+	// D4, D8-D11: level0's tower and trap, and level1's objects.
 	public class BuildingsTests : GameTest
 	{
 		static void Click(Component target, int button = 0)
@@ -34,25 +33,6 @@ namespace GartaLin.Tests
 			for (float t = 0; t < seconds && !done(); t += 0.1f)
 				EngineLoop.Run(0.1f);
 			Assert.True(done());
-		}
-
-		// Objects made in the running level: under an inactive holder, woken together once wired (Wake).
-		static GameObject Holder()
-		{
-			var holder = SceneKit.Child(GameObject.Find("root"), "extra");
-			holder.SetActive(false);
-			return holder;
-		}
-
-		static void Wake(GameObject holder)
-		{
-			holder.SetActive(true);
-			EngineLoop.Frame();
-		}
-
-		static T Place<T>(GameObject holder, string id, float x, float y, params string[] states) where T : MapEntity
-		{
-			return SceneKit.Place<T>(holder, id, x, y, states);
 		}
 
 		[Fact]
@@ -95,17 +75,15 @@ namespace GartaLin.Tests
 		[Fact]
 		public void D8_AWorkerRepairsTheWellAndOnlyThenAFireCanBeFought()
 		{
-			StartLevel();
-			var holder = Holder();
-			var fire = Place<FireEntity>(holder, "fire", -1f, -4.3f, "burning", "out");
-			Wake(holder);
+			StartLevel(level: 1);
+			var fire = Map<FireEntity>("fire");
 			Click(fire);
 			Assert.Equal("Repair the well first", GameObject.Find("ui-hint/header").GetComponent<Text>().text);
 			Assert.Null(Kernel<TaskService>().GetTaskForTarget(fire));
 
 			var well = Map<ResourceRepairable>("well");
 			Click(well);
-			Assert.Equal(1, Count(Resource.eType.FOOD));
+			Assert.Equal(4, Count(Resource.eType.FOOD));
 			RunUntil(() => well.level == 1);
 			Assert.True(Shown(well.transform.Find("fixed")) && !Shown(well.transform.Find("broken")));
 			Assert.False(well.IsWorkAvailable());
@@ -116,12 +94,9 @@ namespace GartaLin.Tests
 		[Fact]
 		public void D8_StepsLeaveTheMapAfterTheLastAndATimerFallsBackWhenLeftAlone()
 		{
-			StartLevel();
-			var holder = Holder();
-			var logs = Place<ResourceStepEntity>(holder, "logs", -1f, -4.3f, "three", "two", "one");
-			var drum = Place<TimerEntity>(holder, "drum", 0.5f, -4.3f, "beat0", "beat1", "beat2");
-			drum.gameObject.AddComponent<Animator>();
-			Wake(holder);
+			StartLevel(level: 1);
+			var logs = Map<ResourceStepEntity>("logs");
+			var drum = Map<TimerEntity>("drum");
 			logs.SimulateTaskComplete();
 			logs.SimulateTaskComplete();
 			Assert.True(Shown(logs.transform.Find("one")) && logs.isEnabled);
@@ -131,7 +106,7 @@ namespace GartaLin.Tests
 			drum.SimulateTaskComplete();
 			Assert.True(Shown(drum.transform.Find("beat1")));
 			Assert.Contains(Object.FindObjectsOfType<SimplebarEntity>(), b => b.target == drum && b.gameObject.activeInHierarchy);
-			EngineLoop.Run(2.5f);
+			EngineLoop.Run(5.5f);
 			Assert.Equal(0, drum.level);
 			Assert.True(Shown(drum.transform.Find("beat0")));
 		}
@@ -139,70 +114,55 @@ namespace GartaLin.Tests
 		[Fact]
 		public void D9_LocksOpenWhenTheirKeyIsDoneAndTheBigFireMeltsTheIce()
 		{
-			StartLevel();
-			var holder = Holder();
-			var crate = Place<ResourceMapEntity>(holder, "crate", -1f, -4.3f);
-			var boulder = Place<TopResource>(holder, "boulder", 0f, -4.3f);
-			boulder.lockEntity = crate;
-			var frozen = Place<ResourceMapEntity>(holder, "frozen", 1f, -4.3f);
-			var ice = Place<IceItem>(holder, "ice", 1f, -4.3f);
-			ice.lockTarget = frozen;
-			var embers = Place<ResourceMapEntity>(holder, "embers", 1.5f, -4.3f);
-			embers.gameObject.AddComponent<BigFireAutoComplete>();
-			var bigfire = Place<BigFireEntity>(holder, "bigfire", 2f, -4.3f, "burning", "out");
-			Wake(holder);
+			StartLevel(level: 1);
+			var crate = Map<ResourceMapEntity>("crate");
+			var frozen = Map<ResourceMapEntity>("frozen");
+			var ice = Map<IceItem>("ice");
+			var embers = Map<ResourceMapEntity>("embers");
 			Assert.False(crate.isEnabled || frozen.isEnabled);
-			boulder.SimulateTaskComplete();
+			Map<TopResource>("snowdrift").SimulateTaskComplete();
 			Assert.True(crate.isEnabled);
 
-			bigfire.SimulateTaskComplete();
+			Map<BigFireEntity>("bigfire").SimulateTaskComplete();
 			Assert.True(frozen.isEnabled && !ice.gameObject.activeSelf && !embers.gameObject.activeSelf);
 		}
 
 		[Fact]
 		public void D9_ABombTicksOnceItsTriggerIsDoneAndAnEnemyAppearsThen()
 		{
-			StartLevel();
-			var holder = Holder();
-			var crate = Place<ResourceMapEntity>(holder, "crate", -1f, -4.3f);
-			var bomb = Place<BombEntity>(holder, "bomb", 0f, -4.3f, "ticking", "exploded");
-			bomb.isRunning = false;
-			bomb.trigger = crate.gameObject;
-			var ogre = Place<AppearEnemy>(holder, "ogre", 1f, -4.3f);
-			ogre.showDelay = 0.5f;
-			var point = Level0Buildings.Point(Object.FindObjectOfType<PathData>(), "point-ogre", new Vector3(0f, -3.8f, 0f), "point1");
-			point.objectLinks.AddRange(new[] { crate.gameObject, ogre.gameObject });
-			Wake(holder);
-			uFrameKernel.EventAggregator.Publish(new EventPathLoaded());
+			StartLevel(level: 1);
+			var bomb = Map<BombEntity>("bomb");
+			var ogre = Map<AppearEnemy>("ogre");
 			Assert.False(ogre.GetComponent<SpriteRenderer>().enabled);
-			EngineLoop.Run(4f);
-			Assert.Equal(0, bomb.level);
+			Assert.DoesNotContain(Object.FindObjectsOfType<SimplebarEntity>(), b => b.target == bomb && b.gameObject.activeInHierarchy);
 
-			crate.SimulateTaskComplete();
+			Map<ResourceMapEntity>("crate").SimulateTaskComplete();
 			Assert.Contains(Object.FindObjectsOfType<SimplebarEntity>(), b => b.target == bomb && b.gameObject.activeInHierarchy);
 			EngineLoop.Run(1f);
 			Assert.True(ogre.GetComponent<SpriteRenderer>().enabled && ogre.GetComponent<Collider2D>().enabled);
-			EngineLoop.Run(2.5f);
+			EngineLoop.Run(9.5f);
 			Assert.Equal(1, bomb.level);
 			Assert.True(Shown(bomb.transform.Find("exploded")));
 		}
 
 		[Fact]
-		public void D9_ATrapIsSetThroughItsButtonAPandaIsCarriedHomeAndAVeinRunsOut()
+		public void D9_ATrapIsSetThroughItsButtonAndFillsUp()
 		{
 			StartLevel();
-			var holder = Holder();
-			var panda = Place<PandaEntity>(holder, "panda", 0.5f, -4.3f);
-			panda.gameObject.AddComponent<Animator>();
-			var home = Place<PandaHome>(holder, "pandahome", -1f, -4.3f, "panda1", "panda2");
-			var vein = Place<MineBuilding>(holder, "vein", 0f, -3.2f, "empty", "full");
-			Wake(holder);
 			var catcher = Map<CatcherEntity>("catcher");
 			EventSystem.SimulateClick(Object.FindObjectsOfType<UIInteractButton>().Single(b => b.target == catcher).gameObject);
 			Assert.Equal(1, Count(Resource.eType.FOOD));
 			RunUntil(() => catcher.currentState == CatcherEntity.eState.FULL);
 			Assert.True(Shown(catcher.transform.Find("full")));
+		}
 
+		[Fact]
+		public void D9_APandaIsCarriedHomeAndAVeinRunsOut()
+		{
+			StartLevel(level: 1);
+			var panda = Map<PandaEntity>("panda");
+			var home = Map<PandaHome>("pandahome");
+			var vein = Map<MineBuilding>("vein");
 			Click(panda);
 			RunUntil(() => Shown(home.transform.Find("panda1")));
 			Assert.False(Shown(home.transform.Find("panda2")) || panda.gameObject.activeSelf);
@@ -233,48 +193,43 @@ namespace GartaLin.Tests
 			RunUntil(() => Count(Resource.eType.FOOD) == 5);
 			RunUntil(() => Object.FindObjectsOfType<SimplebarEntity>().Any(b => b.target == tower && b.gameObject.activeInHierarchy));
 			RunUntil(() => Object.FindObjectsOfType<UIRadioEntity>().Any(u => u.target == tower), 11f);
-
-			var holder = Holder();
-			var quarry = Place<MineProducingBuilding>(holder, "quarry", -1f, -4.3f, "full", "empty");
-			quarry.producePoint = new Vector3(0.5f, 0.5f, 0f);
-			quarry.count = 1;
-			Wake(holder);
-			quarry.SimulateTaskComplete();
-			var gold = Object.FindObjectsOfType<ResourceMapEntity>().Single(e => e.id == "gold_big");
-			Assert.Equal(quarry.transform.position + quarry.producePoint, gold.transform.position);
-			Assert.True(Shown(quarry.transform.Find("empty")) && !quarry.IsWorkAvailable());
 		}
 
 		[Fact]
-		public void D11_ARaftFerriesAWorkerAcrossAndALadderLetsHimClimb()
+		public void D10_AQuarryLeavesAPileBiggerWithTheCoolDogAndAToolshedAToolbox()
 		{
-			StartLevel();
-			var path = Object.FindObjectOfType<PathData>();
-			var a = Level0Buildings.Point(path, "raft-a", new Vector3(-4.5f, -4.2f, 0f), "point0");
-			var b = Level0Buildings.Point(path, "raft-b", new Vector3(-6f, -4.2f, 0f), "raft-a");
-			var low = Level0Buildings.Point(path, "ladder-low", new Vector3(-7f, -4.2f, 0f), "raft-b");
-			var high = Level0Buildings.Point(path, "ladder-high", new Vector3(-7f, -2.5f, 0f), "ladder-low");
-			var holder = Holder();
-			var raft = Place<TransportEntity>(holder, "raft", -4.8f, -4.4f);
-			raft.enterPoints = new[] { a.transform.position - raft.transform.position, b.transform.position - raft.transform.position };
-			raft.SetupZ(); // its depth as the map sorts it: the anchors are taken from it on start
-			var ladder = Place<LadderEntity>(holder, "ladder", -7f, -3.3f, "ladder");
-			ladder.downGameObject = SceneKit.Child(ladder.gameObject, "down");
-			ladder.downGameObject.transform.position = new Vector3(-7f, -4f, 0f);
-			ladder.upGameObject = SceneKit.Child(ladder.gameObject, "up");
-			ladder.upGameObject.transform.position = new Vector3(-7f, -2.7f, 0f);
-			a.announcedObjects.Add(raft.gameObject);
-			b.announcedObjects.Add(raft.gameObject);
-			low.announcedObjects.Add(ladder.gameObject);
-			high.announcedObjects.Add(ladder.gameObject);
-			Wake(holder);
-			uFrameKernel.EventAggregator.Publish(new EventPathLoaded());
+			StartLevel(level: 1);
+			Map<BaseEnemy>("troll").SimulateTaskComplete();
+			var quarry = Map<MineProducingBuilding>("quarry");
+			quarry.SimulateTaskComplete();
+			var gold = Object.FindObjectsOfType<ResourceMapEntity>().Single(e => e.id == "gold_big");
+			Assert.Equal(quarry.transform.position + quarry.producePoint, gold.transform.position);
+			Click(gold);
+			RunUntil(() => Count(Resource.eType.GOLD) == 3);
 
+			Kernel<EquipmentService>().SetEquipment(EquipmentService.eEquipmentType.COOL_DOG);
+			quarry.SimulateTaskComplete();
+			Assert.Equal(5, Object.FindObjectsOfType<ResourceMapEntity>().Single(e => e.id == "gold_very_big").GetProduce()[0].Count);
+			Assert.True(Shown(quarry.transform.Find("empty")) && !quarry.IsWorkAvailable());
+			Map<MineProducingBuilding>("toolshed").SimulateTaskComplete();
+			Assert.Contains(Object.FindObjectsOfType<ResourceMapEntity>(), e => e.id == "upgrade");
+		}
+
+		[Fact]
+		public void D11_ARaftFerriesAWorkerAcrossAndARepairedLadderLetsHimClimb()
+		{
+			StartLevel(level: 1);
+			var raft = Map<TransportEntity>("raft");
 			var worker = Kernel<WorkerManager>().GetAllWorkers().First(w => w.workerType == WorkerEntity.eWorkerType.WORKER && w.IsFree());
-			worker.mover.MoveTo(high.gameObject);
+			worker.mover.MoveTo(Map<Transform>("PathData/point-panda").gameObject);
 			RunUntil(() => worker.transform.parent == raft.transform);
+			RunUntil(() => !worker.mover.IsHaveTarget());
+			Assert.Equal(Map<Transform>("PathData/raft-b").position.x, raft.transform.position.x, 1);
+
+			var ladder = Map<LadderEntity>("ladder");
+			ladder.SimulateTaskComplete();
+			worker.mover.MoveTo(Map<Transform>("PathData/ladder-high").gameObject);
 			RunUntil(() => worker.mover.animator.GetCurrentAnimatorStateInfo(0).IsName("LadderUpFlip"));
-			Assert.Equal(b.transform.position.x, raft.transform.position.x, 1);
 			RunUntil(() => !worker.mover.IsHaveTarget());
 			Assert.Equal((Vector2)ladder.upGameObject.transform.position, (Vector2)worker.transform.position);
 		}

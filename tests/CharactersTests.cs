@@ -4,44 +4,25 @@ using System.Linq;
 using GartaLin.Classes;
 using GartaLin.Components;
 using GartaLin.Cutscenes;
-using GartaLin.Host.Scenes;
 using GartaLin.Services;
 using uFrame.Kernel;
 using UniRx;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace GartaLin.Tests
 {
-	// E2-E7: the thief, animals, NPCs, path cleaners, scripted walkers and cutscenes on level0's map. Characters that
-	// level0 does not hold are put in by the scene builder, as another level's scene would hold them.
+	// E2-E7: the thief, the trader and the shell game on level0's map; animals, NPCs, path cleaners, scripted walkers and
+	// cutscenes on level1's.
 	public class CharactersTests : GameTest
 	{
 		readonly List<GoalEventCmd> goals = new List<GoalEventCmd>();
 
-		void StartLevel(Action<GameObject, PathData> more = null)
+		// The level started, its goal events kept.
+		void Play(int level)
 		{
-			SceneKit.RegisterAll();
-			if (more != null)
-				EngineLoop.RegisterScene("level0", () => { Level0Scene.Build(); more(GameObject.Find("root"), UnityEngine.Object.FindObjectOfType<PathData>()); });
-			var profiles = UserProfileManager.GetInstance();
-			profiles.CreateProfile("Anna");
-			profiles.SelectProfile(profiles.GetProfile("anna"));
-			SceneManager.LoadScene("init");
-			for (int i = 0; i < 100 && Application.loadedLevelName != "mainmenu"; i++)
-				EngineLoop.Frame();
-			PreloaderService.instance.LoadScene("level0");
-			EngineLoop.Run(1f);
+			StartLevel(level: level);
 			uFrameKernel.EventAggregator.GetEvent<GoalEventCmd>().Subscribe(goals.Add);
-			foreach (var button in new[] { "briefing-start", "spell-tutorial-close" })
-			{
-				EventSystem.SimulateClick(GameObject.Find(button));
-				EngineLoop.Run(0.5f);
-			}
-			Input.PressMouseButton(0);
-			EngineLoop.Run(0.5f);
 		}
 
 		static int Food => Kernel<ResourceManager>().GetCount(Resource.eType.FOOD);
@@ -62,43 +43,10 @@ namespace GartaLin.Tests
 			Assert.True(done());
 		}
 
-		// A map object as the editor places it: sprite, animator, collider, then the component with its fields.
-		static T Put<T>(GameObject root, string name, float x, float y, Action<T> wire = null) where T : Component
-		{
-			var component = (T)Put(root, name, x, y, typeof(T));
-			wire?.Invoke(component);
-			return component;
-		}
+		static GameObject Point(string name) => GameObject.Find("root/PathData/" + name);
 
-		// Classes the game keeps internal are bound by name, their fields set as the scene file sets them.
-		static Component Put(GameObject root, string name, float x, float y, string type, params object[] fields)
-		{
-			var component = Put(root, name, x, y, typeof(Thief).Assembly.GetType("GartaLin.Classes." + type, true));
-			for (int i = 0; i < fields.Length; i += 2)
-				component.GetType().GetField((string)fields[i]).SetValue(component, fields[i + 1]);
-			return component;
-		}
-
-		static Component Put(GameObject root, string name, float x, float y, Type type)
-		{
-			var go = SceneKit.Child(root, name);
-			go.transform.position = new Vector3(x, y, 0f);
-			go.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite(name);
-			go.AddComponent<Animator>();
-			go.AddComponent<BoxCollider2D>();
-			return go.AddComponent(type);
-		}
-
-		// A path point linked to the given ones (links go both ways).
-		static PathPoint Point(PathData path, string name, float x, float y, params PathPoint[] links)
-		{
-			var point = SceneKit.Child<PathPoint>(path.gameObject, name);
-			point.transform.position = new Vector3(x, y, 0f);
-			point.links.AddRange(links);
-			return point;
-		}
-
-		static PathPoint Point(PathData path, string name) => path.transform.Find(name).GetComponent<PathPoint>();
+		// A placed object, active or not.
+		static GameObject Placed(string name) => GameObject.Find("root").transform.Find(name).gameObject;
 
 		[Fact]
 		public void E2_TheThiefTakesAQueuedTreeRefundingItRunsHomeFleesAClickAndCanBeCalledOff()
@@ -131,13 +79,9 @@ namespace GartaLin.Tests
 		[Fact]
 		public void E3_AnAnimalWandersToItsSpotIsWorkedAwayRunsHomeAndComesBackUntilTheWin()
 		{
-			GameObject spot = null;
-			StartLevel((root, path) =>
-			{
-				spot = Point(path, "fox-spot", 1f, -4.5f, Point(path, "point1")).gameObject;
-				Put<CharacterObstacle>(root, "fox", 3f, -4.5f, f => { f.target = spot; f.waitTimeMin = 1f; f.waitTimeMax = 2f; f.isEnabled = false; });
-			});
+			Play(1);
 			var fox = Map<CharacterObstacle>("fox");
+			var spot = Point("fox-spot");
 			var home = new GameObject("home");
 			home.transform.position = fox.transform.position;
 			Assert.False(fox.isEnabled);
@@ -154,25 +98,32 @@ namespace GartaLin.Tests
 		}
 
 		[Fact]
-		public void E4_TheTraderShowsHisTradeAndStaysWhileAnNpcIsDoneWithAfterOneTask()
+		public void E4_TheTraderShowsHisTradeAndStays()
 		{
-			StartLevel((root, path) => Put<NPCCharacterEntity>(root, "elder", -1f, -4.5f));
+			StartLevel();
 			var trader = Map<TraderEntity>("trader");
 			var flag = trader.flagComponent.smallFlag;
 			Assert.True(flag.activeSelf && !trader.flagComponent.bigFlag.activeSelf);
 			Assert.Equal("flag_food", flag.transform.Find("requare_0").GetComponent<SpriteRenderer>().sprite.name);
 			Assert.Equal("flag_gold", flag.transform.Find("produce_0").GetComponent<SpriteRenderer>().sprite.name);
+			Click("trader");
+			Assert.Equal(0, Food);
+			RunUntil(() => Kernel<ResourceManager>().GetCount(Resource.eType.GOLD) == 1);
+			Assert.True(trader.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("trade"));
+			Assert.True(trader.isEnabled && trader.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void E4_AnNpcIsDoneWithAfterOneTask()
+		{
+			Play(1);
 			var elder = Map<NPCCharacterEntity>("elder");
 			var attention = 0;
 			uFrameKernel.EventAggregator.GetEvent<GoalUpdateAttentionCmd>().Subscribe(x => attention++);
-			Click("trader");
 			Click("elder");
-			Assert.Equal(0, Food);
-			RunUntil(() => Kernel<ResourceManager>().GetCount(Resource.eType.GOLD) == 2);
-			Assert.True(trader.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("trade"));
-			Assert.True(trader.isEnabled && trader.gameObject.activeSelf);
+			RunUntil(() => Kernel<ResourceManager>().GetCount(Resource.eType.GOLD) == 1);
 			Assert.True(!elder.isEnabled && elder.gameObject.activeSelf);
-			Assert.Equal(2, attention);
+			Assert.Equal(1, attention);
 			Assert.Equal(5, elder.GetRequire().Single().Count);
 			Assert.Contains(goals, g => g.ev == "TASK_FINISHED" && (string)g.data[0] == elder.guid);
 		}
@@ -180,122 +131,67 @@ namespace GartaLin.Tests
 		[Fact]
 		public void E5_PathCleanersClearTheBlockersOnTheirWayAfterWorkATaskOrTheirCue()
 		{
-			var ends = new GameObject[3];
-			var blockers = new GameObject[3];
-			StartLevel((root, path) =>
-			{
-				var lever = Put<ResourceMapEntity>(root, "lever", -1f, -4.5f);
-				Point(path, "point-lever", -1f, -4f, Point(path, "point-thief"));
-				for (int i = 0; i < 3; i++)
-				{
-					float y = -3.6f - 0.6f * i;
-					var block = Point(path, "block" + i, 2f, y, Point(path, "start" + i, 0.5f, y));
-					ends[i] = Point(path, "end" + i, 3.5f, y, block).gameObject;
-					blockers[i] = Put<ResourceMapEntity>(root, "boulder" + i, 2f, y, b => b.id = "boulder").gameObject;
-					block.objectLinks.Add(blockers[i]);
-				}
-				Put<CharacterPathCleaner>(root, "cleaner", 0.5f, -3.6f, c => c.targets = new[] { ends[0] });
-				Put<CharacterPathCleanerByMessage>(root, "messenger", 0.5f, -4.2f, c => { c.targets = new[] { ends[1] }; c.skipTriggers = new[] { lever.gameObject }; });
-				Put<CharacterKnight15>(root, "knight", 0.5f, -4.8f, c => { c.targets = new[] { ends[2] }; c.cap = SceneKit.Child(c.gameObject, "cap"); });
-			});
+			Play(1);
+			var ends = Enumerable.Range(0, 3).Select(i => Point("end" + i)).ToArray();
+			var blockers = Enumerable.Range(0, 3).Select(i => Placed("boulder" + i)).ToArray();
 			RunUntil(() => Near(Map<Transform>("cleaner"), ends[0]), 15f);
 			Assert.False(blockers[0].activeSelf);
-			Assert.Empty(Point(Map<PathData>("PathData"), "block0").objectLinks);
+			Assert.Empty(Point("block0").GetComponent<PathPoint>().objectLinks);
 			Assert.True(blockers[1].activeSelf && blockers[2].activeSelf);
 			Assert.False(GameObject.Find("root/knight/cap"));
 			Click("lever");
-			Map<CharacterKnight15>("knight").Skip();
-			RunUntil(() => Near(Map<Transform>("messenger"), ends[1]) && Near(Map<Transform>("knight"), ends[2]));
+			Map<CharacterKnight15>("knight").Skip(); // as its clip's event does
+			RunUntil(() => Near(Map<Transform>("herald"), ends[1]) && Near(Map<Transform>("knight"), ends[2]));
 			Assert.False(blockers[1].activeSelf || blockers[2].activeSelf);
 		}
 
 		[Fact]
 		public void E6_TriggeredWalkersSetOffWhenTheLeverIsOrderedOrDone()
 		{
-			GameObject meadow = null, bridge = null, gate = null, yard = null;
-			StartLevel((root, path) =>
-			{
-				var lever = Put<ResourceMapEntity>(root, "lever", -1f, -4.5f);
-				var point = Point(path, "point-lever", -1f, -4f, Point(path, "point-thief"));
-				meadow = Point(path, "meadow", 1.5f, -4.5f, point).gameObject;
-				gate = Point(path, "gate", 3f, -4f, meadow.GetComponent<PathPoint>()).gameObject;
-				yard = Point(path, "yard", 4.5f, -4f, gate.GetComponent<PathPoint>()).gameObject;
-				bridge = SceneKit.Child(root, "bridge");
-				bridge.transform.position = new Vector3(3f, -4.6f, 0f);
-				bridge.SetActive(false);
-				Put<CharacterDeer>(root, "deer", 0f, -4.8f, d => { d.triggerTarget = lever; d.target = meadow; });
-				Put<CharacterIndian>(root, "indian", 0.5f, -3.8f, d => d.triggerTarget = lever);
-				Put<CharacterSpawner>(root, "builder", 1.5f, -3.6f, d => { d.triggerTarget = lever; d.activationTarget = bridge; d.exitTarget = point.gameObject; });
-				Put<CharacterPathFollowerByTrigger>(root, "messenger", 2f, -4.8f, d => { d.Targets = new[] { gate, yard }; d.Triggers = new[] { lever.gameObject }; });
-			});
+			Play(1);
 			var deer = Map<CharacterDeer>("deer");
+			var messenger = Map<CharacterPathFollowerByTrigger>("messenger");
+			var bridge = Placed("bridge");
 			var home = deer.transform.position;
-			RunUntil(() => Near(Map<Transform>("messenger"), gate));
+			RunUntil(() => Near(messenger, messenger.Targets[0]));
 			EngineLoop.Run(3f);
-			Assert.True(deer.transform.position == home && Near(Map<Transform>("messenger"), gate) && !bridge.activeSelf);
+			Assert.True(deer.transform.position == home && Near(messenger, messenger.Targets[0]) && !bridge.activeSelf);
 			Click("lever");
 			RunUntil(() => bridge.activeSelf);
-			Assert.True(Map<Transform>("indian") != null && !Near(deer, meadow));
-			RunUntil(() => Near(deer, meadow) && GameObject.Find("root/indian") == null && GameObject.Find("root/builder") == null);
+			Assert.True(Map<Transform>("indian") != null && !Near(deer, deer.target));
+			RunUntil(() => Near(deer, deer.target) && GameObject.Find("root/indian") == null && GameObject.Find("root/builder") == null);
 			Assert.True(deer.GetComponent<Animator>().GetBool("action") && !deer.GetComponent<Collider2D>().enabled);
-			RunUntil(() => Near(Map<Transform>("messenger"), yard));
+			RunUntil(() => Near(messenger, messenger.Targets[1]));
 		}
 
 		[Fact]
 		public void E6_WaypointWalkersTakeTheirObjectRunWhenItIsGoneAndReportTheirArrival()
 		{
-			GameObject cage = null, hill = null, field = null, wood = null;
-			StartLevel((root, path) =>
-			{
-				var start = Point(path, "point-lever", -1f, -4f, Point(path, "point-thief"));
-				hill = Point(path, "hill", 1f, -4.5f, start).gameObject;
-				field = Point(path, "field", 3f, -4.5f, hill.GetComponent<PathPoint>()).gameObject;
-				wood = Point(path, "wood", 4.5f, -4f, field.GetComponent<PathPoint>()).gameObject;
-				cage = Put<ResourceMapEntity>(root, "cage", 2f, -4.5f).gameObject;
-				Put(root, "guard", -1f, -4.6f, "CharacterPathFollower", "targets", new[] { hill, field }, "questEventOnFinish", "GUARD_ARRIVED")
-					.gameObject.AddComponent<PlayMakerFSM>();
-				Put(root, "taker", 0f, -3.6f, "CharacterPathTakeAndFollower", "interactionTarget", cage, "targets", new[] { hill });
-				Put(root, "bird", 2.5f, -3.8f, "CharacterPathRunaway", "trigger", cage, "targets", new[] { wood });
-			});
+			Play(1);
+			var cage = Placed("cage");
 			RunUntil(() => goals.Any(g => g.ev == "GUARD_ARRIVED"));
-			Assert.True(Near(Map<Transform>("guard"), field));
+			Assert.True(Near(Map<Transform>("guard"), Point("field")));
 			Assert.Equal(new[] { "PATH_REACHED" }, Map<PlayMakerFSM>("guard").ReceivedEvents);
 			Assert.False(cage.activeSelf);
-			RunUntil(() => Near(Map<Transform>("taker"), hill) && Near(Map<Transform>("bird"), wood));
+			RunUntil(() => Near(Map<Transform>("taker"), Point("hill")) && Near(Map<Transform>("bird"), Point("wood")));
 		}
 
 		[Fact]
 		public void E6_ABreakerDamagesTheFenceAndLeavesAndAPatrollingBearDiesWhenItsDenIsTaken()
 		{
-			GameObject exit = null, a = null, b = null;
-			StartLevel((root, path) =>
-			{
-				var start = Point(path, "point-lever", -1f, -4f, Point(path, "point-thief"));
-				exit = Point(path, "exit-ogre", 0.5f, -4.6f, start).gameObject;
-				a = Point(path, "patrol-a", 3f, -4f).gameObject;
-				b = Point(path, "patrol-b", 4.5f, -4.6f, a.GetComponent<PathPoint>()).gameObject;
-				var fence = Put<ResourceRepairable>(root, "fence", 2f, -3.8f, f => f.level = 1);
-				SceneKit.Child(fence.gameObject, "broken");
-				SceneKit.Child(fence.gameObject, "fixed");
-				var gate = Put<Animator>(root, "gate", -1f, -4.8f);
-				Put(root, "ogre", -1f, -4.6f, "CharacterBreakAndRun", "doors", new[] { gate.gameObject }, "targets", new[] { fence.gameObject }, "exitTarget", exit);
-				var den = Put<ResourceMapEntity>(root, "den", -0.2f, -3.6f);
-				Put(root, "bear", 3.8f, -4.3f, "CharacterPatrolRunaway", "patrolTargets", new[] { a, b }, "trigger", den.gameObject, "patrolTimeout", 1f)
-					.gameObject.AddComponent<ScaryCollider>().radius = 0.3f;
-			});
+			Play(1);
 			var fence = Map<ResourceRepairable>("fence");
-			Assert.True(Map<Animator>("gate").GetCurrentAnimatorStateInfo(0).IsName("Open"));
+			Assert.True(Map<Animator>("door").GetCurrentAnimatorStateInfo(0).IsName("Open"));
 			Assert.Equal(1, fence.level);
 			RunUntil(() => fence.level == 0);
 			Assert.True(GameObject.Find("root/fence/broken").activeSelf);
-			RunUntil(() => GameObject.Find("root/ogre") == null);
-			Assert.True(Map<Animator>("gate").GetCurrentAnimatorStateInfo(0).IsName("Close"));
+			RunUntil(() => GameObject.Find("root/brute") == null);
+			Assert.True(Map<Animator>("door").GetCurrentAnimatorStateInfo(0).IsName("Close"));
 
 			var bear = Map<Transform>("bear");
-			RunUntil(() => Near(bear, a) || Near(bear, b));
+			RunUntil(() => Near(bear, Point("patrol-a")) || Near(bear, Point("patrol-b")));
 			Click("den");
-			RunUntil(() => GameObject.Find("root/den") == null);
-			Assert.False(bear.GetComponent<ScaryCollider>().enabled);
+			RunUntil(() => GameObject.Find("root/den") == null && !bear.GetComponent<ScaryCollider>().enabled);
 			RunUntil(() => GameObject.Find("root/bear") == null, 5f);
 			Assert.True(bear.GetComponent<Animator>().GetBool("death"));
 		}
@@ -303,7 +199,7 @@ namespace GartaLin.Tests
 		[Fact]
 		public void E7_TheShellGameTakesInputAwayWhileTwoWorkersThrowTheCupsThenGivesItBack()
 		{
-			StartLevel();
+			Play(0);
 			var game = Map<Cutscene03>("shellgame");
 			Click("shellgame");
 			Assert.Equal(1, Food);
@@ -316,51 +212,37 @@ namespace GartaLin.Tests
 		}
 
 		[Theory]
-		[InlineData(typeof(Cutscene01))]
-		[InlineData(typeof(Cutscene02))]
-		public void E7_ACutsceneBringsTheHeroesToItsPlaceBehindLetterboxBarsWithoutInput(Type type)
+		[InlineData("camp")]
+		[InlineData("camp2")]
+		public void E7_ACutsceneBringsTheHeroesToItsPlaceBehindLetterboxBarsWithoutInput(string name)
 		{
-			StartLevel((root, path) =>
-			{
-				Put<FSMEntity>(root, "story", 0f, -4.8f).gameObject.AddComponent<PlayMakerFSM>();
-				var camp = (ResourceMapEntity)Put(root, "camp", -5f, -4.5f, type);
-				camp.gameObject.AddComponent<PlayMakerFSM>();
-				camp.guid = "camp";
-			});
+			Play(1);
 			Assert.Contains("ON_GAME_STARTED", Map<PlayMakerFSM>("story").ReceivedEvents);
-			var camp = Map<ResourceMapEntity>("camp");
+			var camp = Map<ResourceMapEntity>(name);
 			var heroes = UnityEngine.Object.FindObjectsOfType<WorkerEntity>().Where(w => w.workerType != WorkerEntity.eWorkerType.WORKER).ToArray();
 			var top = GameObject.Find("Canvas/cutscene-top").GetComponent<RectTransform>();
-			camp.SendMessage("StartScene");
+			camp.SendMessage("StartScene"); // as its FSM's action does
 			EngineLoop.Run(1f);
 			Assert.Equal(0f, top.anchoredPosition.y, 1);
 			Assert.False(Kernel<InputService>().enabled);
 			RunUntil(() => Kernel<InputService>().enabled);
 			Assert.Equal(100f, top.anchoredPosition.y, 1);
 			Assert.All(heroes, h => Assert.True(Near(h, camp.gameObject) && !h.spriteRenderer.enabled));
-			Assert.Contains(goals, g => g.ev == "TASK_FINISHED" && (string)g.data[0] == "camp");
-			Assert.Equal(type == typeof(Cutscene02), camp.GetComponent<PlayMakerFSM>().ReceivedEvents.Contains("ON_RESOURCE_TASK_FINISHED"));
+			Assert.Contains(goals, g => g.ev == "TASK_FINISHED" && (string)g.data[0] == name);
+			Assert.Equal(camp is Cutscene02, camp.GetComponent<PlayMakerFSM>().ReceivedEvents.Contains("ON_RESOURCE_TASK_FINISHED"));
 		}
 
 		[Fact]
 		public void E7_AtTheWinTheLevelsCutsceneDrivesTheHeroesOffAndAVagonRunsToItsTarget()
 		{
-			GameObject sledge = null;
-			StartLevel((root, path) =>
-			{
-				sledge = Put<Animator>(root, "sledge", -5f, -4.5f).gameObject;
-				Put<Cutscene22>(root, "finale", 0f, 0f, c => c.deerSledge = sledge);
-				var vagon = Put<TestVagon>(root, "vagon", 1f, -4.5f, v => { v.target = SceneKit.Child(root, "station"); v.alicia = new[] { SceneKit.Child(v.gameObject, "alicia") }; });
-				vagon.gameObject.AddComponent<Mover3D>();
-				vagon.target.transform.position = new Vector3(4f, -4.5f, 0f);
-				vagon.alicia[0].SetActive(false);
-			});
+			Play(1);
 			var vagon = Map<TestVagon>("vagon");
-			vagon.SetAlicia();
+			vagon.SetAlicia(); // as its FSM's actions do
 			vagon.StartRun();
 			EngineLoop.Run(4f);
 			Assert.True(Near(vagon, vagon.target) && vagon.alicia[0].activeSelf);
 
+			var sledge = Map<Cutscene22>("finale").deerSledge;
 			Assert.False(sledge.activeSelf);
 			var start = new GameObject("start");
 			start.transform.position = sledge.transform.position;
@@ -371,7 +253,7 @@ namespace GartaLin.Tests
 			RunUntil(() => sledge.activeSelf);
 			Assert.True(Near(hero, start) && !hero.spriteRenderer.enabled);
 			EngineLoop.Run(3f);
-			Assert.True(sledge.transform.position.x > -3f && !parade);
+			Assert.True(sledge.transform.position.x > start.transform.position.x + 3f && !parade);
 		}
 	}
 }

@@ -29,8 +29,8 @@ namespace GartaLin.Tests
 			TranslationsDataBase.lang = null;
 		}
 
-		// A profile "Anna" playing in that mode, the start through init, then level0 opened as the map opens it (briefing shown).
-		protected static void OpenLevel(eGameMode mode = eGameMode.UNKNOWN)
+		// A profile "Anna" playing in that mode, the start through init, then the level opened as the map opens it (briefing shown).
+		protected static void OpenLevel(eGameMode mode = eGameMode.UNKNOWN, int level = 0)
 		{
 			SceneKit.RegisterAll();
 			var profiles = UserProfileManager.GetInstance();
@@ -40,14 +40,14 @@ namespace GartaLin.Tests
 			SceneManager.LoadScene("init");
 			for (int i = 0; i < 100 && Application.loadedLevelName != "mainmenu"; i++)
 				EngineLoop.Frame();
-			PreloaderService.instance.LoadScene("level0");
+			PreloaderService.instance.LoadScene("level" + level);
 			EngineLoop.Run(1f);
 		}
 
 		// Then the briefing and the spell tutorial closed and the start panel clicked: the level runs.
-		protected static void StartLevel(eGameMode mode = eGameMode.UNKNOWN)
+		protected static void StartLevel(eGameMode mode = eGameMode.UNKNOWN, int level = 0)
 		{
-			OpenLevel(mode);
+			OpenLevel(mode, level);
 			foreach (var name in new[] { "briefing-start", "spell-tutorial-close" })
 			{
 				EventSystem.SimulateClick(GameObject.Find(name));

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace GartaLin.Tests
 {
-	// C1-C8, D12, H1: level0 opened as the map opens it, played through its HUD, services and console.
+	// C1-C8, D12, H1: level0 opened as the map opens it, played through its HUD, services and console (level1 for a proxy collider).
 	public class LevelTests : GameTest
 	{
 		static void Click(string name)
@@ -169,21 +169,17 @@ namespace GartaLin.Tests
 		[Fact]
 		public void ClicksReachTheMapObjectUnderTheMouseOrItsProxyOwnerUnlessAWindowIsOpen()
 		{
-			StartLevel();
-			var rock = GameObject.Find("rock");
-			var proxy = new GameObject("rock-proxy");
-			proxy.transform.position = rock.transform.position + new Vector3(0f, 3f, 0f);
-			proxy.AddComponent<BoxCollider2D>();
-			proxy.AddComponent<ProxyCollider>().parent = rock;
+			StartLevel(level: 1);
+			var snowdrift = GameObject.Find("snowdrift");
 			InputHitObjectEvent hit = null;
 			uFrameKernel.EventAggregator.GetEvent<InputHitObjectEvent>().Subscribe(e => hit = e);
-			ClickScreen(Camera.main.WorldToScreenPoint(proxy.transform.position), 1);
-			Assert.Same(rock, hit.gameObject);
+			ClickScreen(Camera.main.WorldToScreenPoint(GameObject.Find("snowdrift/top").transform.position), 1);
+			Assert.Same(snowdrift, hit.gameObject);
 			Assert.Equal(eInputType.ALTERNATE, hit.inputType);
 
 			hit = null;
 			Click("ui-menu-button");
-			ClickScreen(Camera.main.WorldToScreenPoint(rock.transform.position), 0);
+			ClickScreen(Camera.main.WorldToScreenPoint(snowdrift.transform.position), 0);
 			Assert.Null(hit);
 		}
 

@@ -12,7 +12,7 @@ namespace GartaLin.Host.Scenes
 		// The clips the game plays by name ("test" is the options window's volume test).
 		static readonly string[] Clips =
 		{
-			"assign", "test", "bonus_activate", "bonus_ready", "building_upgrade", "complete_puzzle", "explosion_3",
+			"assign", "test", "bomb_timer_1", "bonus_activate", "bonus_ready", "building_upgrade", "complete_puzzle", "explosion_3",
 			"fear_worker", "fish_splash", "footsteps", "game_complete", "impossible_task", "job_done", "parachute",
 			"put_resource", "radio_tower_ready", "spell_star_collected", "spell_star_whoosh", "star_gone", "star_show",
 			"take_puzzle", "track_win",

@@ -10,14 +10,19 @@ namespace GartaLin.Host.Scenes
 	// workers throw over to show the gold. The letterbox bars of cutscenes (CutsceneService) go to the kernel and canvas.
 	public static class Level0Characters
 	{
-		public static void Build(GameObject root, PathData path)
+		// The cutscenes' letterbox bars: every level holds them.
+		public static void Cutscenes()
 		{
 			var kernel = GameObject.Find("kernel");
 			var cutscenes = SceneKit.Child<CutsceneService>(kernel, "CutsceneService");
 			var canvas = GameObject.Find("Canvas");
 			cutscenes.top = Bar(canvas, "cutscene-top", 100f);
 			cutscenes.bottom = Bar(canvas, "cutscene-bottom", -100f);
+		}
 
+		public static void Build(GameObject root, PathData path)
+		{
+			Cutscenes();
 			var tree = SceneKit.Place<ResourceRestoreable>(root, "tree3", -2.2f, -4.4f, "stump", "sapling", "tree");
 			tree.id = "tree";
 			var thief = Character<Thief>(root, "thief", -3.5f, -4.4f);

@@ -26,7 +26,6 @@ namespace GartaLin.Host.Scenes
 		{
 			var kernel = GameObject.Find("kernel");
 			var canvas = GameObject.Find("Canvas");
-			HintSlots(canvas);
 			Services(kernel, canvas);
 
 			var alchemy = SceneKit.Place<AlchemyBuilding>(root, "alchemy", 3.3f, 0.2f, "level0", "level1");
@@ -53,9 +52,6 @@ namespace GartaLin.Host.Scenes
 			Point(path, "point-ruins", new Vector3(5f, -0.5f, 0f), path.transform.Find("point-rock").GetComponent<PathPoint>());
 
 			Scenery(root, canvas);
-			// The win sequence's fireworks (LevelRuleController finds and plays them): scene objects, not FXService's.
-			foreach (var name in new[] { "fx-fireworks-win", "fx-fireworks-lose" })
-				SceneKit.Child<ParticleSystem>(root, name);
 		}
 
 		// The hint's require/produce rows show one slot (icon and count) for each resource.
@@ -74,8 +70,10 @@ namespace GartaLin.Host.Scenes
 			}
 		}
 
-		static void Services(GameObject kernel, GameObject canvas)
+		// The services every level holds, and the win sequence's fireworks.
+		public static void Services(GameObject kernel, GameObject canvas)
 		{
+			HintSlots(canvas);
 			var outline = SceneKit.Child<OutlineHintService>(kernel, "OutlineHintService");
 			var hint = Prefab<OutlineHintEntity>("outline-hint");
 			outline.original = hint;
@@ -160,6 +158,10 @@ namespace GartaLin.Host.Scenes
 			var interact = SceneKit.Child<InteractButtonService>(kernel, "InteractButtonService");
 			var interactButton = SceneKit.Button(canvas, "interact-button", null);
 			interact.original = interactButton.gameObject.AddComponent<UIInteractButton>();
+
+			// The win sequence's fireworks (LevelRuleController finds and plays them): scene objects, not FXService's.
+			foreach (var name in new[] { "fx-fireworks-win", "fx-fireworks-lose" })
+				SceneKit.Child<ParticleSystem>(GameObject.Find("root"), name);
 		}
 
 		// The scenery along the top edge (y 3.5 to 4.5), the camera's and the HUD's decorations.
@@ -232,7 +234,7 @@ namespace GartaLin.Host.Scenes
 			});
 		}
 
-		static T Effect<T>(string name) where T : FXEntity
+		public static T Effect<T>(string name) where T : FXEntity
 		{
 			return EngineLoop.CreateAsset(() =>
 			{

@@ -12,7 +12,9 @@ namespace GartaLin.Host.Scenes
 	// time and restore bars) go to the kernel.
 	public static class Level0Map
 	{
-		public static void Build(GameObject root, PathData path)
+		// The task services, and the town a level starts from: the main building and the hut with the workers' prefab,
+		// the hero's wagon; their doors join the first point of the level's path.
+		public static void Town(GameObject root, PathData path)
 		{
 			var kernel = GameObject.Find("kernel");
 			if (kernel.GetComponentInChildren<TaskService>() == null)
@@ -46,6 +48,16 @@ namespace GartaLin.Host.Scenes
 			wagon.level = 1;
 			wagon.workerPrefab = hero.gameObject;
 			wagon.gameObject.AddComponent<Mover>();
+			var first = path.GetComponentsInChildren<PathPoint>()[0];
+			Point(path, "point-main", main.transform.position, first, false);
+			Point(path, "point-hut", new Vector3(-2f, 0.8f, 0f), first, true);
+			Point(path, "point-wagon", wagon.transform.position, path.transform.Find("point-hut").GetComponent<PathPoint>(), false);
+		}
+
+		public static void Build(GameObject root, PathData path)
+		{
+			var points = path.GetComponentsInChildren<PathPoint>();
+			Town(root, path);
 			var exit = SceneKit.Child(root, "exit").AddComponent<MapEntity>();
 			exit.transform.position = new Vector3(5f, 1f, 0f);
 			exit.guid = "exitmarker";
@@ -69,11 +81,7 @@ namespace GartaLin.Host.Scenes
 			dog.idleCount = 2;
 
 			// The level's points run along y = -1 from x = -2 to 2; the buildings' doors and the far end join them.
-			var points = path.GetComponentsInChildren<PathPoint>();
-			Point(path, "point-main", main.transform.position, points[0], false);
-			Point(path, "point-hut", new Vector3(-2f, 0.8f, 0f), points[0], true);
 			Point(path, "point-storage", new Vector3(2f, 0.8f, 0f), points[points.Length - 1], false);
-			Point(path, "point-wagon", wagon.transform.position, path.transform.Find("point-hut").GetComponent<PathPoint>(), false);
 			Point(path, "point-exit", exit.transform.position, path.transform.Find("point-storage").GetComponent<PathPoint>(), false);
 			Point(path, "point-rock", new Vector3(4f, -1f, 0f), points[points.Length - 1], false);
 			points[points.Length / 2].isDogPoint = true;

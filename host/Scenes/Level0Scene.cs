@@ -228,7 +228,7 @@ namespace GartaLin.Host.Scenes
 		}
 
 		// The walk graph: three points in a row (a link goes both ways).
-		static void Map(GameObject root)
+		public static PathData Road(GameObject root)
 		{
 			var path = SceneKit.Child(root, "PathData").AddComponent<PathData>();
 			PathPoint last = null;
@@ -240,6 +240,12 @@ namespace GartaLin.Host.Scenes
 					point.links.Add(last);
 				last = point;
 			}
+			return path;
+		}
+
+		static void Map(GameObject root)
+		{
+			var path = Road(root);
 			Level0Map.Build(root, path);
 			Level0Characters.Build(root, path);
 			Level0Buildings.Build(root, path);

@@ -17,9 +17,7 @@ namespace GartaLin.Host.Scenes
 	{
 		public static void Build(GameObject root, PathData path)
 		{
-			var kernel = GameObject.Find("kernel");
-			SceneKit.Child<StarGeneratorService>(kernel, "StarGeneratorService").original = EngineLoop.CreateAsset(Star);
-
+			Services();
 			var shrine = SceneKit.Place<SpellRestoreEntity>(root, "shrine", -6.5f, -3f, "broken", "repaired");
 			shrine.spellStarPrefab = EngineLoop.CreateAsset(SpellStar);
 			var fish = SceneKit.Place<GoldFishEntity>(root, "goldfish", -6.5f, 3.5f, "open", "closed");
@@ -29,7 +27,13 @@ namespace GartaLin.Host.Scenes
 			SceneKit.Place<EquipmentEntity>(root, "chest", 7f, 3f, "chest").equipmentType = EquipmentService.eEquipmentType.CLOCK;
 			Point(path, "point-shrine", new Vector3(-6.5f, -1.5f, 0f), "point-main");
 			Point(path, "point-chest", new Vector3(6.5f, 2f, 0f), "point-exit");
+		}
 
+		// The star generator and the equipment windows of the HUD: every level holds them.
+		public static void Services()
+		{
+			var kernel = GameObject.Find("kernel");
+			SceneKit.Child<StarGeneratorService>(kernel, "StarGeneratorService").original = EngineLoop.CreateAsset(Star);
 			var canvas = GameObject.Find("Canvas");
 			kernel.GetComponentInChildren<EquipmentService>().unlockedWindow = Unlocked(canvas);
 			var selection = Selection(canvas);

@@ -9,6 +9,7 @@ namespace GartaLin.Classes
 
         public override void OnTaskFinished()
         {
+            deactivateOnFinished = false;
             base.OnTaskFinished();
             GetComponent<Collider2D>().enabled = false;
             StartCoroutine(Deactivate());
