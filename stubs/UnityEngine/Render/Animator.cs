@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine's Animator and AnimatorStateInfo: parameters, layer weights and the last state played are kept; nothing animates (Unity engine is not available here).
+// The scene gives the states' clip events, which are called as Unity's animation events are.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -38,11 +39,20 @@ namespace UnityEngine
 			public float time;
 			public float weight;
 			public float lastSync;
+			public float passed;
+		}
+
+		class ClipEvent
+		{
+			public string state, functionName;
+			public float time;
+			public object parameter;
 		}
 
 		[NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		[NonSerialized] readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
 		[NonSerialized] readonly List<LayerState> layers = new List<LayerState>();
+		readonly List<ClipEvent> clipEvents = new List<ClipEvent>();
 		float m_Speed = 1f;
 
 		public float speed { get { return m_Speed; } set { SyncAll(); m_Speed = value; } }
@@ -70,7 +80,30 @@ namespace UnityEngine
 		// Enabling starts the default state again, as Unity does.
 		void OnEnable()
 		{
-			foreach (var s in layers) { s.name = ""; s.time = 0f; s.lastSync = Time.time; }
+			foreach (var s in layers) { s.name = ""; s.time = 0f; s.passed = 0f; s.lastSync = Time.time; }
+		}
+
+		// A state's clip event as the clip held it ("" the default state, entered on enabling; its time in seconds): the
+		// function is called by name, with its parameter, on the animator's object as the state's time passes it.
+		public void AddClipEvent(string state, float time, string functionName, object parameter = null)
+		{
+			clipEvents.Add(new ClipEvent { state = state, time = time, functionName = functionName, parameter = parameter });
+		}
+
+		void Update()
+		{
+			if (clipEvents.Count == 0) return;
+			Layer(0);
+			for (int i = 0; i < layers.Count; i++)
+			{
+				var s = layers[i];
+				Sync(s);
+				float from = s.passed, to = s.time;
+				string state = s.name;
+				s.passed = to;
+				foreach (var e in clipEvents)
+					if (e.state == state && e.time >= from && e.time < to) SendMessage(e.functionName, e.parameter);
+			}
 		}
 
 		void OnDisable() { SyncAll(); }
@@ -94,6 +127,7 @@ namespace UnityEngine
 			var s = Layer(layer);
 			s.name = state;
 			s.time = float.IsNegativeInfinity(normalizedTime) || float.IsNaN(normalizedTime) ? 0f : normalizedTime;
+			s.passed = s.time;
 		}
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Enter(Remember(stateName), layer, normalizedTime); }
