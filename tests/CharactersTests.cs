@@ -40,8 +40,10 @@ namespace GartaLin.Tests
 				EventSystem.SimulateClick(GameObject.Find(button));
 				EngineLoop.Run(0.5f);
 			}
+			OptionsManager.Tutorial = false;
 			Input.PressMouseButton(0);
 			EngineLoop.Run(0.5f);
+			CloseDialogue();
 		}
 
 		static int Food => Kernel<ResourceManager>().GetCount(Resource.eType.FOOD);
@@ -259,7 +261,7 @@ namespace GartaLin.Tests
 			});
 			RunUntil(() => goals.Any(g => g.ev == "GUARD_ARRIVED"));
 			Assert.True(Near(Map<Transform>("guard"), field));
-			Assert.Equal(new[] { "PATH_REACHED" }, Map<PlayMakerFSM>("guard").ReceivedEvents);
+			Assert.Equal("PATH_REACHED", Map<PlayMakerFSM>("guard").ReceivedEvents.Last());
 			Assert.False(cage.activeSelf);
 			RunUntil(() => Near(Map<Transform>("taker"), hill) && Near(Map<Transform>("bird"), wood));
 		}

@@ -167,10 +167,9 @@ namespace GartaLin.Tests
 		}
 
 		[Fact]
-		public void G5_ADialogueShowsItsLinesOneClickAtATimeThenCloses()
+		public void G5_TheLevelOpensWithItsDialogueOneClickAtATimeAndNoTutorialFollowsWhenItIsOff()
 		{
-			StartLevel();
-			Publish(new ShowDialogueCmd { name = "level_0_start" });
+			StartLevel(dialogue: true);
 			Assert.Equal("dialogue", Service<InputService>().GetCurrentFrame());
 			Assert.True(GameObject.Find("dialogue-left").activeInHierarchy);
 			Assert.Null(GameObject.Find("dialogue-right"));
@@ -184,33 +183,37 @@ namespace GartaLin.Tests
 			Assert.Null(GameObject.Find("dialogues-panel"));
 			Assert.Null(Service<InputService>().GetCurrentFrame());
 			Assert.Contains("DIALOGUE_CLOSED", GameObject.Find("StormService").GetComponent<PlayMakerFSM>().ReceivedEvents);
+			EngineLoop.Run(1f);
+			Assert.Null(GameObject.Find("tutorial-window"));
+			Assert.Null(Service<InputService>().filter);
 		}
 
 		[Fact]
-		public void G6_TheTutorialSpotlightsItsTargetUntilItIsClicked()
+		public void G6_AfterTheDialogueTheTutorialSpotlightsTheTreeUntilItIsClicked()
 		{
-			StartLevel();
-			OptionsManager.Tutorial = true;
-			var trap = Map<CatcherEntity>("catcher");
-			Service<NewTutorialService>().ShowTutorial(new TutorialTargetResourceMapEntity(trap, "tutorial.level_0.catcher"), NewTutorialService.eTutorialType.OBJECT);
+			StartLevel(tutorial: true);
+			var black = GameObject.Find("tutorial-black").GetComponent<SpriteRenderer>();
+			EngineLoop.Run(0.2f);
+			Assert.Equal(1f, black.color.a);
+			Assert.Null(GameObject.Find("tutorial-window"));
 			EngineLoop.Run(1f);
-			Assert.Equal("Set the fish trap", Text("tutorial-window/Text").text);
-			Assert.Same(trap.gameObject, Service<InputService>().filter);
-			Assert.Contains(Arrows(), a => a == trap.GetProgressBarPosition());
+			Assert.Equal(0f, black.color.a);
+			var tree = Map<ResourceRestoreable>("tree");
+			Assert.Equal("Cut the tree for wood", Text("tutorial-window/Text").text);
+			Assert.Same(tree.gameObject, Service<InputService>().filter);
+			Assert.Contains(Arrows(), a => a == tree.GetProgressBarPosition());
 			var hole = GameObject.Find("tutorial-hole").GetComponent<SpriteRenderer>();
-			Assert.Equal(Camera.main.WorldToViewportPoint(trap.GetFXPosition()).x, hole.material.GetFloat("_PosX1"), 3);
+			Assert.Equal(Camera.main.WorldToViewportPoint(tree.GetFXPosition()).x, hole.material.GetFloat("_PosX1"), 3);
 			Assert.InRange(hole.color.a, 0.6f, 0.7f);
-			var black = GameObject.Find("tutorial-black");
-			black.GetComponent<TutorialBlackScreen>().TargetAlpha = 1f;
-			EngineLoop.Run(0.5f);
-			Assert.Equal(1f, black.GetComponent<SpriteRenderer>().color.a);
-			Click("tree");
-			Assert.NotNull(GameObject.Find("tutorial-window"));
 			Click("catcher");
+			Assert.NotNull(GameObject.Find("tutorial-window"));
+			Click("tree");
 			EngineLoop.Run(1f);
 			Assert.Null(GameObject.Find("tutorial-window"));
 			Assert.Null(GameObject.Find("tutorial-hole"));
 			Assert.Null(Service<InputService>().filter);
+			Assert.Equal("ON_TUTORIAL_COMPLETE", Map<PlayMakerFSM>("level-fsm").ReceivedEvents.Last());
+			Assert.NotNull(Service<TaskService>().GetTaskForTarget(tree));
 		}
 
 		[Fact]
@@ -222,7 +225,7 @@ namespace GartaLin.Tests
 			uFrameKernel.EventAggregator.GetEvent<StartSnowStormEvent>().Subscribe(x => started = x);
 			uFrameKernel.EventAggregator.GetEvent<StopSnowStormEvent>().Subscribe(x => stopped++);
 			var fsm = GameObject.Find("StormService").GetComponent<PlayMakerFSM>();
-			EngineLoop.Run(56f, 0.1f);
+			EngineLoop.Run(55.5f, 0.1f);
 			Assert.Empty(Shown<FXEntity>().Where(f => f.name == "fx-blizzard-storm"));
 			EngineLoop.Run(3f, 0.1f);
 			Assert.Single(Shown<FXEntity>(), f => f.name == "fx-blizzard-storm");
@@ -277,9 +280,32 @@ namespace GartaLin.Tests
 		}
 
 		[Fact]
-		public void G9_SceneryAndDecorationsSetTheirValues()
+		public void G9_TheFirstWoodLiftsTheDarknessTheStorageTakesTheRoofAndShowsFlowersTheStormBringsTheNight()
 		{
 			StartLevel();
+			var darkness = GameObject.Find("darkness");
+			Click("tree");
+			EngineLoop.Run(15f);
+			Assert.False(darkness.GetComponent<Collider2D>().enabled);
+			Assert.True(darkness.GetComponent<SpriteRenderer>().color.a < 0.01f);
+			Assert.NotNull(GameObject.Find("roof"));
+			Assert.Null(GameObject.Find("flowers"));
+			Click("storage");
+			EngineLoop.Run(5f);
+			Assert.Null(GameObject.Find("roof"));
+			Assert.All(GameObject.Find("flowers").GetComponentsInChildren<SpriteRenderer>(), r => Assert.Equal(1f, r.color.a));
+			var night = Camera.main.GetComponent<NightEffect>();
+			Assert.Equal(0.9f, night.brightness);
+			EngineLoop.Run(45f, 0.1f);
+			Assert.Equal(0.8f, night.brightness);
+			EngineLoop.Run(20f, 0.1f);
+			Assert.Equal(0.6f, night.brightness);
+		}
+
+		[Fact]
+		public void G9_SceneryAndDecorationsSetTheirValues()
+		{
+			StartLevel(dialogue: true);
 			var camera = Camera.main;
 			Assert.Equal(0.9f, camera.GetComponent<NightEffect>().brightness);
 			Assert.Equal(5f, camera.orthographicSize);
@@ -294,11 +320,8 @@ namespace GartaLin.Tests
 			var blink = GameObject.Find("ui-blink").GetComponent<Image>();
 			Assert.Equal(Mathf.Sin(Time.realtimeSinceStartup + 1f) / 2f + 0.5f, blink.color.a, 3);
 			Assert.True(GameObject.Find("ui-highlight").GetComponent<Image>().material.GetFloat("_HighlightVisibility") > 0f);
+			CloseDialogue();
 
-			GameObject.Find("scenery").GetComponentInChildren<NightEntity>().Setup2();
-			GameObject.Find("darkness").GetComponent<DarknessEntity>().Hide();
-			GameObject.Find("roof").GetComponent<RoofEntity>().Remove();
-			GameObject.Find("scenery").transform.Find("flowers").GetComponent<ResourceGroupEntity>().Show();
 			var daytime = GameObject.Find("ui-daytime/fill").GetComponent<UIImageFlash>();
 			daytime.Flash();
 			EventSystem.SimulatePointerEnter(GameObject.Find("ui-hover"));
@@ -309,11 +332,6 @@ namespace GartaLin.Tests
 			Assert.NotEqual(position, camera.transform.position);
 			Assert.True(GameObject.Find("ui-hover").GetComponent<Animator>().GetBool("show"));
 			EngineLoop.Run(1.2f);
-			Assert.Equal(0.6f, camera.GetComponent<NightEffect>().brightness);
-			Assert.False(GameObject.Find("darkness").GetComponent<Collider2D>().enabled);
-			Assert.True(GameObject.Find("darkness").GetComponent<SpriteRenderer>().color.a < 0.01f);
-			Assert.Null(GameObject.Find("roof"));
-			Assert.All(GameObject.Find("flowers").GetComponentsInChildren<SpriteRenderer>(), r => Assert.Equal(1f, r.color.a));
 			Assert.False(daytime.IsFlashing());
 			Assert.Equal(position, camera.transform.position);
 

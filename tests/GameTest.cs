@@ -26,6 +26,8 @@ namespace GartaLin.Tests
 			EngineLoop.Reset();
 			ConfigDatabase.instance = null;
 			UserProfileManager.instance = null;
+			UserProfileManager.storage = new System.Collections.Hashtable();
+			OptionsManager.isLoaded = false;
 			TranslationsDataBase.lang = null;
 		}
 
@@ -44,8 +46,9 @@ namespace GartaLin.Tests
 			EngineLoop.Run(1f);
 		}
 
-		// Then the briefing and the spell tutorial closed and the start panel clicked: the level runs.
-		protected static void StartLevel(eGameMode mode = eGameMode.UNKNOWN)
+		// Then the briefing and the spell tutorial closed and the start panel clicked: the level runs. Its opening
+		// dialogue is clicked through unless asked to stay; the Tutorial option is off unless asked for.
+		protected static void StartLevel(eGameMode mode = eGameMode.UNKNOWN, bool tutorial = false, bool dialogue = false)
 		{
 			OpenLevel(mode);
 			foreach (var name in new[] { "briefing-start", "spell-tutorial-close" })
@@ -53,8 +56,24 @@ namespace GartaLin.Tests
 				EventSystem.SimulateClick(GameObject.Find(name));
 				EngineLoop.Run(0.5f);
 			}
+			OptionsManager.Tutorial = tutorial;
 			Input.PressMouseButton(0);
 			EngineLoop.Run(0.5f);
+			if (!dialogue)
+				CloseDialogue();
+		}
+
+		// The dialogue window (low in the middle) clicked until its last line is gone, then the pointer moved away.
+		protected static void CloseDialogue()
+		{
+			for (int i = 0; i < 5 && GameObject.Find("dialogues-panel") != null; i++)
+			{
+				Input.SetMousePosition(new Vector3(Screen.width / 2f, Screen.height / 2f - 300f));
+				Input.PressMouseButton(0);
+				EngineLoop.Run(0.2f);
+			}
+			Input.SetMousePosition(Vector3.zero);
+			EngineLoop.Frame();
 		}
 
 		protected static T Kernel<T>() where T : class { return uFrameKernel.Container.Resolve<T>(); }

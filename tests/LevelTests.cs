@@ -75,6 +75,7 @@ namespace GartaLin.Tests
 			ClickScreen(new Vector3(Screen.width / 2f, Screen.height / 2f), 0);
 			Assert.Equal(1, started);
 			Assert.False(Active("ui-start-panel"));
+			CloseDialogue();
 
 			EngineLoop.Run(150f, 0.5f);
 			Assert.InRange(time.GetLevelTime(), 150, 151);

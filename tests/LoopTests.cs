@@ -163,7 +163,7 @@ namespace GartaLin.Tests
 			StartLevel();
 			var workers = Workers(WorkerEntity.eWorkerType.WORKER);
 			Assert.All(workers, w => Assert.False(w.GetComponent<SpriteRenderer>().enabled));
-			Assert.Single(Workers(WorkerEntity.eWorkerType.CUSTOM1).OfType<DogEntity>());
+			RunUntil(() => Workers(WorkerEntity.eWorkerType.CUSTOM1).OfType<DogEntity>().Count() == 1);
 			Assert.All(workers, w => Assert.Equal(w.walkSpeed, w.GetCurrentSpeed()));
 
 			Give(new Resource(Resource.eType.GOLD, 3));

@@ -34,8 +34,10 @@ namespace GartaLin.Tests
 			EngineLoop.Run(1f);
 			foreach (var button in new[] { "briefing-start", "spell-tutorial-close" })
 				if (Active(button)) Click(button);
+			OptionsManager.Tutorial = false;
 			Input.PressMouseButton(0);
 			EngineLoop.Run(0.5f);
+			CloseDialogue();
 		}
 
 		static bool Active(string name)

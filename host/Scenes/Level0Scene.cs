@@ -246,6 +246,7 @@ namespace GartaLin.Host.Scenes
 			Level0Feedback.Build(root, path);
 			Level0Spells.Build(root, path);
 			Level0Tools.Build(root, path);
+			Level0Script.Build(root);
 			// The guid the level's goals name it by (levelbalance [level_0_house]).
 			root.transform.Find("hut").GetComponent<Entity>().guid = "hut";
 		}
