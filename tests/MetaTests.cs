@@ -59,6 +59,8 @@ namespace GartaLin.Tests
 			var profile = Begin();
 			Open("comics1");
 			Assert.Equal("Winter is coming to the village.", Text("Canvas/text"));
+			EngineLoop.Run(0.2f);
+			Assert.Equal("The river freezes and the fields lie bare.", Text("Canvas/text"));
 			EngineLoop.Run(4f);
 			Assert.True(profile.GetStorageBool("comics1_open"));
 			Assert.Equal("level0", Application.loadedLevelName);

@@ -28,10 +28,14 @@ namespace GartaLin.Host.Scenes
 			canvas.AddComponent<Canvas>();
 			var comics = SceneKit.Child(canvas, "comics");
 			var texts = new string[Slides];
-			// Each slide is an animation; ComicsSwitcher finds the Animators below it.
+			// Each slide is an animation; ComicsSwitcher finds the Animators below it. Half-way, its clip's event
+			// (ComicsAnimation) puts up the slide's second text "<comics>_text_<i>_1".
 			for (int i = 0; i < Slides; i++)
 			{
-				SceneKit.Child<Animator>(comics, "slide" + (i + 1)).gameObject.AddComponent<Image>();
+				var slide = SceneKit.Child<Animator>(comics, "slide" + (i + 1));
+				slide.gameObject.AddComponent<Image>();
+				slide.gameObject.AddComponent<ComicsAnimation>();
+				slide.AddClipEvent("", 0.5f, "UpdateText", name + "_text_" + i + "_1");
 				texts[i] = name + "_text_" + i;
 			}
 			var switcher = comics.AddComponent<ComicsSwitcher>();
