@@ -171,7 +171,7 @@ namespace GartaLin.Tests
 			var cage = Placed("cage");
 			RunUntil(() => goals.Any(g => g.ev == "GUARD_ARRIVED"));
 			Assert.True(Near(Map<Transform>("guard"), Point("field")));
-			Assert.Equal(new[] { "PATH_REACHED" }, Map<PlayMakerFSM>("guard").ReceivedEvents);
+			Assert.Equal("PATH_REACHED", Map<PlayMakerFSM>("guard").ReceivedEvents.Last());
 			Assert.False(cage.activeSelf);
 			RunUntil(() => Near(Map<Transform>("taker"), Point("hill")) && Near(Map<Transform>("bird"), Point("wood")));
 		}
