@@ -134,15 +134,14 @@ namespace GartaLin.Tests
 			Play(1);
 			var ends = Enumerable.Range(0, 3).Select(i => Point("end" + i)).ToArray();
 			var blockers = Enumerable.Range(0, 3).Select(i => Placed("boulder" + i)).ToArray();
-			RunUntil(() => Near(Map<Transform>("cleaner"), ends[0]), 15f);
-			Assert.False(blockers[0].activeSelf);
+			RunUntil(() => Near(Map<Transform>("cleaner"), ends[0]) && Near(Map<Transform>("knight"), ends[2]), 15f);
+			Assert.False(blockers[0].activeSelf || blockers[2].activeSelf);
 			Assert.Empty(Point("block0").GetComponent<PathPoint>().objectLinks);
-			Assert.True(blockers[1].activeSelf && blockers[2].activeSelf);
+			Assert.True(blockers[1].activeSelf);
 			Assert.False(GameObject.Find("root/knight/cap"));
 			Click("lever");
-			Map<CharacterKnight15>("knight").Skip(); // as its clip's event does
-			RunUntil(() => Near(Map<Transform>("herald"), ends[1]) && Near(Map<Transform>("knight"), ends[2]));
-			Assert.False(blockers[1].activeSelf || blockers[2].activeSelf);
+			RunUntil(() => Near(Map<Transform>("herald"), ends[1]));
+			Assert.False(blockers[1].activeSelf);
 		}
 
 		[Fact]
@@ -212,16 +211,16 @@ namespace GartaLin.Tests
 		}
 
 		[Theory]
-		[InlineData("camp")]
-		[InlineData("camp2")]
-		public void E7_ACutsceneBringsTheHeroesToItsPlaceBehindLetterboxBarsWithoutInput(string name)
+		[InlineData("camp", "den")]
+		[InlineData("camp2", "lever")]
+		public void E7_ACutsceneBringsTheHeroesToItsPlaceBehindLetterboxBarsWithoutInput(string name, string trigger)
 		{
 			Play(1);
-			Assert.Contains("ON_GAME_STARTED", Map<PlayMakerFSM>("story").ReceivedEvents);
 			var camp = Map<ResourceMapEntity>(name);
 			var heroes = UnityEngine.Object.FindObjectsOfType<WorkerEntity>().Where(w => w.workerType != WorkerEntity.eWorkerType.WORKER).ToArray();
 			var top = GameObject.Find("Canvas/cutscene-top").GetComponent<RectTransform>();
-			camp.SendMessage("StartScene"); // as its FSM's action does
+			Click(trigger);
+			RunUntil(() => !Kernel<InputService>().enabled);
 			EngineLoop.Run(1f);
 			Assert.Equal(0f, top.anchoredPosition.y, 1);
 			Assert.False(Kernel<InputService>().enabled);
@@ -237,8 +236,6 @@ namespace GartaLin.Tests
 		{
 			Play(1);
 			var vagon = Map<TestVagon>("vagon");
-			vagon.SetAlicia(); // as its FSM's actions do
-			vagon.StartRun();
 			EngineLoop.Run(4f);
 			Assert.True(Near(vagon, vagon.target) && vagon.alicia[0].activeSelf);
 

@@ -17,7 +17,6 @@ namespace GartaLin.Host.Scenes
 		public static void Build(GameObject root, PathData path)
 		{
 			var lever = SceneKit.Place<ResourceMapEntity>(root, "lever", 3.2f, 0.4f);
-			lever.gameObject.AddComponent<PlayMakerFSM>();
 			var start = Level1Scene.Point(path, "point-lever", 3.2f, -0.2f, "point3").gameObject;
 			var meadow = Level1Scene.Point(path, "meadow", 4.6f, 0.4f, "point-lever").gameObject;
 			var gate = Level1Scene.Point(path, "gate", 5.8f, 1.2f, "meadow").gameObject;
@@ -66,6 +65,10 @@ namespace GartaLin.Host.Scenes
 			Walker(root, "cleaner", -1f, 2.8f, "CharacterPathCleaner", "targets", new[] { ends[0] });
 			Walker(root, "herald", -1f, 3.6f, "CharacterPathCleanerByMessage", "targets", new[] { ends[1] }, "skipTriggers", new[] { lever.gameObject });
 			var knight = (CharacterKnight15)Walker(root, "knight", -1f, 4.4f, "CharacterKnight15", "targets", new[] { ends[2] });
+			// His controller plays "Strike" while "action" is set; the clip's end lets him go on.
+			var animator = knight.GetComponent<Animator>();
+			animator.AddBoolState("action", "Strike");
+			animator.AddClipEvent("Strike", 0.9f, "Skip");
 			knight.cap = SceneKit.Child(knight.gameObject, "cap");
 			knight.cap.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite("cap");
 
@@ -87,17 +90,15 @@ namespace GartaLin.Host.Scenes
 			gift.resource = new Resource(Resource.eType.GOLD, 1);
 			gift.heightOffset = 1f;
 
-			Cutscenes(root, path);
+			Cutscenes(root, path, lever, den);
 		}
 
 		// The level's story FSM (FSMEntity), the heroes' two camps and the vagon with its station, which FSM actions start
-		// (the story's ON_GAME_STARTED the first camp, the lever's ON_RESOURCE_TASK_FINISHED the second, whose own
-		// ON_RESOURCE_TASK_FINISHED sends the vagon off), and the win cutscene with its deer sledge.
-		static void Cutscenes(GameObject root, PathData path)
+		// (the story's ON_GAME_STARTED sends the vagon off, the den's ON_RESOURCE_TASK_FINISHED takes the heroes to the
+		// first camp, the lever's to the second), and the win cutscene with its deer sledge.
+		static void Cutscenes(GameObject root, PathData path, ResourceMapEntity lever, ResourceMapEntity den)
 		{
 			var story = SceneKit.Child(root, "story");
-			story.AddComponent<PlayMakerFSM>();
-			story.AddComponent<FSMEntity>();
 			var camp = SceneKit.Place<Cutscene01>(root, "camp", -7.6f, 4.2f);
 			var camp2 = SceneKit.Place<Cutscene02>(root, "camp2", -6.2f, 4.2f);
 			foreach (var c in new ResourceMapEntity[] { camp, camp2 })
@@ -106,6 +107,8 @@ namespace GartaLin.Host.Scenes
 				c.guid = c.id;
 				c.isEnabled = false;
 			}
+			den.gameObject.AddComponent<PlayMakerFSM>().AddTransition("Bear", "ON_RESOURCE_TASK_FINISHED", "Taken", camp.StartScene);
+			lever.gameObject.AddComponent<PlayMakerFSM>().AddTransition("Up", "ON_RESOURCE_TASK_FINISHED", "Down", camp2.StartScene);
 			Level1Scene.Point(path, "point-camp", -6.9f, 3.4f, "point-wagon");
 
 			var vagon = SceneKit.Place<TestVagon>(root, "vagon", -4.8f, 4.4f);
@@ -119,6 +122,13 @@ namespace GartaLin.Host.Scenes
 				rider.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite(rider.name);
 				rider.SetActive(false);
 			}
+			story.AddComponent<PlayMakerFSM>().AddTransition("Start", "ON_GAME_STARTED", "Run", () =>
+			{
+				vagon.SetAlicia();
+				vagon.SetWorker();
+				vagon.StartRun();
+			});
+			story.AddComponent<FSMEntity>();
 
 			var sledge = SceneKit.Child<Animator>(root, "sledge");
 			sledge.transform.position = new Vector3(-8.2f, -4.4f, 0f);

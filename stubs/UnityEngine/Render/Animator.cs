@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Animator and AnimatorStateInfo: parameters, layer weights and the last state played are kept; nothing animates (Unity engine is not available here).
-// The scene gives the states' clip events, which are called as Unity's animation events are.
+// The scene gives the states' clip events, which are called as Unity's animation events are, and the states that bool parameters play.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -53,6 +53,7 @@ namespace UnityEngine
 		[NonSerialized] readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
 		[NonSerialized] readonly List<LayerState> layers = new List<LayerState>();
 		readonly List<ClipEvent> clipEvents = new List<ClipEvent>();
+		readonly Dictionary<string, string> boolStates = new Dictionary<string, string>();
 		float m_Speed = 1f;
 
 		public float speed { get { return m_Speed; } set { SyncAll(); m_Speed = value; } }
@@ -88,6 +89,12 @@ namespace UnityEngine
 		public void AddClipEvent(string state, float time, string functionName, object parameter = null)
 		{
 			clipEvents.Add(new ClipEvent { state = state, time = time, functionName = functionName, parameter = parameter });
+		}
+
+		// A transition of the controller as the scene gives it: while the bool parameter is set, that state plays.
+		public void AddBoolState(string parameter, string state)
+		{
+			boolStates[parameter] = state;
 		}
 
 		void Update()
@@ -149,7 +156,12 @@ namespace UnityEngine
 		public void SetLayerWeight(int layerIndex, float weight) { Layer(layerIndex).weight = weight; }
 
 		T Get<T>(string name) { object v; return parameters.TryGetValue(name, out v) && v is T ? (T)v : default(T); }
-		public void SetBool(string name, bool value) { parameters[name] = value; }
+		public void SetBool(string name, bool value)
+		{
+			string state;
+			if (value != GetBool(name) && boolStates.TryGetValue(name, out state)) Enter(value ? state : "", 0, 0f);
+			parameters[name] = value;
+		}
 		public bool GetBool(string name) { return Get<bool>(name); }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 		public float GetFloat(string name) { return Get<float>(name); }
