@@ -330,6 +330,10 @@ namespace GartaLin.Tests
 				acted[4] |= GameObject.Find("bubble").GetComponent<SpriteRenderer>().color.a < 1f;
 			}
 			Assert.All(acted, Assert.True);
+			// The standalone build's own cursor shrinks while the button is down.
+			Input.PressMouseButton(0);
+			EngineLoop.Frame();
+			Assert.Same(Resources.Load("Cursor/mouse_cursor_small"), Cursor.texture);
 		}
 	}
 }

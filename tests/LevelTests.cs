@@ -141,15 +141,22 @@ namespace GartaLin.Tests
 		{
 			StartLevel();
 			var time = Service<LevelTimeService>();
+			// The workers' animators stop while a window is open (the start panel was the last).
+			var worker = Service<WorkerManager>().GetAllWorkers().First(w => w.workerType == WorkerEntity.eWorkerType.WORKER).animator;
+			Assert.Equal(1f, worker.speed);
 			Input.PressKey(KeyCode.Escape);
 			EngineLoop.Run(5f);
 			Assert.True(Active("ui-pause-panel"));
 			Assert.True(Camera.main.GetComponent<Blur>().enabled);
 			Assert.False(Active("goals-panel"));
 			Assert.Equal(0, time.GetLevelTime());
+			Click("pause-options");
+			Click("discard");
+			Assert.Equal(0f, worker.speed);
 			Click("pause-continue");
 			Assert.False(Active("ui-pause-panel"));
 			Assert.True(Active("goals-panel"));
+			Assert.Equal(1f, worker.speed);
 
 			Click("ui-menu-button");
 			Click("pause-restart");

@@ -110,6 +110,23 @@ namespace GartaLin.Tests
 			Assert.Equal(new[] { "Anna" }, Profiles.profiles.Select(p => p.name));
 			Assert.False(Directory.Exists(UserProfileManager.GetSaveDirectory() + UserProfileManager.GetHash("Bob")));
 			Assert.False(Find("remove-profile").GetComponent<Button>().interactable);
+			Click("select-profile");
+			Assert.Equal("Player: Anna", TextOf("Canvas/menu/profile"));
+		}
+
+		[Fact]
+		public void A3_DeletingTheCurrentProfileSelectsTheFirstWithItsDifficulty()
+		{
+			FirstProfile();
+			Click("profile");
+			Click("new-profile");
+			Create("Bob");
+			Click("hard");
+			Click("profile");
+			Click("remove-profile");
+			Click("prompt-ok");
+			Assert.Equal("Player: Anna", TextOf("Canvas/menu/profile"));
+			Assert.Equal("normal", Find("difficulty").GetComponent<Image>().sprite.name);
 		}
 
 		[Fact]

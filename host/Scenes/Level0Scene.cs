@@ -137,9 +137,12 @@ namespace GartaLin.Host.Scenes
 				r.AddComponent<UIHintResources>();
 			}
 
-			var spells = Rect(canvas, "spell-panel");
+			// The spell panel on the editor's UICanvas under "Kernel": GoldFishEntity finds its bar by that path.
+			var uiCanvas = Rect(new GameObject("Kernel"), "UICanvas");
+			uiCanvas.AddComponent<Canvas>();
+			var spells = Rect(uiCanvas, "ui-spell-panel");
 			var spellPanel = spells.AddComponent<UISpellPanel>();
-			spellPanel.fillImage = SceneKit.Child<Image>(spells, "fill");
+			spellPanel.fillImage = SceneKit.Child<Image>(Rect(spells, "spell-bar"), "fill-bar");
 			var slots = Rect(spells, "slots");
 			spellPanel.slots = new UISpellSlot[3];
 			for (int i = 0; i < 3; i++)

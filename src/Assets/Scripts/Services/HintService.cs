@@ -351,7 +351,7 @@ namespace GartaLin
             if (frameStack.Count > 0)
                 frameStack.Pop();
 
-            if (GetCurrentFrame() != null && GetCurrentFrame() != "ui-win" && GetCurrentFrame() != "ui-win-panel")
+            if (GetCurrentFrame() == null || GetCurrentFrame() == "ui-win" || GetCurrentFrame() == "ui-win-panel")
                 uFrameKernel.Instance.Publish(new PauseEvent() { flag = false });
         }
 

@@ -66,7 +66,7 @@ namespace Assets.Game.Classes
         {
             this.trail.StartEmission();
 
-            UnityEngine.UI.Image image = FindObjectOfType<GartaLin.Components.UISpellPanel>().fillImage;
+            UnityEngine.UI.Image image = GameObject.Find("Kernel/UICanvas/ui-spell-panel/spell-bar/fill-bar").GetComponent<UnityEngine.UI.Image>();
             Vector3[] corners = new Vector3[4];
             image.rectTransform.GetWorldCorners(corners);
             for(int i=0; i<corners.Length; i++)

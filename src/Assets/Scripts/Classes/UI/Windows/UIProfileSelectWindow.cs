@@ -124,11 +124,13 @@ namespace GartaLin.Components
                         recalcuateCurrent = true;
                     }
                     UserProfileManager.instance.RemoveProfile(selectedIndex); 
+                    selectedIndex = UserProfileManager.instance.GetCurrentProfileIndex();
                     if (recalcuateCurrent)
                     {
                         UserProfileManager.instance.SelectProfile(UserProfileManager.instance.profiles[0]);
                         this.RefreshState();
                         UIProfileDisplay.instance.Refresh();
+                        FindObjectOfType<DifficultyButton>().Setup();
                     }
                     else
                     {
