@@ -100,6 +100,12 @@ namespace GartaLin.Tests
 			EngineLoop.Run(2f);
 			var bar = Shown<TimebarEntity>().Single(b => b.target == Map<ResourceRestoreable>("tree"));
 			Assert.InRange(bar.fill.fillAmount, 0.05f, 0.95f);
+
+			// A refused order (the rock's tools cost gold) shows the error marker for a moment.
+			Click("rock");
+			Assert.Same(Map<ResourceMapEntity>("rock"), Shown<TaskMarkerNoEntity>().Single(m => m.target != null).target);
+			EngineLoop.Run(1f);
+			Assert.DoesNotContain(Shown<TaskMarkerNoEntity>(), m => m.target != null);
 		}
 
 		[Fact]
@@ -124,19 +130,21 @@ namespace GartaLin.Tests
 			Publish(new ClearAttentionCmd());
 			Assert.Empty(Shown<AttentionEntity>());
 
-			// The ruins lie on the way to the rock: the order fails, footsteps lead to them and an arrow points at them.
-			var ruins = Map<ResourceMapEntity>("ruins");
-			GameObject.Find("PathData/point2").GetComponent<PathPoint>().objectLinks.Add(ruins.gameObject);
-			Publish(new PushResourcesCmd { resources = Of(Resource.eType.GOLD, 3) });
-			Hover("rock");
-			Click("rock");
+			// The fallen tree lies on the only way to the bush in the corner: the order fails, footsteps lead to it
+			// and an arrow points at it; once it is cleared the way is free.
+			var fallen = Map<ResourceMapEntity>("fallentree");
+			Hover("bush2");
+			Click("bush2");
 			Assert.Equal("No way there", Text("ui-hint/header").text);
-			Assert.Contains(Arrows(), a => a == ruins.GetProgressBarPosition());
+			Assert.Contains(Arrows(), a => a == fallen.GetProgressBarPosition());
 			var steps = Shown<FootstepEntity>();
 			Assert.True(steps.Length > 3);
-			Assert.All(steps, f => Assert.InRange(f.transform.position.x, main.transform.position.x - 0.01f, 2f));
+			Assert.All(steps, f => Assert.InRange(f.transform.position.y, fallen.transform.position.y - 0.01f, main.transform.position.y + 0.01f));
 			EngineLoop.Run(6f);
 			Assert.Empty(Shown<FootstepEntity>());
+			fallen.SimulateTaskComplete();
+			Click("bush2");
+			Assert.NotNull(Service<TaskService>().GetTaskForTarget(Map<ResourceRestoreable>("bush2")));
 		}
 
 		[Fact]
@@ -150,8 +158,15 @@ namespace GartaLin.Tests
 			Assert.True(fx.IsEmissionEnabled());
 			EngineLoop.Run(8f);
 			Assert.False(fx.gameObject.activeSelf);
-			Publish(new PlayFXCmd { fxName = "fx-lightblink", position = at });
+			// The repaired shrine flashes light; the cleared fallen tree shakes the camera and floats its score.
+			Map<ResourceMapEntity>("shrine").SimulateTaskComplete();
 			Assert.Equal(1, Camera.main.GetComponent<LightBlinkEffect>().blinkCount);
+			var camera = Camera.main.transform.position;
+			Map<ResourceMapEntity>("fallentree").SimulateTaskComplete();
+			Assert.Contains(Shown<FloatTextEntity>(), f => f.GetComponentInChildren<Text>().text == "+5");
+			EngineLoop.Run(0.2f);
+			Assert.NotEqual(camera, Camera.main.transform.position);
+			EngineLoop.Run(3f);
 
 			Publish(new ShowFloatResources { resources = Of(Resource.eType.FOOD, 3), position = at, prefix = "+" });
 			Publish(new ShowFloatText { text = "Well done", position = at });
@@ -294,6 +309,7 @@ namespace GartaLin.Tests
 			var blink = GameObject.Find("ui-blink").GetComponent<Image>();
 			Assert.Equal(Mathf.Sin(Time.realtimeSinceStartup + 1f) / 2f + 0.5f, blink.color.a, 3);
 			Assert.True(GameObject.Find("ui-highlight").GetComponent<Image>().material.GetFloat("_HighlightVisibility") > 0f);
+			Assert.NotNull(GameObject.Find("ui-file-sprite").GetComponent<Image>().sprite);
 
 			GameObject.Find("scenery").GetComponentInChildren<NightEntity>().Setup2();
 			GameObject.Find("darkness").GetComponent<DarknessEntity>().Hide();

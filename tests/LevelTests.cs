@@ -174,6 +174,21 @@ namespace GartaLin.Tests
 		}
 
 		[Fact]
+		public void A10_TheLevelsAmbientLoopPlaysFromTheStartAndABackgroundSoundNowAndThen()
+		{
+			StartLevel();
+			var sound = GameObject.Find("SoundManager");
+			Assert.Contains(sound.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.loop && s.clip.name == "ambient_village");
+			bool played = false;
+			for (float t = 0; t < 21f && !played; t += 0.25f)
+			{
+				EngineLoop.Run(0.25f);
+				played = sound.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && (s.clip.name == "birds" || s.clip.name == "wind"));
+			}
+			Assert.True(played);
+		}
+
+		[Fact]
 		public void ClicksReachTheMapObjectUnderTheMouseOrItsProxyOwnerUnlessAWindowIsOpen()
 		{
 			StartLevel();

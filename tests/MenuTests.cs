@@ -191,8 +191,10 @@ namespace GartaLin.Tests
 			Assert.Equal("map", Application.loadedLevelName);
 			BackToMenu();
 			Click("credits");
-			Assert.Equal("titles", Application.loadedLevelName);
-			BackToMenu();
+			Assert.Equal("Kids of Hellas", TextOf("titles").Split('\n')[0]);
+			Input.PressKey(KeyCode.Escape);
+			EngineLoop.Run(0.5f);
+			Assert.Equal("mainmenu", Application.loadedLevelName);
 			Click("exit");
 			Click("prompt-ok");
 			Assert.True(EngineLoop.QuitRequested);

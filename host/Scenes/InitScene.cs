@@ -15,7 +15,7 @@ namespace GartaLin.Host.Scenes
 			"assign", "test", "bonus_activate", "bonus_ready", "building_upgrade", "complete_puzzle", "explosion_3",
 			"fear_worker", "fish_splash", "footsteps", "game_complete", "impossible_task", "job_done", "parachute",
 			"put_resource", "radio_tower_ready", "spell_star_collected", "spell_star_whoosh", "star_gone", "star_show",
-			"take_puzzle", "track_win",
+			"take_puzzle", "track_win", "ambient_village", "birds", "wind",
 		};
 
 		public static void Build()

@@ -51,8 +51,20 @@ namespace GartaLin.Host.Scenes
 			Point(path, "point-alchemy", new Vector3(3.3f, -0.5f, 0f), path.transform.Find("point2").GetComponent<PathPoint>());
 			Point(path, "point-catcher", new Vector3(-5f, -0.2f, 0f), main);
 			Point(path, "point-ruins", new Vector3(5f, -0.5f, 0f), path.transform.Find("point-rock").GetComponent<PathPoint>());
+			// A fallen tree lies on the only way to a berry bush in the corner: the bush is out of reach until the tree
+			// is cleared, which shakes the camera.
+			var fallen = SceneKit.Place<ResourceMapEntity>(root, "fallentree", -5f, -2.5f, "logs");
+			fallen.fxFinished = "fx-barrier-big-fin";
+			SceneKit.Place<ResourceRestoreable>(root, "bush2", -5f, -4.6f, "bare", "flowers", "berries").id = "bush";
+			Level0Buildings.Point(path, "point-fallentree", fallen.transform.position, "point-main").objectLinks.Add(fallen.gameObject);
+			Level0Buildings.Point(path, "point-bush2", new Vector3(-5f, -4f, 0f), "point-fallentree");
 
 			Scenery(root, canvas);
+			// The level's sounds: the village's loop from the start, and now and then one of the map's background sounds.
+			SceneKit.Child<BackgroundPlayerService>(kernel, "BackgroundPlayerService");
+			SceneKit.Child<AmbientSound>(root, "ambient").soundKey = "ambient_village";
+			SceneKit.Child<BackgroundAudio>(root, "sound-birds").audioName = "birds";
+			SceneKit.Child<BackgroundAudio>(root, "sound-wind").audioName = "wind";
 			// The win sequence's fireworks (LevelRuleController finds and plays them): scene objects, not FXService's.
 			foreach (var name in new[] { "fx-fireworks-win", "fx-fireworks-lose" })
 				SceneKit.Child<ParticleSystem>(root, name);
@@ -95,6 +107,7 @@ namespace GartaLin.Host.Scenes
 
 			var fx = SceneKit.Child<FXService>(kernel, "FXService");
 			fx.originals = Effects.Select(Effect<FXEntity>).Concat(new[] { Effect<FXLightblink>("fx-lightblink") }).ToArray();
+			fx.originals.Single(f => f.name == "fx-barrier-big-fin").shakeCamera = true;
 
 			var floats = SceneKit.Child(canvas, "floats");
 			var resources = SceneKit.Child<FloatResourceVisualizer>(kernel, "FloatResourceVisualizer");
@@ -207,7 +220,7 @@ namespace GartaLin.Host.Scenes
 			highlight.material = new Material(Shader.Find("UI/Highlight")); // the shine that sweeps over it
 			highlight.material.SetTexture("_HighlightTexture", new Texture2D(1, 1));
 			highlight.gameObject.AddComponent<UIHighlightOnStart>().Timeout = 1f;
-			SceneKit.Child<Image>(decor, "ui-file-sprite").gameObject.AddComponent<UIFileSprite>().path = "splash/logo.png";
+			SceneKit.Child<Image>(decor, "ui-file-sprite").gameObject.AddComponent<UIFileSprite>().path = "splash/1.png";
 			var info = Inactive(decor, "ui-info");
 			info.AddComponent<Image>();
 			var infoHint = info.AddComponent<UIHintable>();

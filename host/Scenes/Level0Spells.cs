@@ -22,6 +22,7 @@ namespace GartaLin.Host.Scenes
 
 			var shrine = SceneKit.Place<SpellRestoreEntity>(root, "shrine", -6.5f, -3f, "broken", "repaired");
 			shrine.spellStarPrefab = EngineLoop.CreateAsset(SpellStar);
+			shrine.fxFinished = "fx-lightblink"; // a flash of light when it is repaired
 			var fish = SceneKit.Place<GoldFishEntity>(root, "goldfish", -6.5f, 3.5f, "open", "closed");
 			fish.openState = fish.transform.Find("open").gameObject;
 			fish.closeState = fish.transform.Find("closed").gameObject;

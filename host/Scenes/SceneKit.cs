@@ -16,6 +16,7 @@ namespace GartaLin.Host.Scenes
 			EngineLoop.RegisterScene("mainmenu", MainMenuScene.Build);
 			EngineLoop.RegisterScene("map", MapScene.Build); ComicsScene.Register(); EngineLoop.RegisterScene("castle", CastleScene.Build); EngineLoop.RegisterScene("leaderboards", LeaderboardsScene.Build); EngineLoop.RegisterScene("puzzle_0", PuzzleScene.Build);
 			EngineLoop.RegisterScene("level0", Level0Scene.Build);
+			EngineLoop.RegisterScene("titles", TitlesScene.Build);
 			Level0Buildings.Register();
 			// The custom cursor's textures (CustomCursorComponent, OptionsManager.SystemCursor).
 			EngineLoop.RegisterResource("Cursor/mouse_cursor", () => new Texture2D(32, 32));

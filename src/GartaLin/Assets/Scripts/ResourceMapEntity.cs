@@ -163,6 +163,8 @@ namespace GartaLin.Classes
                     Publish(new HideHintCmd() { target = this });
                     Publish(new HideOutlineHintCmd() { target = this });
                 }
+                else
+                    Publish(new ShowTaskMarkerErrorCmd() { target = this });
             }
             else if (!isEnabled && eventOnDisabled)
             {
@@ -272,6 +274,9 @@ namespace GartaLin.Classes
         {
             Publish(new PushScoreCmd() { score = score });
             Publish(new GoalEventCmd() { ev = "TASK_FINISHED", data = new object[] { guid } });
+
+            if (score > 0)
+                Publish(new ShowFloatText() { text = "+" + score, position = GetFXPosition() });
 
             if (stars > 0)
                 Publish(new ThrowStarsCmd() { position = GetFXPosition(), count = stars });

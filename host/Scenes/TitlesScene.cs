@@ -1,0 +1,17 @@
+using GartaLin.Classes;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace GartaLin.Host.Scenes
+{
+	// "titles", the credits that the main menu opens: TitlesController on the text it fills.
+	public static class TitlesScene
+	{
+		public static void Build()
+		{
+			var canvas = new GameObject("Canvas");
+			canvas.AddComponent<Canvas>();
+			SceneKit.Child<Text>(canvas, "titles").gameObject.AddComponent<TitlesController>();
+		}
+	}
+}
