@@ -174,6 +174,7 @@ namespace GartaLin.Tests
 			Assert.True(!elder.isEnabled && elder.gameObject.activeSelf);
 			Assert.Equal(2, attention);
 			Assert.Equal(5, elder.GetRequire().Single().Count);
+			Assert.Equal(4, trader.GetRequire().Single().Count);
 			Assert.Contains(goals, g => g.ev == "TASK_FINISHED" && (string)g.data[0] == elder.guid);
 		}
 

@@ -109,7 +109,7 @@ namespace GartaLin.Tests
 		}
 
 		[Fact]
-		public void D6_ABuiltStorageRaisesTheCap()
+		public void D6_ABuiltStorageRaisesTheCapAtEachOfItsThreeLevels()
 		{
 			StartLevel();
 			Give(new Resource(Resource.eType.FOOD, 30), new Resource(Resource.eType.MATERIALS, 2));
@@ -119,6 +119,18 @@ namespace GartaLin.Tests
 			Assert.Equal(1, Map<StorageBuilding>("storage").level);
 			Give(new Resource(Resource.eType.FOOD, 30));
 			Assert.Equal(20, Count(Resource.eType.FOOD));
+
+			// Levels 2 and 3 cost 4 and 6 materials; the third is the last.
+			Give(new Resource(Resource.eType.MATERIALS, 10));
+			Click("storage");
+			EngineLoop.Run(3.5f);
+			Click("storage");
+			EngineLoop.Run(3.5f);
+			Assert.Equal(3, Map<StorageBuilding>("storage").level);
+			Assert.Equal(0, Count(Resource.eType.MATERIALS));
+			Assert.False(Map<StorageBuilding>("storage").IsWorkAvailable());
+			Give(new Resource(Resource.eType.FOOD, 30));
+			Assert.Equal(40, Count(Resource.eType.FOOD));
 		}
 
 		[Fact]

@@ -103,7 +103,7 @@ namespace GartaLin.Tests
 		}
 
 		[Fact]
-		public void F1_RunFastWorkFastAndBonusWorkerLastTheirConfiguredTime()
+		public void F1_TheTimedSpellsLastTheirConfiguredTime()
 		{
 			StartLevel();
 			var spells = Service<SpellService>();
@@ -113,11 +113,16 @@ namespace GartaLin.Tests
 			spells.StartSpell(eSpellType.RUN_FAST);
 			spells.StartSpell(eSpellType.WORK_FAST);
 			spells.StartSpell(eSpellType.BONUS_WORKER);
+			var others = new[] { eSpellType.BAG_BONUS, eSpellType.INSTANT_RESTORE, eSpellType.FAST_RESOURCES_OUTPUT };
+			foreach (var spell in others)
+				spells.StartSpell(spell);
 			EngineLoop.Run(1f);
 			Assert.Equal(run * 1.5f, worker.GetRunSpeed());
 			Assert.Equal(2f, worker.GetInteractionSpeed());
 			Assert.True(Service<WorkerManager>().GetAllWorkers().Count() > workers);
-			EngineLoop.Run(10f);
+			EngineLoop.Run(5f);
+			Assert.All(others, s => Assert.True(spells.IsSpellRunning(s)));
+			EngineLoop.Run(5f);
 			Assert.Equal(run, worker.GetRunSpeed());
 			Assert.True(spells.IsSpellRunning(eSpellType.BONUS_WORKER));
 			EngineLoop.Run(6f);
