@@ -111,6 +111,7 @@ namespace GartaLin.Tests
 			RunUntil(() => Kernel<ResourceManager>().GetCount(Resource.eType.GOLD) == 1);
 			Assert.True(trader.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("trade"));
 			Assert.True(trader.isEnabled && trader.gameObject.activeSelf);
+			Assert.Equal(4, trader.GetRequire().Single().Count);
 		}
 
 		[Fact]

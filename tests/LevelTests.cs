@@ -142,15 +142,22 @@ namespace GartaLin.Tests
 		{
 			StartLevel();
 			var time = Service<LevelTimeService>();
+			// The workers' animators stop while a window is open (the start panel was the last).
+			var worker = Service<WorkerManager>().GetAllWorkers().First(w => w.workerType == WorkerEntity.eWorkerType.WORKER).animator;
+			Assert.Equal(1f, worker.speed);
 			Input.PressKey(KeyCode.Escape);
 			EngineLoop.Run(5f);
 			Assert.True(Active("ui-pause-panel"));
 			Assert.True(Camera.main.GetComponent<Blur>().enabled);
 			Assert.False(Active("goals-panel"));
 			Assert.Equal(0, time.GetLevelTime());
+			Click("pause-options");
+			Click("discard");
+			Assert.Equal(0f, worker.speed);
 			Click("pause-continue");
 			Assert.False(Active("ui-pause-panel"));
 			Assert.True(Active("goals-panel"));
+			Assert.Equal(1f, worker.speed);
 
 			Click("ui-menu-button");
 			Click("pause-restart");
@@ -165,6 +172,21 @@ namespace GartaLin.Tests
 			Assert.Equal("map", Application.loadedLevelName);
 			var profile = UserProfileManager.GetInstance().GetCurrentProfile();
 			Assert.True((bool)profile.storage[profile.MODE_PREFIX("level_1_avalible")]);
+		}
+
+		[Fact]
+		public void A10_TheLevelsAmbientLoopPlaysFromTheStartAndABackgroundSoundNowAndThen()
+		{
+			StartLevel();
+			var sound = GameObject.Find("SoundManager");
+			Assert.Contains(sound.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.loop && s.clip.name == "ambient_village");
+			bool played = false;
+			for (float t = 0; t < 21f && !played; t += 0.25f)
+			{
+				EngineLoop.Run(0.25f);
+				played = sound.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && (s.clip.name == "birds" || s.clip.name == "wind"));
+			}
+			Assert.True(played);
 		}
 
 		[Fact]

@@ -110,6 +110,23 @@ namespace GartaLin.Tests
 			Assert.Equal(new[] { "Anna" }, Profiles.profiles.Select(p => p.name));
 			Assert.False(Directory.Exists(UserProfileManager.GetSaveDirectory() + UserProfileManager.GetHash("Bob")));
 			Assert.False(Find("remove-profile").GetComponent<Button>().interactable);
+			Click("select-profile");
+			Assert.Equal("Player: Anna", TextOf("Canvas/menu/profile"));
+		}
+
+		[Fact]
+		public void A3_DeletingTheCurrentProfileSelectsTheFirstWithItsDifficulty()
+		{
+			FirstProfile();
+			Click("profile");
+			Click("new-profile");
+			Create("Bob");
+			Click("hard");
+			Click("profile");
+			Click("remove-profile");
+			Click("prompt-ok");
+			Assert.Equal("Player: Anna", TextOf("Canvas/menu/profile"));
+			Assert.Equal("normal", Find("difficulty").GetComponent<Image>().sprite.name);
 		}
 
 		[Fact]
@@ -174,8 +191,10 @@ namespace GartaLin.Tests
 			Assert.Equal("map", Application.loadedLevelName);
 			BackToMenu();
 			Click("credits");
-			Assert.Equal("titles", Application.loadedLevelName);
-			BackToMenu();
+			Assert.Equal("Kids of Hellas", TextOf("titles").Split('\n')[0]);
+			Input.PressKey(KeyCode.Escape);
+			EngineLoop.Run(0.5f);
+			Assert.Equal("mainmenu", Application.loadedLevelName);
 			Click("exit");
 			Click("prompt-ok");
 			Assert.True(EngineLoop.QuitRequested);
