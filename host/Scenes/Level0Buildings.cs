@@ -13,7 +13,7 @@ namespace GartaLin.Host.Scenes
 	{
 		public static void Build(GameObject root, PathData path)
 		{
-			var kernel = GameObject.Find("kernel");
+			var kernel = GameObject.Find("Kernel");
 			var bars = SceneKit.Child<UpgradeBarService>(kernel, "UpgradeBarService");
 			var bar = SceneKit.Child(bars.gameObject, "upgradebar");
 			bar.AddComponent<RectTransform>();

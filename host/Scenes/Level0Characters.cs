@@ -13,7 +13,7 @@ namespace GartaLin.Host.Scenes
 		// The cutscenes' letterbox bars: every level holds them.
 		public static void Cutscenes()
 		{
-			var kernel = GameObject.Find("kernel");
+			var kernel = GameObject.Find("Kernel");
 			var cutscenes = SceneKit.Child<CutsceneService>(kernel, "CutsceneService");
 			var canvas = GameObject.Find("Canvas");
 			cutscenes.top = Bar(canvas, "cutscene-top", 100f);

@@ -24,7 +24,7 @@ namespace GartaLin.Host.Scenes
 
 		public static void Build(GameObject root, PathData path)
 		{
-			var kernel = GameObject.Find("kernel");
+			var kernel = GameObject.Find("Kernel");
 			var canvas = GameObject.Find("Canvas");
 			Services(kernel, canvas);
 

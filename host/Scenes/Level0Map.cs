@@ -16,7 +16,7 @@ namespace GartaLin.Host.Scenes
 		// the hero's wagon; their doors join the first point of the level's path.
 		public static void Town(GameObject root, PathData path)
 		{
-			var kernel = GameObject.Find("kernel");
+			var kernel = GameObject.Find("Kernel");
 			if (kernel.GetComponentInChildren<TaskService>() == null)
 			{
 				SceneKit.Child<TaskService>(kernel, "TaskService");

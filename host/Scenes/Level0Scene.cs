@@ -30,7 +30,7 @@ namespace GartaLin.Host.Scenes
 			camera.AddComponent<Camera>();
 			camera.AddComponent<Blur>().enabled = false;
 
-			var kernel = new GameObject("kernel");
+			var kernel = new GameObject("Kernel");
 			kernel.AddComponent<uFrameKernel>();
 			SceneKit.Child<PoolService>(kernel, "PoolService").createdGameObjects = new List<GameObject>();
 			SceneKit.Child<InputService>(kernel, "InputService");
@@ -137,8 +137,8 @@ namespace GartaLin.Host.Scenes
 				r.AddComponent<UIHintResources>();
 			}
 
-			// The spell panel on the editor's UICanvas under "Kernel": GoldFishEntity finds its bar by that path.
-			var uiCanvas = Rect(new GameObject("Kernel"), "UICanvas");
+			// The spell panel on the kernel's UICanvas, as in the editor's scene: GoldFishEntity finds its bar by that path.
+			var uiCanvas = Rect(GameObject.Find("Kernel"), "UICanvas");
 			uiCanvas.AddComponent<Canvas>();
 			var spells = Rect(uiCanvas, "ui-spell-panel");
 			var spellPanel = spells.AddComponent<UISpellPanel>();

@@ -12,7 +12,7 @@ namespace GartaLin.Host.Scenes
 	{
 		public static void Build(GameObject root)
 		{
-			var kernel = GameObject.Find("kernel");
+			var kernel = GameObject.Find("Kernel");
 			var dialogues = kernel.GetComponentInChildren<DialogueService>();
 			var tutorials = kernel.GetComponentInChildren<NewTutorialService>();
 			var black = root.GetComponentInChildren<TutorialBlackScreen>();

@@ -33,7 +33,7 @@ namespace GartaLin.Host.Scenes
 		// The star generator and the equipment windows of the HUD: every level holds them.
 		public static void Services()
 		{
-			var kernel = GameObject.Find("kernel");
+			var kernel = GameObject.Find("Kernel");
 			SceneKit.Child<StarGeneratorService>(kernel, "StarGeneratorService").original = EngineLoop.CreateAsset(Star);
 			var canvas = GameObject.Find("Canvas");
 			kernel.GetComponentInChildren<EquipmentService>().unlockedWindow = Unlocked(canvas);

@@ -11,7 +11,7 @@ namespace GartaLin.Host.Scenes
 	{
 		public static void Build(GameObject root, PathData path)
 		{
-			var kernel = GameObject.Find("kernel");
+			var kernel = GameObject.Find("Kernel");
 			var canvas = GameObject.Find("Canvas");
 			var debug = SceneKit.Child<DebugService>(kernel, "DebugService");
 			debug.statusText = SceneKit.Child<Text>(canvas, "debug-status");

@@ -19,7 +19,7 @@ namespace GartaLin.Host.Scenes
 
 		static void Map(GameObject root)
 		{
-			var kernel = GameObject.Find("kernel");
+			var kernel = GameObject.Find("Kernel");
 			var canvas = GameObject.Find("Canvas");
 			var path = Level0Scene.Road(root);
 			Level0Map.Town(root, path);
