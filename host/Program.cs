@@ -179,6 +179,10 @@ namespace GartaLin.Host
 			if (image != null && image.sprite != null && !string.IsNullOrEmpty(image.sprite.name)) line.Append(" <").Append(image.sprite.name).Append('>');
 			if (image != null && image.fillAmount < 1f) line.Append(" fill ").Append(image.fillAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
 			if (image != null && (!image.enabled || image.color.a < 1)) line.Append(image.enabled && image.color.a > 0 ? " (faded)" : " (hidden)");
+			var sprite = go.GetComponent<SpriteRenderer>();
+			if (sprite != null && (!sprite.enabled || sprite.color.a < 1)) line.Append(sprite.enabled && sprite.color.a > 0 ? " (faded)" : " (hidden)");
+			var night = go.GetComponent<GartaLin.Classes.NightEffect>();
+			if (night != null && night.brightness < 1) line.Append(" night ").Append(night.brightness.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
 			var input = go.GetComponent<InputField>();
 			if (input != null) line.Append(" [").Append(input.text).Append(']');
 			var toggle = go.GetComponent<Toggle>();
