@@ -2,7 +2,6 @@ using System;
 
 namespace GartaLin.Services
 {
-    // One finished (or skipped) run of a level, published to ScoreService and kept in the profile.
     [Serializable]
     public class ScoreData
     {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using IniParser.Model;
 
-// One config table (an ini file, or a folder of them merged), read by section and key.
 public class IniDataAcessor
 {
 	// A section may list others in `include = first, second`: the keys it lacks are taken from them.
@@ -21,8 +20,6 @@ public class IniDataAcessor
 		return _data;
 	}
 
-	// Copies into every including section the keys of its included sections that it does not set itself;
-	// repeats until nothing changes, so an included section's own includes come along too.
 	public void ProcessIncludes ()
 	{
 		bool changed = true;

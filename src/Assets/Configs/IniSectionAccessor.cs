@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using GartaLin;
 
-// One section of a config table. A missing section or key gives the default the caller passes.
 public class IniSectionAccessor
 {
 	private IniDataAcessor _data;
@@ -49,7 +48,6 @@ public class IniSectionAccessor
 	}
 
 	// A list: `key = a, b, c`, followed by the numbered keys `key_0`, `key_1`, ... as far as they go.
-	// Never null; empty when the key is missing.
 	public string[] GetStringArray (string key)
 	{
 		var result = new List<string> ();
@@ -68,7 +66,6 @@ public class IniSectionAccessor
 	}
 
 	// Resources as `TYPE:count, TYPE:count` (type names of Resource.eType in any case; a missing count is 1).
-	// New objects on every call: callers change their counts.
 	public Resource[] GetResources (string key)
 	{
 		var result = new List<Resource> ();

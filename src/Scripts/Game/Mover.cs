@@ -5,9 +5,6 @@ using GartaLin.Interfaces;
 
 namespace GartaLin
 {
-	// Walks its object along a path from PathService at the speed of the IMoveableCharacter beside it.
-	// Callers wait for IsHaveTarget() to turn false; points with announced objects (ladders, rafts) get
-	// SendMessage("OnPathCompleted", {"mover", "point"}) when the mover reaches them.
 	public class Mover : MonoBehaviour
 	{
 		public Animator animator;
@@ -70,13 +67,11 @@ namespace GartaLin
 			SetMoving(false);
 		}
 
-		// true while a move is under way, paused or not
 		public bool IsHaveTarget()
 		{
 			return isHaveTarget;
 		}
 
-		// true while the object is really walking
 		public bool IsMoving()
 		{
 			return isMoving;

@@ -4,16 +4,12 @@ using UnityEngine.SceneManagement;
 
 namespace GartaLin.Services
 {
-    // Lives in the `init` scene and outlives every scene after it: loads the config database, selects the language,
-    // loads the profiles and the options, keeps the SoundManager, then opens the main menu.
-    // Every scene change after that goes through LoadScene; level guides are handed out by GetGuide.
     public class PreloaderService : MonoBehaviour
     {
         public static PreloaderService instance;
 
         public string firstScene = "mainmenu";
 
-        // Guide pages of each level (UIGuideWindow), by level number; a level without one has no guide.
         public GuideAsset[] guides = new GuideAsset[0];
 
         public void Awake()
@@ -32,7 +28,6 @@ namespace GartaLin.Services
             UserProfileManager.GetInstance();
         }
 
-        // After every Awake of the scene: the options set the SoundManager's mixers.
         public void Start()
         {
             if (instance != this)
@@ -53,9 +48,7 @@ namespace GartaLin.Services
             LoadScene(name, false);
         }
 
-        // `reset` when leaving a level (or a puzzle, or the leaderboards): what that scene changed in the objects
-        // that stay is put back: normal game speed (bot, debug speed-up), sounds unmuted (pause menu), and its
-        // looping sounds stopped (nothing else would stop them once their owners are gone).
+        // `reset`: what the scene left changed in the objects that stay (speed, mute, looping sounds) is put back.
         public void LoadScene(string name, bool reset)
         {
             if (reset)

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 namespace GartaLin.Services
 {
-    // The hint box on the global map and in the castle: a header and a description shown at a point.
     public class UIMapHint : MonoBehaviour
     {
         public static UIMapHint instance;

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 
 namespace GartaLin.Components
 {
-    // Beside the global map's ScrollRect: scrolls it so that an item of its content sits in the middle of the view
-    // (UIGlobalMapWindow sends "CenterOnItem" with the selected level button).
     public class UIScrollCenter : MonoBehaviour
     {
         public void CenterOnItem(RectTransform item)

@@ -2,7 +2,6 @@ using uFrame.Kernel;
 
 namespace GartaLin
 {
-	// The root of a level scene; its settings say which level the scene plays.
 	public class GameScene : Scene
 	{
 		public GameSceneSettings Settings

@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace GartaLin.Interfaces
 {
-    // Something the hint tooltip (HintService), bars and arrows can be shown for.
     public interface IHintable
     {
         string GetHeader();

@@ -6,7 +6,6 @@ using UnityEngine;
 
 namespace GartaLin.Services
 {
-    // The level's workers: they join with RegisterWorkerCmd and leave with UnRegisterWorkerCmd.
     public class WorkerManager : SystemServiceMonoBehavior
     {
         private List<WorkerEntity> workers = new List<WorkerEntity>();

@@ -4,11 +4,8 @@ using UnityEngine;
 
 namespace GartaLin.Classes
 {
-    // A building that, once built, offers a button (UIAlchemyService): pay its "price" resources and after
-    // "restoretime" seconds it gives its "produce" (config section "<id>__<level>"); then the button comes back.
     public class AlchemyBuilding : BaseBuilding
     {
-        // Translation key of the button header
         public string buttonHeader;
 
         public Sprite icon;
@@ -26,7 +23,6 @@ namespace GartaLin.Classes
                 price = config.GetResources("price") ?? new Resource[0];
         }
 
-        // Once the config (the price) is read
         public override void OnSceneLoaded()
         {
             base.OnSceneLoaded();

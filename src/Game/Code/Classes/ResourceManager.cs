@@ -10,15 +10,10 @@ using UnityEngine;
 
 namespace GartaLin.Classes
 {
-    // The level's stock of resources and their common cap. The level config (levelbalance [level_N]) gives the start:
-    // "resources" (e.g. "FOOD:5, GOLD:2") and "maxresources" (the cap; 0 or none = no cap), which storages raise
-    // (AddMaxResourcesCmd). Push/PopResourcesCmd change the stock; every change is published as EventResourcesChanged.
     public class ResourceManager : SystemServiceMonoBehavior
     {
-        // What a SECRET resource may turn out to be
         private static readonly Resource.eType[] c_secret_types = { Resource.eType.FOOD, Resource.eType.MATERIALS, Resource.eType.GOLD };
 
-        // SetMax without a cap
         private const int c_max_without_cap = 99;
 
         [Inject]
@@ -131,7 +126,6 @@ namespace GartaLin.Classes
             return list.Where(x => GetCount(x.Type) < x.Count).Select(x => x.Clone()).ToArray();
         }
 
-        // Share of the cap (0 without a cap)
         public float GetResourceAmount(Resource.eType type)
         {
             var max = GetMax();
@@ -144,7 +138,6 @@ namespace GartaLin.Classes
             return max > 0 && GetCount(type) >= max;
         }
 
-        // Cheat: every resource to the cap
         public void SetMax()
         {
             var max = GetMax() > 0 ? GetMax() : c_max_without_cap;
@@ -154,7 +147,6 @@ namespace GartaLin.Classes
             }
         }
 
-        // A SECRET resource turns into a basic one, the scarcer the likelier
         public Resource.eType GetSecretResourceType()
         {
             var priorities = c_secret_types.Select(x => 1f / (1 + GetCount(x))).ToArray();

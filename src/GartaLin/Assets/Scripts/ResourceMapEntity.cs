@@ -8,25 +8,10 @@ using UnityEngine;
 
 namespace GartaLin.Classes
 {
-    // A clickable map object that workers are ordered to work on: a click orders a task through TaskService,
-    // a right click cancels it, hover shows the hint and the outline, task status shows the marker and the time bar,
-    // a finished task gives score, goal event and FX and removes the object from the path and the map.
-    //
-    // Config: table GetTableKey() ("balance"), section GetConfigKey() ("<id>__<level>"), keys:
-    //   header, description   translation keys (default "<id>.header", "<id>.description")
-    //   require, produce      resources ("FOOD:2, GOLD:1")
-    //   score, stars          points and spell stars thrown when the task is finished
-    //   restoretime           seconds (used by the restoring subclasses)
-    //   workers, workertype   how many workers of which WorkerEntity.eWorkerType (1, WORKER)
-    //   interactcount         seconds of work (1)
-    //   interactaction        worker animator "action_idx" (0)
-    //   interactsound, interactsoundmode   sound played while working and its eSoundMode (ONE_SHOT)
-    //   hinttype, hintscale   outline hint size (eHintType) and scale (1)
     public class ResourceMapEntity : MapEntity, ITaskTarget, IHintable, IOutlineHintable
     {
         public bool isEnabled = true;
 
-        // Clicks while disabled are sent as "OnInputDownDisabled" (DisableNotification)
         public bool eventOnDisabled;
 
         public bool deactivateOnFinished = true;
@@ -39,7 +24,6 @@ namespace GartaLin.Classes
 
         public eHintType hintType = eHintType.SMALL;
 
-        // Offsets from the position: hint, task marker and bars above the object; FX on it
         [HideInInspector]
         public Vector3 hintPoint = Vector3.up;
 
@@ -129,8 +113,6 @@ namespace GartaLin.Classes
             return taskService;
         }
 
-        // Input
-
         public override void OnInputEnter()
         {
             base.OnInputEnter();
@@ -178,7 +160,6 @@ namespace GartaLin.Classes
             Publish(new CancelTaskCmd() { taskTarget = this });
         }
 
-        // Refresh the hint when the object is under the mouse (its state changed)
         public void CheckInputEnter()
         {
             if (!uFrameKernel.IsKernelLoaded)
@@ -196,8 +177,6 @@ namespace GartaLin.Classes
         {
             return true;
         }
-
-        // Task
 
         public virtual bool IsWorkAvailable()
         {
@@ -264,7 +243,6 @@ namespace GartaLin.Classes
             Publish(new UpdateTimebarProgressCmd() { target = this, progress = progress });
         }
 
-        // The object shakes under the worker's blows
         public void OnWorkerAnimatorEvent(string ev)
         {
             iTween.PunchScale(gameObject, iTween.Hash("amount", Vector3.one * 0.05f));
@@ -297,7 +275,6 @@ namespace GartaLin.Classes
             }
         }
 
-        // Finish the task without a worker
         public void SimulateTaskComplete()
         {
             OnTaskStatus(Task.eTaskStatus.FINISHED);
@@ -356,8 +333,6 @@ namespace GartaLin.Classes
         {
             return interactSoundMode;
         }
-
-        // Hint
 
         public virtual string GetHeader()
         {
@@ -425,8 +400,6 @@ namespace GartaLin.Classes
                 return eAvailableStatus.UNAVAILABLE;
             return GetTaskService().GetAvailableStatus(this);
         }
-
-        // Positions
 
         public Vector3 GetHintPosition()
         {

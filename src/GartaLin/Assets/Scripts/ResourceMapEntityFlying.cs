@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace GartaLin.Classes
 {
-    // A map object that hovers: its children bob up and down over its place until it is taken.
     public class ResourceMapEntityFlying : ResourceMapEntity
     {
         private const float c_fly_height = 0.1f;

@@ -3,8 +3,6 @@ using UniRx;
 
 namespace GartaLin.Classes
 {
-    // A map object worked on in steps: each finished task raises the level and shows the child state of that level
-    // (config section "<id>__<level>"); the object is finished when no next state is left. It stays on the map by default.
     public class ResourceRepairable : ResourceMapEntity
     {
         public int level;
@@ -81,7 +79,6 @@ namespace GartaLin.Classes
             CheckInputEnter();
         }
 
-        // Broken back one step (CharacterBreakAndRun)
         public void LevelDown()
         {
             if (level <= 0)

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 
 namespace GartaLin.Classes
 {
-    // The credits ("titles" scene): the language's titles text; a click or Escape goes back to the main menu.
     public class TitlesController : MonoBehaviour
     {
         public void Start()

@@ -4,7 +4,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 namespace GartaLin.Classes
 {
-    // Saves and reads objects as BinaryFormatter files (profiles, settings, debug records).
     public static class BinarySerializer
     {
         public static void Serialize(string path, object obj)
@@ -27,7 +26,6 @@ namespace GartaLin.Classes
             }
         }
 
-        // True when the file exists and reads back as an object.
         public static bool CheckDeserialize(string path)
         {
             if (!File.Exists(path))

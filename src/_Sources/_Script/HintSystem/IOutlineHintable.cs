@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace GartaLin.Classes
 {
-    // Something OutlineHintService draws an outline under (OutlineHintEntity); the implementer is a MonoBehaviour.
     public interface IOutlineHintable
     {
         eHintType GetHintType();

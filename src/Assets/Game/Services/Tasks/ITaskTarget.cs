@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace GartaLin
 {
-    // A map object that workers can be ordered to work on (TaskService, Task, WorkerEntity, markers and bars).
     public interface ITaskTarget
     {
         GameObject GetGameObject();
@@ -38,10 +37,8 @@ namespace GartaLin
 
         void SetupTask(Brain brain);
 
-        // Interaction time in seconds
         float GetInteractCount();
 
-        // Worker animator "action_idx"
         float GetInteractAction();
 
         string GetInteractSoundKey();

@@ -1,6 +1,5 @@
 namespace GartaLin.Services
 {
-    // Closes the tutorial's overlay hole.
     public class HideHoleCmd
     {
     }

@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace GartaLin.Services
 {
-    // Opens the tutorial's dark overlay around obj, or around position when obj is null.
     public class ShowHoleCmd
     {
         public GameObject obj;

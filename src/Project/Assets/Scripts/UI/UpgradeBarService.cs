@@ -7,7 +7,6 @@ using UniRx;
 
 namespace GartaLin.Services
 {
-    // Shows an UpgradeBarEntity over a building while it is being upgraded (BaseBuilding: Show/Progress/HideUpgradeBarCmd).
     public class UpgradeBarService : SystemServiceMonoBehavior
     {
         [Inject]

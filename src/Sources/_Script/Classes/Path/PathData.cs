@@ -3,8 +3,6 @@ using UnityEngine;
 
 namespace GartaLin
 {
-    // The level's walk graph: the PathPoints below this object. PathService asks it for paths
-    // from an object (or a position) to an object, an object's slot, or a position.
     public class PathData : MonoBehaviour
     {
         public GartaLin.Classes.Path.Path SearchPathGameObject(GameObject from, GameObject to)
@@ -17,7 +15,6 @@ namespace GartaLin
             return BuildPath(from, to, slot, false);
         }
 
-        // from/to: a GameObject (or a component of it) or a Vector3
         public GartaLin.Classes.Path.Path SearchPath(object from, object to)
         {
             return BuildPath(from, to, 0, false);
@@ -28,7 +25,6 @@ namespace GartaLin
             return IsFree(BuildPath(from, to, 0, false));
         }
 
-        // Like CheckPathGameObject, but the point the target stands on counts too
         public bool CheckPathGameObjectInclusive(GameObject from, GameObject to)
         {
             return IsFree(BuildPath(from, to, 0, true));

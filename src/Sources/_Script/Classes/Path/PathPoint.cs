@@ -3,19 +3,15 @@ using UnityEngine;
 
 namespace GartaLin
 {
-    // A waypoint of the level's walk graph (PathData holds them as its children).
     public class PathPoint : MonoBehaviour
     {
-        // Points that can be walked to from this one (links count both ways).
         public List<PathPoint> links = new List<PathPoint>();
 
-        // Objects standing on this point: they block the way through it until they are removed.
         public List<GameObject> objectLinks = new List<GameObject>();
 
         // Objects told by a passing Mover that it reached this point ("OnPathCompleted"): ladders, rafts.
         public List<GameObject> announcedObjects = new List<GameObject>();
 
-        // The dog may wander to this point.
         public bool isDogPoint;
 
         public int GetObjectCount()

@@ -2,8 +2,6 @@ using UnityEngine;
 
 namespace GartaLin.Classes
 {
-    // Moves its object in a straight line to a target's entry point for a slot (TestVagon); z stays the object's depth,
-    // which a MapEntity sets from y each frame.
     public class Mover3D : MonoBehaviour
     {
         public float speed = 1f;

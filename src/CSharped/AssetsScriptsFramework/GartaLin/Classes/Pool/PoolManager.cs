@@ -4,8 +4,6 @@ using UnityEngine;
 
 namespace GartaLin.Classes.Pool
 {
-    // Pools of copies, one for each registered original, keyed by the original's pool name.
-    // `populate` makes a copy of an original; `destroy` gets rid of a copy when the pools are cleared.
     public class PoolManager<T> where T : class, IPoolable
     {
         public class Pooler
@@ -20,7 +18,6 @@ namespace GartaLin.Classes.Pool
                 this.original = original;
             }
 
-            // Makes `count` copies ahead of time, released and waiting.
             public Pooler Warmup(int count)
             {
                 for (int i = 0; i < count; i++)
@@ -61,7 +58,6 @@ namespace GartaLin.Classes.Pool
             return pools.ContainsKey(name);
         }
 
-        // A free copy from the pool `name`, or a new one when all are out.
         public T Fetch(string name)
         {
             Pooler pooler;
@@ -76,7 +72,6 @@ namespace GartaLin.Classes.Pool
             return item;
         }
 
-        // Puts a fetched copy back into its pool.
         public void Release(T item)
         {
             Pooler pooler;
@@ -88,7 +83,6 @@ namespace GartaLin.Classes.Pool
                 pooler.free.Push(item);
         }
 
-        // Forgets every pool and destroys every copy that still exists.
         public void Clear()
         {
             foreach (T item in created)

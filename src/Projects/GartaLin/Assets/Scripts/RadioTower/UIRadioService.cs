@@ -6,7 +6,6 @@ using UniRx;
 
 namespace GartaLin.Services
 {
-    // Shows the radio tower's resource buttons (UIRadioEntity) over it while it waits for the player's choice.
     public class UIRadioService : SystemServiceMonoBehavior
     {
         [Inject]

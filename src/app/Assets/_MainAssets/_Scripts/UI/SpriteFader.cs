@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace GartaLin.Components
 {
-    // Fades the SpriteRenderer beside it to the alpha given by SendMessage("Fade", alpha).
     public class SpriteFader : MonoBehaviour
     {
         public float duration = 0.3f;

@@ -1,6 +1,5 @@
 namespace GartaLin.Services
 {
-    // Spells a level offers (levelbalance `baffs` names them in any case); the _CE kinds act like their plain ones.
     public enum eSpellType
     {
         FREEZE_TIME,
