@@ -1,8 +1,6 @@
 using GartaLin.Components;
-using GartaLin.Services;
 using uFrame.Kernel;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace GartaLin.Host.Scenes
@@ -18,19 +16,14 @@ namespace GartaLin.Host.Scenes
 
 		public static void Build()
 		{
-			new GameObject("EventSystem").AddComponent<EventSystem>();
-			var camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			camera.AddComponent<Camera>();
-			camera.AddComponent<CastleCamera>();
+			SceneKit.MainCamera(eventSystem: true).AddComponent<CastleCamera>();
 			new GameObject("UI Camera").AddComponent<Camera>();
 			var kernel = new GameObject("Kernel");
 			SceneKit.Child<InputService>(kernel, "InputService");
 			kernel.AddComponent<uFrameKernel>();
 
 			var world = new GameObject("castle-world");
-			var canvas = new GameObject("Canvas");
-			canvas.AddComponent<Canvas>();
+			var canvas = SceneKit.Canvas();
 			var root = SceneKit.Child(canvas, "castle");
 			var items = SceneKit.Child(root, "items").AddComponent<RectTransform>();
 			for (int i = 0; i < Items.Length; i++)
@@ -57,7 +50,7 @@ namespace GartaLin.Host.Scenes
 			SceneKit.Button(castle.welcome, "welcome-close", castle.HideWelcome, "ui.common.ok");
 			SceneKit.Button(root, "map", castle.Map, "ui.castle.map");
 
-			var prompt = SceneKit.Window(canvas, "prompt-window", out var window);
+			var prompt = SceneKit.Window(canvas, "prompt-window", null, out var window);
 			SceneKit.ListText(window);
 			SceneKit.Child<Text>(SceneKit.Child(window, "StarsRest"), "Text");
 			var promptWindow = prompt.AddComponent<UIPromptWindow>();

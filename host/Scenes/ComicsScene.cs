@@ -24,8 +24,7 @@ namespace GartaLin.Host.Scenes
 
 		static void Switcher(string name, string nextScene)
 		{
-			var canvas = new GameObject("Canvas");
-			canvas.AddComponent<Canvas>();
+			var canvas = SceneKit.Canvas();
 			var comics = SceneKit.Child(canvas, "comics");
 			var texts = new string[Slides];
 			// Each slide is an animation; ComicsSwitcher finds the Animators below it. Half-way, its clip's event
@@ -47,8 +46,7 @@ namespace GartaLin.Host.Scenes
 
 		static void Player(string name)
 		{
-			var canvas = new GameObject("Canvas");
-			canvas.AddComponent<Canvas>();
+			var canvas = SceneKit.Canvas();
 			var player = SceneKit.Child(canvas, "comics").AddComponent<ComicsPlayer>();
 			player.nextScene = UIGlobalMapWindow.GetMapScene();
 			player.sprites = new Sprite[Slides];

@@ -10,8 +10,7 @@ namespace GartaLin.Host.Scenes
 	{
 		public static void Build()
 		{
-			var canvas = new GameObject("Canvas");
-			canvas.AddComponent<Canvas>();
+			var canvas = SceneKit.Canvas();
 			var root = SceneKit.Child(canvas, "leaderboard");
 			var board = root.AddComponent<UILeaderboardWindow>();
 			board.boardHeader = SceneKit.Child<Text>(root, "header");

@@ -2,7 +2,6 @@ using System.Linq;
 using GartaLin.Classes;
 using GartaLin.Services;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace GartaLin.Host.Scenes
 {
@@ -14,14 +13,9 @@ namespace GartaLin.Host.Scenes
 		public static void Build(GameObject root, PathData path)
 		{
 			var kernel = GameObject.Find("Kernel");
-			var bars = SceneKit.Child<UpgradeBarService>(kernel, "UpgradeBarService");
-			var bar = SceneKit.Child(bars.gameObject, "upgradebar");
-			bar.AddComponent<RectTransform>();
-			SceneKit.Child<Image>(bar, "fill");
-			bars.original = bar.AddComponent<UpgradeBarEntity>();
+			UpgradeBars(kernel, null);
 			var radio = SceneKit.Child<UIRadioService>(kernel, "UIRadioService");
-			var ui = SceneKit.Child(radio.gameObject, "ui-radio");
-			ui.AddComponent<RectTransform>();
+			var ui = SceneKit.Rect(radio.gameObject, "ui-radio");
 			ui.SetActive(false); // a prefab: its pooled copies wake when fetched
 			radio.original = ui.AddComponent<UIRadioEntity>();
 			radio.original.foodButton = SceneKit.Button(ui, "radio-food", null, "ui.radio.food");
@@ -43,8 +37,8 @@ namespace GartaLin.Host.Scenes
 			well.tag = "Well";
 			well.guid = "well";
 
-			Point(path, "point-tower", new Vector3(3f, -3.8f, 0f), "point2");
-			Point(path, "point-well", new Vector3(6.2f, -3.5f, 0f), "point-tower");
+			SceneKit.Point(path, "point-tower", 3f, -3.8f, "point2");
+			SceneKit.Point(path, "point-well", 6.2f, -3.5f, "point-tower");
 		}
 
 		// The resource piles that buildings drop (MineProducingBuilding, Foundation): "SimpleResources/<type>[_middle|_big|_very_big]".
@@ -58,13 +52,11 @@ namespace GartaLin.Host.Scenes
 				}
 		}
 
-		// A path point joined to a point of the level's path by name.
-		public static PathPoint Point(PathData path, string name, Vector3 position, string link)
+		// The upgrade bars' service and the bar it copies (under the service, or under the given parent).
+		public static void UpgradeBars(GameObject kernel, GameObject parent)
 		{
-			var point = SceneKit.Child<PathPoint>(path.gameObject, name);
-			point.transform.position = position;
-			point.links.Add(path.transform.Find(link).GetComponent<PathPoint>());
-			return point;
+			var bars = SceneKit.Child<UpgradeBarService>(kernel, "UpgradeBarService");
+			bars.original = SceneKit.Bar<UpgradeBarEntity>(parent ?? bars.gameObject, "upgradebar");
 		}
 	}
 }

@@ -30,7 +30,7 @@ namespace GartaLin.Host.Scenes
 			// Later than the first minutes of play: he comes when the player has something to lose.
 			thief.minCheckTimeout = 40f;
 			thief.maxCheckTimeout = 60f;
-			Point(path, "point-thief", -2.8f, -3.9f, path.GetComponentsInChildren<PathPoint>()[0]);
+			SceneKit.Point(path, "point-thief", -2.8f, -3.9f, "point0");
 
 			var trader = SceneKit.Place<TraderEntity>(root, "trader", -2f, 2.8f);
 			trader.gameObject.AddComponent<Animator>();
@@ -41,7 +41,7 @@ namespace GartaLin.Host.Scenes
 			trader.flagComponent.resourceSprites = new[] { SceneKit.Sprite("flag_food"), SceneKit.Sprite("flag_materials"), SceneKit.Sprite("flag_gold") };
 			trader.flagComponent.smallFlag = Flag(flags, "small-flag", "requare_0", "produce_0");
 			trader.flagComponent.bigFlag = Flag(flags, "big-flag", "requare_0", "requare_1", "produce_0");
-			Point(path, "point-trader", -2.6f, 2.6f, path.transform.Find("point-hut").GetComponent<PathPoint>());
+			SceneKit.Point(path, "point-trader", -2.6f, 2.6f, "point-hut");
 
 			var game = SceneKit.Place<Cutscene03>(root, "shellgame", 4f, 2.8f);
 			game.gameObject.AddComponent<Animator>();
@@ -52,7 +52,7 @@ namespace GartaLin.Host.Scenes
 			game.leftCupThrow = Hidden(root, "cup-left-thrown", game.leftCup);
 			game.rightCupThrow = Hidden(root, "cup-right-thrown", game.rightCup);
 			game.gold = Hidden(root, "shellgame-gold", game.gameObject);
-			Point(path, "point-shellgame", 4f, 2f, path.transform.Find("point-storage").GetComponent<PathPoint>());
+			SceneKit.Point(path, "point-shellgame", 4f, 2f, "point-storage");
 		}
 
 		static GameObject Bar(GameObject canvas, string name, float y)
@@ -100,13 +100,6 @@ namespace GartaLin.Host.Scenes
 			foreach (var icon in icons)
 				SceneKit.Child<SpriteRenderer>(flag, icon);
 			return flag;
-		}
-
-		static void Point(PathData path, string name, float x, float y, PathPoint link)
-		{
-			var point = SceneKit.Child<PathPoint>(path.gameObject, name);
-			point.transform.position = new Vector3(x, y, 0f);
-			point.links.Add(link);
 		}
 	}
 }

@@ -34,7 +34,6 @@ namespace GartaLin.Host.Scenes
 			alchemy.icon = SceneKit.Sprite("alchemy_icon");
 			var catcher = SceneKit.Place<CatcherEntity>(root, "catcher", -5.5f, 0.5f, "empty", "full");
 			catcher.uiStates = new[] { SceneKit.Sprite("catcher_empty"), SceneKit.Sprite("catcher_full") };
-			var main = path.transform.Find("point-main").GetComponent<PathPoint>();
 			alchemy.gameObject.AddComponent<Highlighter>();
 			alchemy.gameObject.AddComponent<AccidentallyHighlight>();
 			// Ruins that can't be worked on: a click says why in red, and points at the alchemist's hut.
@@ -47,16 +46,16 @@ namespace GartaLin.Host.Scenes
 			var notification = ruins.gameObject.AddComponent<DisableNotification>();
 			notification.target = alchemy.gameObject;
 			notification.hintText = "game.message.ruins";
-			Point(path, "point-alchemy", new Vector3(3.3f, -0.5f, 0f), path.transform.Find("point2").GetComponent<PathPoint>());
-			Point(path, "point-catcher", new Vector3(-5f, -0.2f, 0f), main);
-			Point(path, "point-ruins", new Vector3(5f, -0.5f, 0f), path.transform.Find("point-rock").GetComponent<PathPoint>());
+			SceneKit.Point(path, "point-alchemy", 3.3f, -0.5f, "point2");
+			SceneKit.Point(path, "point-catcher", -5f, -0.2f, "point-main");
+			SceneKit.Point(path, "point-ruins", 5f, -0.5f, "point-rock");
 			// A fallen tree lies on the only way to a berry bush in the corner: the bush is out of reach until the tree
 			// is cleared, which shakes the camera.
 			var fallen = SceneKit.Place<ResourceMapEntity>(root, "fallentree", -5f, -2.5f, "logs");
 			fallen.fxFinished = "fx-barrier-big-fin";
 			SceneKit.Place<ResourceRestoreable>(root, "bush2", -5f, -4.6f, "bare", "flowers", "berries").id = "bush";
-			Level0Buildings.Point(path, "point-fallentree", fallen.transform.position, "point-main").objectLinks.Add(fallen.gameObject);
-			Level0Buildings.Point(path, "point-bush2", new Vector3(-5f, -4f, 0f), "point-fallentree");
+			SceneKit.Point(path, "point-fallentree", fallen.transform.position.x, fallen.transform.position.y, "point-main").objectLinks.Add(fallen.gameObject);
+			SceneKit.Point(path, "point-bush2", -5f, -4f, "point-fallentree");
 
 			Scenery(root, canvas);
 			// The level's sounds: the village's loop from the start, and now and then one of the map's background sounds.
@@ -77,7 +76,6 @@ namespace GartaLin.Host.Scenes
 					SceneKit.Child<Text>(slot, "count");
 					slot.AddComponent<UIHintResourceSlot>();
 				}
-				row.Awake(); // the editor's rows held their slots before the component woke
 			}
 		}
 
@@ -108,30 +106,20 @@ namespace GartaLin.Host.Scenes
 
 			var floats = SceneKit.Child(canvas, "floats");
 			var resources = SceneKit.Child<FloatResourceVisualizer>(kernel, "FloatResourceVisualizer");
-			var floatResource = Inactive(floats, "float-resource");
-			floatResource.AddComponent<RectTransform>();
+			var floatResource = SceneKit.Rect(floats, "float-resource");
 			floatResource.AddComponent<CanvasGroup>();
 			SceneKit.Child<Text>(floatResource, "Text");
 			SceneKit.Child<Image>(floatResource, "Image");
 			resources.original = floatResource.AddComponent<FloatResourceEntity>();
-			floatResource.SetActive(true);
 			var texts = SceneKit.Child<FloatTextVisualizer>(kernel, "FloatTextVisualizer");
-			var floatText = Inactive(floats, "float-text");
-			floatText.AddComponent<RectTransform>();
+			var floatText = SceneKit.Rect(floats, "float-text");
 			floatText.AddComponent<CanvasGroup>();
 			SceneKit.Child<Text>(floatText, "Text");
 			texts.original = floatText.AddComponent<FloatTextEntity>();
-			floatText.SetActive(true);
 
+			// level0's buildings have added the upgrade bars; level1 has them here.
 			if (kernel.GetComponentInChildren<UpgradeBarService>() == null)
-			{
-				var upgrade = SceneKit.Child<UpgradeBarService>(kernel, "UpgradeBarService");
-				var bar = Inactive(canvas, "upgradebar");
-				bar.AddComponent<RectTransform>();
-				SceneKit.Child<Image>(bar, "fill");
-				upgrade.original = bar.AddComponent<UpgradeBarEntity>();
-				bar.SetActive(true);
-			}
+				Level0Buildings.UpgradeBars(kernel, canvas);
 
 			// Dialogue windows: the speaker's icon on the left (0) or the right (1), the line in a balloon.
 			var dialogues = SceneKit.Child(canvas, "dialogues-panel");
@@ -147,9 +135,8 @@ namespace GartaLin.Host.Scenes
 			SceneKit.Child<DialogueService>(kernel, "DialogueService");
 
 			var tutorial = SceneKit.Child<NewTutorialService>(kernel, "NewTutorialService");
-			var tutorialWindow = SceneKit.Child(canvas, "tutorial-window");
-			tutorial.tutorialWindow = tutorialWindow.AddComponent<RectTransform>();
-			SceneKit.Child<Text>(tutorialWindow, "Text");
+			tutorial.tutorialWindow = SceneKit.Child<RectTransform>(canvas, "tutorial-window");
+			SceneKit.Child<Text>(tutorial.tutorialWindow.gameObject, "Text");
 
 			var hole = Sprite(GameObject.Find("root"), "tutorial-hole", 0f, 0f);
 			hole.GetComponent<SpriteRenderer>().color = new Color(0f, 0f, 0f, 0.7f);
@@ -207,8 +194,7 @@ namespace GartaLin.Host.Scenes
 
 			canvas.AddComponent<CanvasScaler>();
 			canvas.AddComponent<LowResolutionFitter>();
-			var decor = SceneKit.Child(canvas, "decor");
-			decor.AddComponent<RectTransform>();
+			var decor = SceneKit.Rect(canvas, "decor");
 			decor.AddComponent<AspectRatioFitter>();
 			decor.AddComponent<UIAspectRatioRange>();
 			SceneKit.Child<Image>(decor, "ui-tree").sprite = SceneKit.Sprite("ui_tree");
@@ -224,13 +210,12 @@ namespace GartaLin.Host.Scenes
 			highlight.material.SetTexture("_HighlightTexture", new Texture2D(1, 1));
 			highlight.gameObject.AddComponent<UIHighlightOnStart>().Timeout = 1f;
 			SceneKit.Child<Image>(decor, "ui-file-sprite").gameObject.AddComponent<UIFileSprite>().path = "splash/1.png";
-			var info = Inactive(decor, "ui-info");
+			var info = SceneKit.Child(decor, "ui-info");
 			info.AddComponent<Image>();
 			var infoHint = info.AddComponent<UIHintable>();
 			infoHint.hintGroup = SceneKit.Child<CanvasGroup>(info, "hint");
 			infoHint.hintText = SceneKit.Child<Text>(infoHint.hintGroup.gameObject, "Text");
 			infoHint.text = "ui.info.hint";
-			info.SetActive(true);
 			var accordion = SceneKit.Child<VerticalLayoutGroup>(decor, "accordion").gameObject;
 			accordion.AddComponent<ContentSizeFitter>();
 			accordion.AddComponent<ToggleGroup>();
@@ -279,13 +264,5 @@ namespace GartaLin.Host.Scenes
 			go.AddComponent<Animator>();
 			return go;
 		}
-
-		static void Point(PathData path, string name, Vector3 position, PathPoint link)
-		{
-			var point = SceneKit.Child<PathPoint>(path.gameObject, name);
-			point.transform.position = position;
-			point.links.Add(link);
-		}
-
 	}
 }

@@ -17,23 +17,20 @@ namespace GartaLin.Host.Scenes
 		public static void Town(GameObject root, PathData path)
 		{
 			var kernel = GameObject.Find("Kernel");
-			if (kernel.GetComponentInChildren<TaskService>() == null)
-			{
-				SceneKit.Child<TaskService>(kernel, "TaskService");
-				var markers = SceneKit.Child<TaskMarkerService>(kernel, "TaskMarkerService");
-				markers.original = Marker<TaskMarkerEntity>(markers.gameObject, "task-marker");
-				markers.originalError = Marker<TaskMarkerNoEntity>(markers.gameObject, "task-marker-no");
-				var timebars = SceneKit.Child<TimebarService>(kernel, "TimebarService");
-				timebars.original = Bar<TimebarEntity>(timebars.gameObject, "timebar");
-				timebars.original.fill = timebars.original.transform.Find("fill").GetComponent<Image>();
-				var simplebars = SceneKit.Child<SimplebarService>(kernel, "SimplebarService");
-				simplebars.original = Bar<SimplebarEntity>(simplebars.gameObject, "simplebar");
-			}
+			SceneKit.Child<TaskService>(kernel, "TaskService");
+			var markers = SceneKit.Child<TaskMarkerService>(kernel, "TaskMarkerService");
+			markers.original = Marker<TaskMarkerEntity>(markers.gameObject, "task-marker");
+			markers.originalError = Marker<TaskMarkerNoEntity>(markers.gameObject, "task-marker-no");
+			var timebars = SceneKit.Child<TimebarService>(kernel, "TimebarService");
+			timebars.original = SceneKit.Bar<TimebarEntity>(timebars.gameObject, "timebar");
+			timebars.original.fill = timebars.original.transform.Find("fill").GetComponent<Image>();
+			var simplebars = SceneKit.Child<SimplebarService>(kernel, "SimplebarService");
+			simplebars.original = SceneKit.Bar<SimplebarEntity>(simplebars.gameObject, "simplebar");
 
 			var worker = EngineLoop.CreateAsset(() => Character<WorkerEntity>(null, "worker", Vector3.zero));
 			worker.enableSlotIcon = SceneKit.Sprite("worker_slot_on");
 			worker.disableSlotIcon = SceneKit.Sprite("worker_slot_off");
-			var main = root.GetComponentInChildren<MainBuilding>() ?? SceneKit.Place<MainBuilding>(root, "mainbuilding", -4f, -1f, "level0", "level1");
+			var main = SceneKit.Place<MainBuilding>(root, "mainbuilding", -4f, -1f, "level0", "level1");
 			main.level = 1;
 			main.workerPrefab = worker.gameObject;
 			Slots(main.transform.Find("level1").gameObject, 2);
@@ -48,15 +45,13 @@ namespace GartaLin.Host.Scenes
 			wagon.level = 1;
 			wagon.workerPrefab = hero.gameObject;
 			wagon.gameObject.AddComponent<Mover>();
-			var first = path.GetComponentsInChildren<PathPoint>()[0];
-			Point(path, "point-main", main.transform.position, first, false);
-			Point(path, "point-hut", new Vector3(-2f, 0.8f, 0f), first, true);
-			Point(path, "point-wagon", wagon.transform.position, path.transform.Find("point-hut").GetComponent<PathPoint>(), false);
+			SceneKit.Point(path, "point-main", main.transform.position.x, main.transform.position.y, "point0");
+			SceneKit.Point(path, "point-hut", -2f, 0.8f, "point0").isDogPoint = true;
+			SceneKit.Point(path, "point-wagon", wagon.transform.position.x, wagon.transform.position.y, "point-hut");
 		}
 
 		public static void Build(GameObject root, PathData path)
 		{
-			var points = path.GetComponentsInChildren<PathPoint>();
 			Town(root, path);
 			var exit = SceneKit.Child(root, "exit").AddComponent<MapEntity>();
 			exit.transform.position = new Vector3(5f, 1f, 0f);
@@ -81,10 +76,10 @@ namespace GartaLin.Host.Scenes
 			dog.idleCount = 2;
 
 			// The level's points run along y = -1 from x = -2 to 2; the buildings' doors and the far end join them.
-			Point(path, "point-storage", new Vector3(2f, 0.8f, 0f), points[points.Length - 1], false);
-			Point(path, "point-exit", exit.transform.position, path.transform.Find("point-storage").GetComponent<PathPoint>(), false);
-			Point(path, "point-rock", new Vector3(4f, -1f, 0f), points[points.Length - 1], false);
-			points[points.Length / 2].isDogPoint = true;
+			SceneKit.Point(path, "point-storage", 2f, 0.8f, "point2");
+			SceneKit.Point(path, "point-exit", exit.transform.position.x, exit.transform.position.y, "point-storage");
+			SceneKit.Point(path, "point-rock", 4f, -1f, "point2");
+			path.transform.Find("point1").GetComponent<PathPoint>().isDogPoint = true;
 		}
 
 		// The house's worker icons (UIClipSlot: "enabled" and "disabled" sprites), on its state sprite.
@@ -97,14 +92,6 @@ namespace GartaLin.Host.Scenes
 				SceneKit.Child<SpriteRenderer>(slot, "disabled");
 				slot.AddComponent<UIClipSlot>();
 			}
-		}
-
-		static void Point(PathData path, string name, Vector3 position, PathPoint link, bool isDogPoint)
-		{
-			var point = SceneKit.Child<PathPoint>(path.gameObject, name);
-			point.transform.position = position;
-			point.links.Add(link);
-			point.isDogPoint = isDogPoint;
 		}
 
 		static T Character<T>(GameObject root, string id, Vector3 position) where T : WorkerEntity
@@ -129,14 +116,6 @@ namespace GartaLin.Host.Scenes
 			marker.normal = SceneKit.Sprite("task_marker");
 			marker.queued = SceneKit.Sprite("task_marker_queued");
 			return marker;
-		}
-
-		static T Bar<T>(GameObject parent, string name) where T : Component
-		{
-			var go = SceneKit.Child(parent, name);
-			go.AddComponent<RectTransform>();
-			SceneKit.Child<Image>(go, "fill");
-			return go.AddComponent<T>();
 		}
 	}
 }

@@ -6,7 +6,6 @@ using GartaLin.Components;
 using GartaLin.Services;
 using uFrame.Kernel;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 
@@ -24,11 +23,7 @@ namespace GartaLin.Host.Scenes
 
 		public static void BuildLevel(int level, Action<GameObject> map)
 		{
-			new GameObject("EventSystem").AddComponent<EventSystem>();
-			var camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			camera.AddComponent<Camera>();
-			camera.AddComponent<Blur>().enabled = false;
+			SceneKit.MainCamera(eventSystem: true).AddComponent<Blur>().enabled = false;
 
 			var kernel = new GameObject("Kernel");
 			kernel.AddComponent<uFrameKernel>();
@@ -50,8 +45,7 @@ namespace GartaLin.Host.Scenes
 			var pause = SceneKit.Child<PauseService>(kernel, "PauseService");
 			SceneKit.Child<PathServiceLoader>(kernel, "SystemLoader");
 
-			var canvas = new GameObject("Canvas");
-			canvas.AddComponent<Canvas>();
+			var canvas = SceneKit.Canvas();
 			Hud(canvas);
 			rules.uiBriefingPanel = Briefing(canvas);
 			spells.spellTutorialWindow = SpellTutorial(canvas);
@@ -69,37 +63,30 @@ namespace GartaLin.Host.Scenes
 			scene.Settings = new GameSceneSettings { levelNumber = level };
 		}
 
-		static GameObject Rect(GameObject parent, string name)
-		{
-			var go = SceneKit.Child(parent, name);
-			go.AddComponent<RectTransform>();
-			return go;
-		}
-
 		// The HUD the services find by name in their Setup, and the resource and spell panels.
 		static void Hud(GameObject canvas)
 		{
 			SceneKit.Button(canvas, "ui-menu-button", null);
 			SceneKit.Child<Text>(canvas, "ui-score-text").text = "0";
 
-			var goals = Rect(canvas, "goals-panel");
+			var goals = SceneKit.Rect(canvas, "goals-panel");
 			goals.tag = "HideOnPause";
-			var goal = Rect(goals, "goal");
+			var goal = SceneKit.Rect(goals, "goal");
 			goal.AddComponent<CanvasGroup>();
 			goal.AddComponent<LayoutElement>();
 			goal.AddComponent<Animator>();
 			SceneKit.Child<Image>(SceneKit.Child<Text>(goal, "Text").gameObject, "mark-image");
-			var goalImage = Rect(goal, "Image");
+			var goalImage = SceneKit.Rect(goal, "Image");
 			SceneKit.Child<Image>(goalImage, "normal");
 			SceneKit.Child<Image>(goalImage, "checked");
 			goal.AddComponent<UIGoalEntity>();
 
-			var time = Rect(canvas, "level-time-panel");
+			var time = SceneKit.Rect(canvas, "level-time-panel");
 			time.AddComponent<CanvasGroup>();
 			SceneKit.Child<Image>(time, "fill");
 			foreach (var medal in new[] { "gold", "silver" })
 			{
-				var m = Rect(time, medal);
+				var m = SceneKit.Rect(time, medal);
 				SceneKit.Child<Image>(m, "off");
 				SceneKit.Child<Image>(m, "on");
 			}
@@ -107,15 +94,15 @@ namespace GartaLin.Host.Scenes
 			freeze.AddComponent<Animator>();
 			SceneKit.Child<ParticleSystem>(freeze, "appear_particles");
 			SceneKit.Child<ParticleSystem>(freeze, "disappear_particles");
-			SceneKit.Child<UIImageFlash>(Rect(canvas, "ui-daytime"), "fill");
+			SceneKit.Child<UIImageFlash>(SceneKit.Rect(canvas, "ui-daytime"), "fill");
 
 			// UIResourceManager makes a slot of each child, typed by its index (FOOD, MATERIALS, GOLD); the last two
 			// are the level's additional resources. Its backgrounds are outside it.
-			var panel = Rect(canvas, "resource-panel");
-			var resources = Rect(panel, "resources");
+			var panel = SceneKit.Rect(canvas, "resource-panel");
+			var resources = SceneKit.Rect(panel, "resources");
 			for (int i = 0; i < 5; i++)
 			{
-				var slot = Rect(resources, "slot" + i);
+				var slot = SceneKit.Rect(resources, "slot" + i);
 				SceneKit.Child<Image>(slot, "Image").sprite = SceneKit.Sprite(i < 3 ? ((Resource.eType)i).ToString().ToLower() : "none");
 				SceneKit.Child<Text>(slot, "Text").text = "0";
 				SceneKit.Child<ParticleSystem>(SceneKit.Child(slot, "fx-stars-bonus"), "stars");
@@ -125,7 +112,7 @@ namespace GartaLin.Host.Scenes
 			manager.plus1 = SceneKit.Child<Image>(panel, "plus1").gameObject;
 			manager.plus2 = SceneKit.Child<Image>(panel, "plus2").gameObject;
 
-			var hint = Rect(canvas, "ui-hint");
+			var hint = SceneKit.Rect(canvas, "ui-hint");
 			hint.AddComponent<CanvasGroup>();
 			SceneKit.Child<Text>(hint, "header");
 			SceneKit.Child<Text>(hint, "description");
@@ -138,16 +125,16 @@ namespace GartaLin.Host.Scenes
 			}
 
 			// The spell panel on the kernel's UICanvas, as in the editor's scene: GoldFishEntity finds its bar by that path.
-			var uiCanvas = Rect(GameObject.Find("Kernel"), "UICanvas");
+			var uiCanvas = SceneKit.Rect(GameObject.Find("Kernel"), "UICanvas");
 			uiCanvas.AddComponent<Canvas>();
-			var spells = Rect(uiCanvas, "ui-spell-panel");
+			var spells = SceneKit.Rect(uiCanvas, "ui-spell-panel");
 			var spellPanel = spells.AddComponent<UISpellPanel>();
-			spellPanel.fillImage = SceneKit.Child<Image>(Rect(spells, "spell-bar"), "fill-bar");
-			var slots = Rect(spells, "slots");
+			spellPanel.fillImage = SceneKit.Child<Image>(SceneKit.Rect(spells, "spell-bar"), "fill-bar");
+			var slots = SceneKit.Rect(spells, "slots");
 			spellPanel.slots = new UISpellSlot[3];
 			for (int i = 0; i < 3; i++)
 			{
-				var slot = Rect(slots, "slot" + i);
+				var slot = SceneKit.Rect(slots, "slot" + i);
 				var inactive = SceneKit.Child<Image>(slot, "inactive");
 				var active = SceneKit.Child<Image>(slot, "active");
 				var hintGo = SceneKit.Child(slot, "hint");
@@ -191,18 +178,15 @@ namespace GartaLin.Host.Scenes
 
 		static UISpellTutorialWindow SpellTutorial(GameObject canvas)
 		{
-			var root = SceneKit.Window(canvas, "ui-spell-tutorial", out var window);
-			var tutorial = root.AddComponent<UISpellTutorialWindow>();
-			tutorial.header = SceneKit.Child<Text>(window, "header");
-			tutorial.description = SceneKit.Child<Text>(window, "description");
-			tutorial.image = SceneKit.Child<Image>(window, "image");
+			var tutorial = SceneKit.Window<UISpellTutorialWindow>(canvas, "ui-spell-tutorial", null, out var window);
+			(tutorial.header, tutorial.description, tutorial.image) = SceneKit.Picture(window);
 			SceneKit.Button(window, "spell-tutorial-close", tutorial.Close, "ui.common.ok");
 			return tutorial;
 		}
 
 		static UIWinPanel WinPanel(GameObject canvas)
 		{
-			var root = SceneKit.Window(canvas, "ui-win-panel", out var window);
+			var root = SceneKit.Window(canvas, "ui-win-panel", null, out var window);
 			SceneKit.Child(root, "black-panel").AddComponent<CanvasGroup>();
 			SceneKit.Label(window, "header", "ui.winpanel.header");
 			var stars = SceneKit.Child(window, "stars");
@@ -233,16 +217,10 @@ namespace GartaLin.Host.Scenes
 		// The walk graph: three points in a row (a link goes both ways).
 		public static PathData Road(GameObject root)
 		{
-			var path = SceneKit.Child(root, "PathData").AddComponent<PathData>();
-			PathPoint last = null;
-			for (int i = 0; i < 3; i++)
-			{
-				var point = SceneKit.Child<PathPoint>(path.gameObject, "point" + i);
-				point.transform.position = new Vector3(i * 2f - 2f, -1f, 0f);
-				if (last != null)
-					point.links.Add(last);
-				last = point;
-			}
+			var path = SceneKit.Child<PathData>(root, "PathData");
+			SceneKit.Point(path, "point0", -2f, -1f);
+			SceneKit.Point(path, "point1", 0f, -1f, "point0");
+			SceneKit.Point(path, "point2", 2f, -1f, "point1");
 			return path;
 		}
 
@@ -254,7 +232,7 @@ namespace GartaLin.Host.Scenes
 			Level0Buildings.Build(root, path);
 			Level0Feedback.Build(root, path);
 			Level0Spells.Build(root, path);
-			Level0Tools.Build(root, path);
+			Level0Tools.Build();
 			Level0Script.Build(root);
 			// The guid the level's goals name it by (levelbalance [level_0_house]).
 			root.transform.Find("hut").GetComponent<Entity>().guid = "hut";

@@ -26,8 +26,8 @@ namespace GartaLin.Host.Scenes
 			fish.closeState = fish.transform.Find("closed").gameObject;
 			fish.trail = Trail(fish.gameObject);
 			SceneKit.Place<EquipmentEntity>(root, "chest", 7f, 3f, "chest").equipmentType = EquipmentService.eEquipmentType.CLOCK;
-			Point(path, "point-shrine", new Vector3(-6.5f, -1.5f, 0f), "point-main");
-			Point(path, "point-chest", new Vector3(6.5f, 2f, 0f), "point-exit");
+			SceneKit.Point(path, "point-shrine", -6.5f, -1.5f, "point-main");
+			SceneKit.Point(path, "point-chest", 6.5f, 2f, "point-exit");
 		}
 
 		// The star generator and the equipment windows of the HUD: every level holds them.
@@ -38,24 +38,17 @@ namespace GartaLin.Host.Scenes
 			var canvas = GameObject.Find("Canvas");
 			kernel.GetComponentInChildren<EquipmentService>().unlockedWindow = Unlocked(canvas);
 			var selection = Selection(canvas);
-			var display = Rect(canvas, "ui-equipment-display");
+			var display = SceneKit.Rect(canvas, "ui-equipment-display");
 			display.AddComponent<CanvasGroup>();
 			var hint = SceneKit.Child(display, "hint");
 			hint.AddComponent<CanvasGroup>();
 			SceneKit.Child<Text>(hint, "Text");
 			display.AddComponent<UIEquipmentDisplay>().icon = SceneKit.Child<Image>(display, "icon");
-			var buttonGo = Rect(canvas, "ui-equipment-button");
+			var buttonGo = SceneKit.Rect(canvas, "ui-equipment-button");
 			buttonGo.AddComponent<CanvasGroup>();
 			var button = buttonGo.AddComponent<UIEquipmentDisplayButton>();
 			button.icon = SceneKit.Child<Image>(buttonGo, "icon");
 			button.button = SceneKit.Button(buttonGo, "equipment-button", selection.Show);
-		}
-
-		static GameObject Rect(GameObject parent, string name)
-		{
-			var go = SceneKit.Child(parent, name);
-			go.AddComponent<RectTransform>();
-			return go;
 		}
 
 		// The pooled star: a sprite for each StarResourceEntity.eStarType, and its trail.
@@ -83,20 +76,10 @@ namespace GartaLin.Host.Scenes
 			return SceneKit.Child<ParticleSystem>(parent, "trail").gameObject.AddComponent<FXEntity>();
 		}
 
-		static void Point(PathData path, string name, Vector3 position, string link)
-		{
-			var point = SceneKit.Child<PathPoint>(path.gameObject, name);
-			point.transform.position = position;
-			point.links.Add(path.transform.Find(link).GetComponent<PathPoint>());
-		}
-
 		static UIEquipmentUnlockedWindow Unlocked(GameObject canvas)
 		{
-			var root = SceneKit.Window(canvas, "ui-equipment-unlocked", out var window);
-			var unlocked = root.AddComponent<UIEquipmentUnlockedWindow>();
-			unlocked.header = SceneKit.Child<Text>(window, "header");
-			unlocked.description = SceneKit.Child<Text>(window, "description");
-			unlocked.image = SceneKit.Child<Image>(window, "image");
+			var unlocked = SceneKit.Window<UIEquipmentUnlockedWindow>(canvas, "ui-equipment-unlocked", null, out var window);
+			(unlocked.header, unlocked.description, unlocked.image) = SceneKit.Picture(window);
 			SceneKit.Button(window, "equipment-unlocked-close", unlocked.Close, "ui.common.ok");
 			return unlocked;
 		}
@@ -104,8 +87,7 @@ namespace GartaLin.Host.Scenes
 		// An item for each equipment (locked, unlocked or equipped), and a close button.
 		static UIEquipmentSelection Selection(GameObject canvas)
 		{
-			var root = SceneKit.Window(canvas, "ui-equipment-selection", out var window);
-			SceneKit.Label(window, "header", "ui.equipment.header");
+			var root = SceneKit.Window(canvas, "ui-equipment-selection", "ui.equipment.header", out var window);
 			foreach (EquipmentService.eEquipmentType type in Enum.GetValues(typeof(EquipmentService.eEquipmentType)))
 			{
 				if (type == EquipmentService.eEquipmentType.NONE)

@@ -9,14 +9,13 @@ namespace GartaLin.Host.Scenes
 	// SendAnalyticsEvent messages on). Their order in the kernel does not matter: they only subscribe in Setup.
 	public static class Level0Tools
 	{
-		public static void Build(GameObject root, PathData path)
+		public static void Build()
 		{
 			var kernel = GameObject.Find("Kernel");
 			var canvas = GameObject.Find("Canvas");
 			var debug = SceneKit.Child<DebugService>(kernel, "DebugService");
 			debug.statusText = SceneKit.Child<Text>(canvas, "debug-status");
-			debug.guideEditor = SceneKit.Child(canvas, "guide-editor");
-			debug.guideEditor.AddComponent<RectTransform>();
+			debug.guideEditor = SceneKit.Rect(canvas, "guide-editor");
 			debug.guideRect = SceneKit.Child<Image>(debug.guideEditor, "guide-rect").gameObject;
 			debug.guideRect.SetActive(false);
 			debug.guideEditor.SetActive(false);

@@ -1,6 +1,5 @@
 using GartaLin.Classes;
 using GartaLin.Components;
-using GartaLin.Services;
 using UnityEngine;
 
 namespace GartaLin.Host.Scenes
@@ -51,21 +50,21 @@ namespace GartaLin.Host.Scenes
 			var quarry = SceneKit.Place<MineProducingBuilding>(root, "quarry", 8.3f, -4f, "full", "empty");
 			quarry.producePoint = new Vector3(-1.1f, -0.4f, 0f);
 			quarry.count = 2;
-			Level1Scene.Point(path, "point-bigfire", -5f, -3.7f, "south0");
-			Level1Scene.Point(path, "point-frozen", -3f, -3.7f, "south1");
-			Level1Scene.Point(path, "point-embers", -1f, -3.7f, "south2");
-			Level1Scene.Point(path, "point-storagefire", 1f, -3.7f, "south3");
-			Level1Scene.Point(path, "point-snowdrift", 3f, -3.7f, "south3");
-			Level1Scene.Point(path, "point-crate", 5f, -3.7f, "south4").objectLinks.AddRange(new[] { crate.gameObject, ogre.gameObject });
+			SceneKit.Point(path, "point-bigfire", -5f, -3.7f, "south0");
+			SceneKit.Point(path, "point-frozen", -3f, -3.7f, "south1");
+			SceneKit.Point(path, "point-embers", -1f, -3.7f, "south2");
+			SceneKit.Point(path, "point-storagefire", 1f, -3.7f, "south3");
+			SceneKit.Point(path, "point-snowdrift", 3f, -3.7f, "south3");
+			SceneKit.Point(path, "point-crate", 5f, -3.7f, "south4").objectLinks.AddRange(new[] { crate.gameObject, ogre.gameObject });
 			path.transform.Find("south6").GetComponent<PathPoint>().objectLinks.Add(troll.gameObject);
-			Level1Scene.Point(path, "point-quarry", 8f, -3.4f, "south6");
+			SceneKit.Point(path, "point-quarry", 8f, -3.4f, "south6");
 
 			SceneKit.Place<MineBuilding>(root, "vein", -0.8f, 1.2f, "empty", "full");
 			var toolshed = SceneKit.Place<MineProducingBuilding>(root, "toolshed", 1.6f, 1.2f, "full", "empty");
 			toolshed.giveToolbox = true;
 			toolshed.count = 1;
 			toolshed.producePoint = new Vector3(0.9f, 0f, 0f);
-			Level1Scene.Point(path, "point-vein", 0.4f, 0.2f, "point1");
+			SceneKit.Point(path, "point-vein", 0.4f, 0.2f, "point1");
 
 			// The raft's anchors (its entry points) lie by the two points that announce it.
 			var raft = SceneKit.Place<TransportEntity>(root, "raft", -5.8f, -1.5f);
@@ -74,10 +73,10 @@ namespace GartaLin.Host.Scenes
 			panda.gameObject.AddComponent<Animator>();
 			panda.guid = "panda";
 			SceneKit.Place<PandaHome>(root, "pandahome", -7f, -3f, "panda1", "panda2").isEnabled = false;
-			Level1Scene.Point(path, "raft-a", -5.8f, -1f, "point-main").announcedObjects.Add(raft.gameObject);
-			Level1Scene.Point(path, "raft-b", -7.6f, -1f, "raft-a").announcedObjects.Add(raft.gameObject);
-			Level1Scene.Point(path, "point-panda", -7.6f, 0.2f, "raft-b");
-			Level1Scene.Point(path, "point-pandahome", -6.2f, -2.2f, "south0");
+			SceneKit.Point(path, "raft-a", -5.8f, -1f, "point-main").announcedObjects.Add(raft.gameObject);
+			SceneKit.Point(path, "raft-b", -7.6f, -1f, "raft-a").announcedObjects.Add(raft.gameObject);
+			SceneKit.Point(path, "point-panda", -7.6f, 0.2f, "raft-b");
+			SceneKit.Point(path, "point-pandahome", -6.2f, -2.2f, "south0");
 
 			// The ladder stands on its low point until it is repaired; workers then climb from "down" to "up".
 			var ladder = SceneKit.Place<LadderEntity>(root, "ladder", 8.5f, -0.1f, "broken", "fixed");
@@ -86,10 +85,10 @@ namespace GartaLin.Host.Scenes
 			var chest = SceneKit.Place<EquipmentEntity>(root, "dogchest", 8.2f, 1.8f, "chest");
 			chest.id = "chest";
 			chest.equipmentType = EquipmentService.eEquipmentType.COOL_DOG;
-			var low = Level1Scene.Point(path, "ladder-low", 8.2f, -1f, "point4");
+			var low = SceneKit.Point(path, "ladder-low", 8.2f, -1f, "point4");
 			low.objectLinks.Add(ladder.gameObject);
 			low.announcedObjects.Add(ladder.gameObject);
-			Level1Scene.Point(path, "ladder-high", 8.2f, 0.8f, "ladder-low").announcedObjects.Add(ladder.gameObject);
+			SceneKit.Point(path, "ladder-high", 8.2f, 0.8f, "ladder-low").announcedObjects.Add(ladder.gameObject);
 		}
 
 		static GameObject Marker(GameObject root, string name, float x, float y)

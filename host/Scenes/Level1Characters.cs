@@ -17,10 +17,10 @@ namespace GartaLin.Host.Scenes
 		public static void Build(GameObject root, PathData path)
 		{
 			var lever = SceneKit.Place<ResourceMapEntity>(root, "lever", 3.2f, 0.4f);
-			var start = Level1Scene.Point(path, "point-lever", 3.2f, -0.2f, "point3").gameObject;
-			var meadow = Level1Scene.Point(path, "meadow", 4.6f, 0.4f, "point-lever").gameObject;
-			var gate = Level1Scene.Point(path, "gate", 5.8f, 1.2f, "meadow").gameObject;
-			var yard = Level1Scene.Point(path, "yard", 7f, 1.2f, "gate").gameObject;
+			var start = SceneKit.Point(path, "point-lever", 3.2f, -0.2f, "point3").gameObject;
+			var meadow = SceneKit.Point(path, "meadow", 4.6f, 0.4f, "point-lever").gameObject;
+			var gate = SceneKit.Point(path, "gate", 5.8f, 1.2f, "meadow").gameObject;
+			var yard = SceneKit.Point(path, "yard", 7f, 1.2f, "gate").gameObject;
 			var bridge = SceneKit.Child(root, "bridge");
 			bridge.transform.position = new Vector3(5.8f, 0.2f, 0f);
 			bridge.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite("bridge");
@@ -30,7 +30,7 @@ namespace GartaLin.Host.Scenes
 			Walker(root, "builder", 3.8f, -0.4f, "CharacterSpawner", "triggerTarget", lever, "activationTarget", bridge, "exitTarget", start);
 			Walker(root, "messenger", 7f, 0.3f, "CharacterPathFollowerByTrigger", "Targets", new[] { gate, yard }, "Triggers", new[] { lever.gameObject });
 
-			var spot = Level1Scene.Point(path, "fox-spot", 6.4f, 3.2f, "yard").gameObject;
+			var spot = SceneKit.Point(path, "fox-spot", 6.4f, 3.2f, "yard").gameObject;
 			var fox = (CharacterObstacle)Walker(root, "fox", 7.6f, 3.6f, "CharacterObstacle", "target", spot, "waitTimeMin", 3f, "waitTimeMax", 6f);
 			fox.gameObject.AddComponent<BoxCollider2D>();
 			fox.isEnabled = false;
@@ -40,13 +40,13 @@ namespace GartaLin.Host.Scenes
 			door.gameObject.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite("door");
 			var fence = SceneKit.Place<ResourceRepairable>(root, "fence", 4.4f, 3.4f, "broken", "fixed");
 			fence.level = 1;
-			var exit = Level1Scene.Point(path, "brute-exit", 3.4f, 2.8f, "point-lever").gameObject;
+			var exit = SceneKit.Point(path, "brute-exit", 3.4f, 2.8f, "point-lever").gameObject;
 			Walker(root, "brute", 3.4f, 3.8f, "CharacterBreakAndRun", "doors", new[] { door.gameObject }, "targets", new[] { fence.gameObject }, "exitTarget", exit);
 
 			var cage = SceneKit.Place<ResourceMapEntity>(root, "cage", 1f, -1.6f).gameObject;
-			var hill = Level1Scene.Point(path, "hill", -0.4f, -1.6f, "point1").gameObject;
-			var field = Level1Scene.Point(path, "field", 2.2f, -1.6f, "point2").gameObject;
-			var wood = Level1Scene.Point(path, "wood", 5.2f, -1.6f, "point3").gameObject;
+			var hill = SceneKit.Point(path, "hill", -0.4f, -1.6f, "point1").gameObject;
+			var field = SceneKit.Point(path, "field", 2.2f, -1.6f, "point2").gameObject;
+			var wood = SceneKit.Point(path, "wood", 5.2f, -1.6f, "point3").gameObject;
 			Walker(root, "guard", -1.4f, -1.6f, "CharacterPathFollower", "targets", new[] { hill, field }, "questEventOnFinish", "GUARD_ARRIVED")
 				.gameObject.AddComponent<PlayMakerFSM>();
 			Walker(root, "taker", 1f, -0.4f, "CharacterPathTakeAndFollower", "interactionTarget", cage, "targets", new[] { hill });
@@ -58,9 +58,9 @@ namespace GartaLin.Host.Scenes
 				float y = 2.8f + 0.8f * i;
 				var boulder = SceneKit.Place<ResourceMapEntity>(root, "boulder" + i, 0.4f, y);
 				boulder.id = "boulder";
-				Level1Scene.Point(path, "lane" + i, -1f, y);
-				Level1Scene.Point(path, "block" + i, 0.4f, y, "lane" + i).objectLinks.Add(boulder.gameObject);
-				ends[i] = Level1Scene.Point(path, "end" + i, 2f, y, "block" + i).gameObject;
+				SceneKit.Point(path, "lane" + i, -1f, y);
+				SceneKit.Point(path, "block" + i, 0.4f, y, "lane" + i).objectLinks.Add(boulder.gameObject);
+				ends[i] = SceneKit.Point(path, "end" + i, 2f, y, "block" + i).gameObject;
 			}
 			Walker(root, "cleaner", -1f, 2.8f, "CharacterPathCleaner", "targets", new[] { ends[0] });
 			Walker(root, "herald", -1f, 3.6f, "CharacterPathCleanerByMessage", "targets", new[] { ends[1] }, "skipTriggers", new[] { lever.gameObject });
@@ -73,9 +73,9 @@ namespace GartaLin.Host.Scenes
 			knight.cap.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite("cap");
 
 			var den = SceneKit.Place<ResourceMapEntity>(root, "den", -5.4f, 0.6f);
-			Level1Scene.Point(path, "point-den", -5.4f, -0.1f, "point-main");
-			var a = Level1Scene.Point(path, "patrol-a", -8.2f, 2.4f).gameObject;
-			var b = Level1Scene.Point(path, "patrol-b", -6.8f, 2.4f, "patrol-a").gameObject;
+			SceneKit.Point(path, "point-den", -5.4f, -0.1f, "point-main");
+			var a = SceneKit.Point(path, "patrol-a", -8.2f, 2.4f).gameObject;
+			var b = SceneKit.Point(path, "patrol-b", -6.8f, 2.4f, "patrol-a").gameObject;
 			Walker(root, "bear", -7.5f, 2.4f, "CharacterPatrolRunaway", "patrolTargets", new[] { a, b }, "trigger", den.gameObject, "patrolTimeout", 3f)
 				.gameObject.AddComponent<ScaryCollider>().radius = 0.3f;
 
@@ -109,7 +109,7 @@ namespace GartaLin.Host.Scenes
 			}
 			den.gameObject.AddComponent<PlayMakerFSM>().AddTransition("Bear", "ON_RESOURCE_TASK_FINISHED", "Taken", camp.StartScene);
 			lever.gameObject.AddComponent<PlayMakerFSM>().AddTransition("Up", "ON_RESOURCE_TASK_FINISHED", "Down", camp2.StartScene);
-			Level1Scene.Point(path, "point-camp", -6.9f, 3.4f, "point-wagon");
+			SceneKit.Point(path, "point-camp", -6.9f, 3.4f, "point-wagon");
 
 			var vagon = SceneKit.Place<TestVagon>(root, "vagon", -4.8f, 4.4f);
 			vagon.gameObject.AddComponent<Mover3D>();
@@ -134,7 +134,7 @@ namespace GartaLin.Host.Scenes
 			sledge.transform.position = new Vector3(-8.2f, -4.4f, 0f);
 			sledge.gameObject.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite("sledge");
 			SceneKit.Child<Cutscene22>(root, "finale").deerSledge = sledge.gameObject;
-			Level1Scene.Point(path, "point-sledge", -7.4f, -3.8f, "point-pandahome");
+			SceneKit.Point(path, "point-sledge", -7.4f, -3.8f, "point-pandahome");
 		}
 
 		// A character as the editor places it: sprite, animator and mover, then the component (bound by name: the game

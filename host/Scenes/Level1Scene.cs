@@ -2,7 +2,6 @@ using System.Linq;
 using GartaLin.Classes;
 using GartaLin.Services;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace GartaLin.Host.Scenes
 {
@@ -26,37 +25,24 @@ namespace GartaLin.Host.Scenes
 			Level0Characters.Cutscenes();
 			Level0Feedback.Services(kernel, canvas);
 			Level0Spells.Services();
-			Level0Tools.Build(root, path);
+			Level0Tools.Build();
 
-			Point(path, "point3", 4f, -1f, "point2");
-			Point(path, "point4", 6f, -1f, "point3");
-			Point(path, "south0", -4f, -2.2f, "point-main");
-			Point(path, "south1", -2f, -2.2f, "south0", "point0");
-			Point(path, "south2", 0f, -2.2f, "south1");
-			Point(path, "south3", 2f, -2.2f, "south2");
-			Point(path, "south4", 4f, -2.2f, "south3", "point3");
-			Point(path, "south5", 6f, -2.2f, "south4");
-			Point(path, "south6", 8f, -2.2f, "south5");
+			SceneKit.Point(path, "point3", 4f, -1f, "point2");
+			SceneKit.Point(path, "point4", 6f, -1f, "point3");
+			SceneKit.Point(path, "south0", -4f, -2.2f, "point-main");
+			SceneKit.Point(path, "south1", -2f, -2.2f, "south0", "point0");
+			SceneKit.Point(path, "south2", 0f, -2.2f, "south1");
+			SceneKit.Point(path, "south3", 2f, -2.2f, "south2");
+			SceneKit.Point(path, "south4", 4f, -2.2f, "south3", "point3");
+			SceneKit.Point(path, "south5", 6f, -2.2f, "south4");
+			SceneKit.Point(path, "south6", 8f, -2.2f, "south5");
 			Level1Buildings.Build(root, path);
 			Level1Characters.Build(root, path);
 
 			SceneKit.Child<LightBlinkSupport>(root, "lightblink");
 			var fx = kernel.GetComponentInChildren<FXService>();
 			fx.originals = fx.originals.Concat(new[] { Level0Feedback.Effect<FXLeavingStarEntity>("fx-leaving-star") }).ToArray();
-			var bar = SceneKit.Child(canvas, "roundbar");
-			bar.AddComponent<RectTransform>();
-			SceneKit.Child<Image>(bar, "fill");
-			bar.AddComponent<RoundbarEntity>();
-		}
-
-		// A path point joined to the named points of the level's path (links go both ways; none: a path of its own).
-		public static PathPoint Point(PathData path, string name, float x, float y, params string[] links)
-		{
-			var point = SceneKit.Child<PathPoint>(path.gameObject, name);
-			point.transform.position = new Vector3(x, y, 0f);
-			foreach (var link in links)
-				point.links.Add(path.transform.Find(link).GetComponent<PathPoint>());
-			return point;
+			SceneKit.Bar<RoundbarEntity>(canvas, "roundbar");
 		}
 	}
 }

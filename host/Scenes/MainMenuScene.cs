@@ -12,14 +12,12 @@ namespace GartaLin.Host.Scenes
 	{
 		public static void Build()
 		{
-			var eventSystem = new GameObject("EventSystem");
-			eventSystem.AddComponent<EventSystem>();
+			new GameObject("EventSystem").AddComponent<EventSystem>();
 
 			// The cross-promotion service (a stand-in serving stubs/Promo/games.txt) that MoreGamesButton and UIMoreGamesWindow ask.
 			new GameObject("PromoService").AddComponent<PromoService>();
 
-			var canvas = new GameObject("Canvas");
-			canvas.AddComponent<Canvas>();
+			var canvas = SceneKit.Canvas();
 
 			var menu = SceneKit.Child(canvas, "menu");
 			var controller = menu.AddComponent<MainMenuController>();
@@ -68,8 +66,7 @@ namespace GartaLin.Host.Scenes
 
 		static void BuildProfileCreate(GameObject canvas)
 		{
-			var root = SceneKit.Window(canvas, "profile-create-window", out var window);
-			SceneKit.Label(window, "header", "ui.profilecreate.header");
+			var root = SceneKit.Window(canvas, "profile-create-window", "ui.profilecreate.header", out var window);
 			SceneKit.Child<InputField>(window, "name-input");
 			var created = root.AddComponent<UIProfileCreateWindow>();
 			SceneKit.Button(window, "create-button", created.Create, "ui.profilecreate.create");
@@ -78,8 +75,7 @@ namespace GartaLin.Host.Scenes
 
 		static void BuildProfileSelect(GameObject canvas)
 		{
-			var root = SceneKit.Window(canvas, "profile-select-window", out var window);
-			SceneKit.Label(window, "header", "ui.profileselect.header");
+			var root = SceneKit.Window(canvas, "profile-select-window", "ui.profileselect.header", out var window);
 			// Four slots (OnCreate allows four profiles), laid apart from the buttons: a click on a slot is a raycast.
 			var list = SceneKit.Child(window, "list");
 			list.transform.localPosition = new Vector3(0, 400, 0);
@@ -100,9 +96,7 @@ namespace GartaLin.Host.Scenes
 
 		static void BuildModeSelect(GameObject canvas)
 		{
-			var root = SceneKit.Window(canvas, "mode-select-window", out var window);
-			SceneKit.Label(window, "header", "ui.modeselect.header");
-			var mode = root.AddComponent<UIModeSelectWindow>();
+			var mode = SceneKit.Window<UIModeSelectWindow>(canvas, "mode-select-window", "ui.modeselect.header", out var window);
 			SceneKit.Button(window, "relax", mode.SelectRelax, "ui.modeselect.relax");
 			SceneKit.Button(window, "normal", mode.SelectNormal, "ui.modeselect.normal");
 			SceneKit.Button(window, "hard", mode.SelectHard, "ui.modeselect.hard");
@@ -110,9 +104,7 @@ namespace GartaLin.Host.Scenes
 
 		internal static void BuildOptions(GameObject canvas)
 		{
-			var root = SceneKit.Window(canvas, "options-window", out var window);
-			SceneKit.Label(window, "header", "ui.options.header");
-			var options = root.AddComponent<UIOptionsWindow>();
+			var options = SceneKit.Window<UIOptionsWindow>(canvas, "options-window", "ui.options.header", out var window);
 			options.musicSlider = Slider(window, "music", "ui.options.music");
 			options.sfxSlider = Slider(window, "sfx", "ui.options.sfx");
 			options.soundToggle = SceneKit.Toggle(window, "sound-on", "ui.options.sound");
@@ -135,9 +127,7 @@ namespace GartaLin.Host.Scenes
 
 		static void BuildWallpapers(GameObject canvas)
 		{
-			var root = SceneKit.Window(canvas, "wallpapers-window", out var window);
-			SceneKit.Label(window, "header", "ui.wallpapers.header");
-			var wallpapers = root.AddComponent<UIWallpapersWindow>();
+			var wallpapers = SceneKit.Window<UIWallpapersWindow>(canvas, "wallpapers-window", "ui.wallpapers.header", out var window);
 			for (int i = 1; i <= 3; i++)
 			{
 				int idx = i;
@@ -148,9 +138,7 @@ namespace GartaLin.Host.Scenes
 
 		static void BuildMoreGames(GameObject canvas)
 		{
-			var root = SceneKit.Window(canvas, "more-games-window", out var window);
-			SceneKit.Label(window, "header", "ui.moregames.header");
-			var moreGames = root.AddComponent<UIMoreGamesWindow>();
+			var moreGames = SceneKit.Window<UIMoreGamesWindow>(canvas, "more-games-window", "ui.moregames.header", out var window);
 			moreGames.buttons = new UIGameLinkButton[3];
 			for (int i = 0; i < moreGames.buttons.Length; i++)
 				moreGames.buttons[i] = SceneKit.Button(window, "game" + (i + 1), null).gameObject.AddComponent<UIGameLinkButton>();
@@ -159,7 +147,7 @@ namespace GartaLin.Host.Scenes
 
 		internal static void BuildPrompt(GameObject canvas)
 		{
-			var root = SceneKit.Window(canvas, "prompt-window", out var window);
+			var root = SceneKit.Window(canvas, "prompt-window", null, out var window);
 			SceneKit.ListText(window);
 			var prompt = root.AddComponent<UIPromptWindow>();
 			SceneKit.Button(window, "prompt-ok", prompt.Ok, "ui.common.yes");
@@ -168,7 +156,7 @@ namespace GartaLin.Host.Scenes
 
 		static void BuildMessage(GameObject canvas)
 		{
-			var root = SceneKit.Window(canvas, "message-window", out var window);
+			var root = SceneKit.Window(canvas, "message-window", null, out var window);
 			SceneKit.ListText(window);
 			var message = root.AddComponent<UIMessageWindow>();
 			SceneKit.Button(window, "message-ok", message.Ok, "ui.common.ok");

@@ -19,14 +19,11 @@ namespace GartaLin.Host.Scenes
 
 		public static void Build()
 		{
-			var camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			camera.AddComponent<Camera>();
+			SceneKit.MainCamera(eventSystem: false);
 			// The marker that follows the selected button.
 			new GameObject("fx-icon-loop");
 
-			var canvas = new GameObject("Canvas");
-			canvas.AddComponent<Canvas>();
+			var canvas = SceneKit.Canvas();
 			var root = SceneKit.Child(canvas, "global-map");
 
 			var scroll = SceneKit.Child<RectTransform>(root, "scroll").gameObject.AddComponent<ScrollRect>();

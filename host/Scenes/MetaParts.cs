@@ -14,22 +14,18 @@ namespace GartaLin.Host.Scenes
 		{
 			SceneKit.AddByName(SceneKit.Child(kernel, "AchievementService"), "GartaLin.Services.AchievementService");
 
-			var achievements = SceneKit.Window(canvas, "ui-achievements", out var window);
-			var panel = achievements.AddComponent<UIAchievementsPanel>();
+			var panel = SceneKit.Window<UIAchievementsPanel>(canvas, "ui-achievements", null, out var window);
 			panel.titleText = SceneKit.Child<Text>(window, "title");
 			panel.descriptionText = SceneKit.Child<Text>(window, "description");
 			SceneKit.Button(window, "achievements-close", panel.Hide, "ui.common.ok");
 
 			SceneKit.Button(SceneKit.Child(canvas, "guide-help"), "Button", null, "ui.guide.help");
-			var guideRoot = SceneKit.Window(canvas, "ui-guide", out window);
-			var guide = guideRoot.AddComponent<UIGuideWindow>();
-			guide.header = SceneKit.Child<Text>(window, "header");
-			guide.description = SceneKit.Child<Text>(window, "description");
-			guide.guideImage = SceneKit.Child<Image>(window, "image");
+			var guide = SceneKit.Window<UIGuideWindow>(canvas, "ui-guide", null, out window);
+			(guide.header, guide.description, guide.guideImage) = SceneKit.Picture(window);
 			guide.buttons = new[] { SceneKit.Button(window, "page1", null), SceneKit.Button(window, "page2", null), SceneKit.Button(window, "page-last", null) };
 			SceneKit.Button(window, "guide-close", guide.Close, "ui.common.close");
 
-			var board = SceneKit.Window(canvas, "ui-leaderboard", out window).AddComponent<UISimpleLeaderboardWindow>();
+			var board = SceneKit.Window<UISimpleLeaderboardWindow>(canvas, "ui-leaderboard", null, out window);
 			board.profileColumn = LeaderboardsScene.Column(window, "names");
 			board.timeColumn = LeaderboardsScene.Column(window, "times");
 			board.scoreColumn = LeaderboardsScene.Column(window, "scores");

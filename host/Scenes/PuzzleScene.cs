@@ -1,9 +1,6 @@
 using GartaLin.Classes;
-using GartaLin.Services;
 using uFrame.Kernel;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
 
 namespace GartaLin.Host.Scenes
 {
@@ -22,10 +19,7 @@ namespace GartaLin.Host.Scenes
 
 		public static void Build()
 		{
-			new GameObject("EventSystem").AddComponent<EventSystem>();
-			var camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			camera.AddComponent<Camera>();
+			SceneKit.MainCamera(eventSystem: true);
 			var kernel = new GameObject("Kernel");
 			SceneKit.Child<InputService>(kernel, "InputService");
 			kernel.AddComponent<uFrameKernel>();
@@ -53,8 +47,7 @@ namespace GartaLin.Host.Scenes
 						slot.slotObject = parts[j];
 					}
 
-			var canvas = new GameObject("Canvas");
-			canvas.AddComponent<Canvas>();
+			var canvas = SceneKit.Canvas();
 			var title = new GameObject("title");
 			var puzzle = canvas.AddComponent<UIPuzzleCanvas>();
 			puzzle.textMesh = title.AddComponent<TextMesh>();

@@ -1,6 +1,7 @@
 using GartaLin.Components;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace GartaLin.Host.Scenes
@@ -25,6 +26,24 @@ namespace GartaLin.Host.Scenes
 			EngineLoop.RegisterResource("FontDatabaseSettings", MainMenuScene.Fonts);
 		}
 
+		// The "Main Camera" (Camera.main), made after the EventSystem (the UI's pointer events) in the scenes that have one.
+		public static GameObject MainCamera(bool eventSystem)
+		{
+			if (eventSystem)
+				new GameObject("EventSystem").AddComponent<EventSystem>();
+			var camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			return camera;
+		}
+
+		public static GameObject Canvas()
+		{
+			var canvas = new GameObject("Canvas");
+			canvas.AddComponent<Canvas>();
+			return canvas;
+		}
+
 		public static GameObject Child(GameObject parent, string name)
 		{
 			var go = new GameObject(name);
@@ -35,6 +54,19 @@ namespace GartaLin.Host.Scenes
 		public static T Child<T>(GameObject parent, string name) where T : Component
 		{
 			return Child(parent, name).AddComponent<T>();
+		}
+
+		public static GameObject Rect(GameObject parent, string name)
+		{
+			return Child<RectTransform>(parent, name).gameObject;
+		}
+
+		// A bar: its "fill" image, and the entity that fills it.
+		public static T Bar<T>(GameObject parent, string name) where T : Component
+		{
+			var go = Rect(parent, name);
+			Child<Image>(go, "fill");
+			return go.AddComponent<T>();
 		}
 
 		// A Text holding a translation key, translated by TextTranslated on Start.
@@ -59,13 +91,27 @@ namespace GartaLin.Host.Scenes
 			return button;
 		}
 
-		// A window: CanvasGroup and the BaseWindow on the root, its contents under "window".
-		public static GameObject Window(GameObject parent, string name, out GameObject window)
+		// A window: CanvasGroup and the BaseWindow on the root, its contents under "window", led by a "header" when it has a key.
+		public static GameObject Window(GameObject parent, string name, string headerKey, out GameObject window)
 		{
 			var go = Child(parent, name);
 			go.AddComponent<CanvasGroup>();
 			window = Child(go, "window");
+			if (headerKey != null)
+				Label(window, "header", headerKey);
 			return go;
+		}
+
+		// A window with its BaseWindow, added right after the header (before the rest of its contents).
+		public static T Window<T>(GameObject parent, string name, string headerKey, out GameObject window) where T : BaseWindow
+		{
+			return Window(parent, name, headerKey, out window).AddComponent<T>();
+		}
+
+		// The header, text and picture of a window that shows one thing.
+		public static (Text header, Text description, Image image) Picture(GameObject window)
+		{
+			return (Child<Text>(window, "header"), Child<Text>(window, "description"), Child<Image>(window, "image"));
 		}
 
 		// The "window/list/Text" that UIPromptWindow and UIMessageWindow fill.
@@ -109,6 +155,16 @@ namespace GartaLin.Host.Scenes
 			var entity = go.AddComponent<T>();
 			entity.id = id;
 			return entity;
+		}
+
+		// A path point joined to the named points of the level's path (links go both ways; none: a path of its own).
+		public static PathPoint Point(PathData path, string name, float x, float y, params string[] links)
+		{
+			var point = Child<PathPoint>(path.gameObject, name);
+			point.transform.position = new Vector3(x, y, 0f);
+			foreach (var link in links)
+				point.links.Add(path.transform.Find(link).GetComponent<PathPoint>());
+			return point;
 		}
 	}
 }

@@ -8,16 +8,11 @@ namespace GartaLin.Host.Scenes
 	{
 		public static void Build()
 		{
-			var camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			camera.AddComponent<Camera>();
-
-			var canvas = new GameObject("Canvas");
-			canvas.AddComponent<Canvas>();
+			SceneKit.MainCamera(eventSystem: false);
+			var canvas = SceneKit.Canvas();
 			SceneKit.Child<Image>(canvas, "splash");
 
-			var player = new GameObject("SplashPlayer");
-			player.AddComponent<SplashPlayer>();
+			new GameObject("SplashPlayer").AddComponent<SplashPlayer>();
 		}
 	}
 }

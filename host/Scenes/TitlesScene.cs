@@ -1,5 +1,4 @@
 using GartaLin.Classes;
-using UnityEngine;
 using UnityEngine.UI;
 
 namespace GartaLin.Host.Scenes
@@ -9,8 +8,7 @@ namespace GartaLin.Host.Scenes
 	{
 		public static void Build()
 		{
-			var canvas = new GameObject("Canvas");
-			canvas.AddComponent<Canvas>();
+			var canvas = SceneKit.Canvas();
 			SceneKit.Child<Text>(canvas, "titles").gameObject.AddComponent<TitlesController>();
 		}
 	}
