@@ -1,39 +1,18 @@
 using System.Linq;
 using GartaLin.Classes;
 using GartaLin.Components;
+using GartaLin.Host;
 using GartaLin.Services;
-using uFrame.Kernel;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 namespace GartaLin.Tests
 {
-	// D4, D8-D11: level0's tower and trap, and level1's objects.
+	// D4, D8-D11: level0's tower and level1's objects.
 	public class BuildingsTests : GameTest
 	{
-		static void Click(Component target, int button = 0)
-		{
-			Input.SetMousePosition(Camera.main.WorldToScreenPoint(target.transform.position));
-			EngineLoop.Frame();
-			Input.PressMouseButton(button);
-			EngineLoop.Frame();
-		}
-
-		static int Count(Resource.eType type) { return Kernel<ResourceManager>().GetCount(type); }
-
-		static void Give(Resource.eType type, int count) { uFrameKernel.EventAggregator.Publish(new PushResourcesCmd { resources = new[] { new Resource(type, count) } }); }
-
 		static bool Shown(Component state) { return state.gameObject.activeInHierarchy; }
-
-		static void RunUntil(System.Func<bool> done, float seconds = 30f)
-		{
-			for (float t = 0; t < seconds && !done(); t += 0.1f)
-				EngineLoop.Run(0.1f);
-			Assert.True(done());
-		}
 
 		[Fact]
 		public void D4_TheTowerIsBuiltUnderItsBarInThreeSecondsToItsCapAndARightClickRefunds()
@@ -44,28 +23,28 @@ namespace GartaLin.Tests
 			Give(Resource.eType.MATERIALS, 2);
 			Assert.True(Shown(tower.transform.Find("build-marker-enabled")));
 
-			Click(tower);
+			Click("tower");
 			Assert.Equal(0, Count(Resource.eType.MATERIALS));
 			var bar = Object.FindObjectsOfType<UpgradeBarEntity>().Single(b => b.target == tower);
-			EngineLoop.Run(1.5f);
+			EngineLoop.Run(1.2f);
 			Assert.InRange(bar.transform.Find("fill").GetComponent<Image>().fillAmount, 0.4f, 0.6f);
-			Click(tower, 1);
+			Program.Line("rclick tower");
 			Assert.Equal(2, Count(Resource.eType.MATERIALS));
 			Assert.False(bar.gameObject.activeSelf);
 			Assert.Equal(0, tower.level);
 
-			Click(tower);
+			Click("tower");
 			EngineLoop.Run(3.5f);
 			Assert.Equal(1, tower.level);
 			Assert.True(Shown(tower.transform.Find("level1")) && !bar.gameObject.activeSelf);
-			Assert.Equal("30", GameObject.Find("ui-score-text").GetComponent<Text>().text);
+			Assert.Equal("30", Text("ui-score-text"));
 			// maxlevels caps the tower at 1; the hut, past level 0, takes a toolbox instead of its cost.
 			Give(Resource.eType.MATERIALS, 3);
-			Click(tower);
+			Click("tower");
 			Assert.Equal(3, Count(Resource.eType.MATERIALS));
 			Give(Resource.eType.UPGRADE, 1);
 			var hut = Map<LivingBuilding>("hut");
-			Click(hut);
+			Click("hut");
 			Assert.Equal(0, Count(Resource.eType.UPGRADE));
 			Assert.Equal(3, Count(Resource.eType.MATERIALS));
 			EngineLoop.Run(3.5f);
@@ -77,17 +56,17 @@ namespace GartaLin.Tests
 		{
 			StartLevel(level: 1);
 			var fire = Map<FireEntity>("fire");
-			Click(fire);
-			Assert.Equal("Repair the well first", GameObject.Find("ui-hint/header").GetComponent<Text>().text);
+			Click("fire");
+			Assert.Equal("Repair the well first", Text("ui-hint/header"));
 			Assert.Null(Kernel<TaskService>().GetTaskForTarget(fire));
 
 			var well = Map<ResourceRepairable>("well");
-			Click(well);
+			Click("well");
 			Assert.Equal(4, Count(Resource.eType.FOOD));
 			RunUntil(() => well.level == 1);
 			Assert.True(Shown(well.transform.Find("fixed")) && !Shown(well.transform.Find("broken")));
 			Assert.False(well.IsWorkAvailable());
-			Click(fire);
+			Click("fire");
 			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(fire));
 		}
 
@@ -105,7 +84,7 @@ namespace GartaLin.Tests
 
 			drum.SimulateTaskComplete();
 			Assert.True(Shown(drum.transform.Find("beat1")));
-			Assert.Contains(Object.FindObjectsOfType<SimplebarEntity>(), b => b.target == drum && b.gameObject.activeInHierarchy);
+			Assert.Contains(Shown<SimplebarEntity>(), b => b.target == drum);
 			EngineLoop.Run(5.5f);
 			Assert.Equal(0, drum.level);
 			Assert.True(Shown(drum.transform.Find("beat0")));
@@ -134,26 +113,15 @@ namespace GartaLin.Tests
 			var bomb = Map<BombEntity>("bomb");
 			var ogre = Map<AppearEnemy>("ogre");
 			Assert.False(ogre.GetComponent<SpriteRenderer>().enabled);
-			Assert.DoesNotContain(Object.FindObjectsOfType<SimplebarEntity>(), b => b.target == bomb && b.gameObject.activeInHierarchy);
+			Assert.DoesNotContain(Shown<SimplebarEntity>(), b => b.target == bomb);
 
 			Map<ResourceMapEntity>("crate").SimulateTaskComplete();
-			Assert.Contains(Object.FindObjectsOfType<SimplebarEntity>(), b => b.target == bomb && b.gameObject.activeInHierarchy);
+			Assert.Contains(Shown<SimplebarEntity>(), b => b.target == bomb);
 			EngineLoop.Run(1f);
 			Assert.True(ogre.GetComponent<SpriteRenderer>().enabled && ogre.GetComponent<Collider2D>().enabled);
 			EngineLoop.Run(9.5f);
 			Assert.Equal(1, bomb.level);
 			Assert.True(Shown(bomb.transform.Find("exploded")));
-		}
-
-		[Fact]
-		public void D9_ATrapIsSetThroughItsButtonAndFillsUp()
-		{
-			StartLevel();
-			var catcher = Map<CatcherEntity>("catcher");
-			EventSystem.SimulateClick(Object.FindObjectsOfType<UIInteractButton>().Single(b => b.target == catcher).gameObject);
-			Assert.Equal(1, Count(Resource.eType.FOOD));
-			RunUntil(() => catcher.currentState == CatcherEntity.eState.FULL);
-			Assert.True(Shown(catcher.transform.Find("full")));
 		}
 
 		[Fact]
@@ -163,7 +131,7 @@ namespace GartaLin.Tests
 			var panda = Map<PandaEntity>("panda");
 			var home = Map<PandaHome>("pandahome");
 			var vein = Map<MineBuilding>("vein");
-			Click(panda);
+			Click("panda");
 			RunUntil(() => Shown(home.transform.Find("panda1")));
 			Assert.False(Shown(home.transform.Find("panda2")) || panda.gameObject.activeSelf);
 
@@ -179,19 +147,19 @@ namespace GartaLin.Tests
 			StartLevel();
 			var tower = Map<RadioTower>("tower");
 			Give(Resource.eType.MATERIALS, 2);
-			Click(tower);
+			Click("tower");
 			EngineLoop.Run(3.5f);
 			var radio = Object.FindObjectsOfType<UIRadioEntity>().Single(u => u.target == tower);
-			EventSystem.SimulateClick(radio.foodButton.gameObject);
+			Click("radio-food");
 			Assert.False(radio.gameObject.activeSelf);
-			Assert.True((bool)UserProfileManager.GetInstance().GetCurrentProfile().storage["FOOD"]);
+			Assert.True((bool)Profile.storage["FOOD"]);
 			EngineLoop.Run(1.5f);
 			var pile = Object.FindObjectsOfType<ResourceMapEntity>().Single(e => e.id == "food_big");
 			Assert.Equal(Map<RadioTowerFoundation>("foundation").transform.position, pile.transform.position);
 
-			Click(pile);
+			Click(pile.name);
 			RunUntil(() => Count(Resource.eType.FOOD) == 5);
-			RunUntil(() => Object.FindObjectsOfType<SimplebarEntity>().Any(b => b.target == tower && b.gameObject.activeInHierarchy));
+			RunUntil(() => Shown<SimplebarEntity>().Any(b => b.target == tower));
 			RunUntil(() => Object.FindObjectsOfType<UIRadioEntity>().Any(u => u.target == tower), 11f);
 		}
 
@@ -204,7 +172,7 @@ namespace GartaLin.Tests
 			quarry.SimulateTaskComplete();
 			var gold = Object.FindObjectsOfType<ResourceMapEntity>().Single(e => e.id == "gold_big");
 			Assert.Equal(quarry.transform.position + quarry.producePoint, gold.transform.position);
-			Click(gold);
+			Click(gold.name);
 			RunUntil(() => Count(Resource.eType.GOLD) == 3);
 
 			Kernel<EquipmentService>().SetEquipment(EquipmentService.eEquipmentType.COOL_DOG);

@@ -1,12 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using GartaLin.Classes;
 using GartaLin.Components;
 using GartaLin.Cutscenes;
 using GartaLin.Services;
-using uFrame.Kernel;
-using UniRx;
 using UnityEngine;
 using Xunit;
 
@@ -22,25 +19,7 @@ namespace GartaLin.Tests
 		void Play(int level)
 		{
 			StartLevel(level: level);
-			uFrameKernel.EventAggregator.GetEvent<GoalEventCmd>().Subscribe(goals.Add);
-		}
-
-		static int Food => Kernel<ResourceManager>().GetCount(Resource.eType.FOOD);
-		static bool Near(Component c, GameObject place) => Vector2.Distance(c.transform.position, place.transform.position) < 0.1f;
-
-		static void Click(string name)
-		{
-			Input.SetMousePosition(Camera.main.WorldToScreenPoint(GameObject.Find("root/" + name).transform.position));
-			EngineLoop.Frame();
-			Input.PressMouseButton(0);
-			EngineLoop.Frame();
-		}
-
-		static void RunUntil(Func<bool> done, float seconds = 30f)
-		{
-			for (float t = 0; t < seconds && !done(); t += 0.25f)
-				EngineLoop.Run(0.25f);
-			Assert.True(done());
+			Subscribe<GoalEventCmd>(goals.Add);
 		}
 
 		static GameObject Point(string name) => GameObject.Find("root/PathData/" + name);
@@ -58,9 +37,9 @@ namespace GartaLin.Tests
 			home.transform.position = thief.transform.position;
 			RunUntil(() => thief.state == Thief.eState.WORKING, 61f);
 			Click("tree3");
-			Assert.Equal(1, Food);
+			Assert.Equal(1, Count(Resource.eType.FOOD));
 			RunUntil(() => thief.state == Thief.eState.FREE);
-			Assert.Equal(2, Food);
+			Assert.Equal(2, Count(Resource.eType.FOOD));
 			Assert.Null(Kernel<TaskService>().GetTaskForTarget(tree));
 			Assert.Equal(ResourceRestoreable.eState.RESTORE, tree.state);
 			Assert.True(Near(thief, home));
@@ -71,7 +50,7 @@ namespace GartaLin.Tests
 			RunUntil(() => thief.state == Thief.eState.FREE);
 			Assert.True(Near(thief, home) && tree.IsWorkAvailable());
 
-			uFrameKernel.EventAggregator.Publish(new EnableThiefCmd { state = false });
+			Publish(new EnableThiefCmd { state = false });
 			for (int i = 0; i < 120; i++, EngineLoop.Run(0.5f))
 				Assert.Equal(Thief.eState.FREE, thief.state);
 		}
@@ -92,7 +71,7 @@ namespace GartaLin.Tests
 			RunUntil(() => Near(fox, home));
 			Assert.Null(Kernel<TaskService>().GetTaskForTarget(fox));
 			RunUntil(() => fox.isEnabled);
-			uFrameKernel.EventAggregator.Publish(new LevelGameWin());
+			Publish(new LevelGameWin());
 			Assert.False(fox.isEnabled);
 			RunUntil(() => Near(fox, home));
 		}
@@ -107,8 +86,8 @@ namespace GartaLin.Tests
 			Assert.Equal("flag_food", flag.transform.Find("requare_0").GetComponent<SpriteRenderer>().sprite.name);
 			Assert.Equal("flag_gold", flag.transform.Find("produce_0").GetComponent<SpriteRenderer>().sprite.name);
 			Click("trader");
-			Assert.Equal(0, Food);
-			RunUntil(() => Kernel<ResourceManager>().GetCount(Resource.eType.GOLD) == 1);
+			Assert.Equal(0, Count(Resource.eType.FOOD));
+			RunUntil(() => Count(Resource.eType.GOLD) == 1);
 			Assert.True(trader.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("trade"));
 			Assert.True(trader.isEnabled && trader.gameObject.activeSelf);
 			Assert.Equal(4, trader.GetRequire().Single().Count);
@@ -120,9 +99,9 @@ namespace GartaLin.Tests
 			Play(1);
 			var elder = Map<NPCCharacterEntity>("elder");
 			var attention = 0;
-			uFrameKernel.EventAggregator.GetEvent<GoalUpdateAttentionCmd>().Subscribe(x => attention++);
+			Subscribe<GoalUpdateAttentionCmd>(x => attention++);
 			Click("elder");
-			RunUntil(() => Kernel<ResourceManager>().GetCount(Resource.eType.GOLD) == 1);
+			RunUntil(() => Count(Resource.eType.GOLD) == 1);
 			Assert.True(!elder.isEnabled && elder.gameObject.activeSelf);
 			Assert.Equal(1, attention);
 			Assert.Equal(5, elder.GetRequire().Single().Count);
@@ -202,7 +181,7 @@ namespace GartaLin.Tests
 			Play(0);
 			var game = Map<Cutscene03>("shellgame");
 			Click("shellgame");
-			Assert.Equal(1, Food);
+			Assert.Equal(1, Count(Resource.eType.FOOD));
 			Assert.False(Kernel<InputService>().enabled);
 			RunUntil(() => game.gold.activeSelf);
 			Assert.True(game.leftCupThrow.activeSelf && !game.leftCup.activeSelf && game.rightCupThrow.activeSelf);
@@ -246,8 +225,8 @@ namespace GartaLin.Tests
 			start.transform.position = sledge.transform.position;
 			var hero = Kernel<WorkerManager>().GetAllWorkers().Single(w => w.workerType == WorkerEntity.eWorkerType.MAINHERO);
 			var parade = false;
-			uFrameKernel.EventAggregator.GetEvent<HeroAnimationWinFinish>().Subscribe(x => parade = true);
-			uFrameKernel.EventAggregator.Publish(new LevelGameWin());
+			Subscribe<HeroAnimationWinFinish>(x => parade = true);
+			Publish(new LevelGameWin());
 			RunUntil(() => sledge.activeSelf);
 			Assert.True(Near(hero, start) && !hero.spriteRenderer.enabled);
 			EngineLoop.Run(3f);

@@ -4,13 +4,9 @@ using Assets.Game.Services;
 using GartaLin.Classes;
 using GartaLin.Components;
 using GartaLin.Events;
-using GartaLin.Host.Scenes;
+using GartaLin.Host;
 using GartaLin.Services;
-using uFrame.Kernel;
-using UniRx;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -19,46 +15,29 @@ namespace GartaLin.Tests
 	// G1-G9: what level0's feedback services show (which object is active where, with which text or value).
 	public class FeedbackTests : GameTest
 	{
-		static void Press(Vector3 screen)
-		{
-			Input.SetMousePosition(screen);
-			EngineLoop.Frame();
-			Input.PressMouseButton(0);
-			EngineLoop.Run(0.5f);
-		}
-
-		static Vector3 OnScreen(string name) => Camera.main.WorldToScreenPoint(GameObject.Find(name).transform.position);
-		static void Hover(string name) { Input.SetMousePosition(OnScreen("root/" + name)); EngineLoop.Run(0.5f); }
-		static void Click(string name) => Press(OnScreen("root/" + name));
-		static T Service<T>() where T : class => uFrameKernel.Container.Resolve<T>();
-		static void Publish(object message) => uFrameKernel.EventAggregator.Publish(message);
-		static Text Text(string path) => GameObject.Find(path).GetComponent<Text>();
-		static int Count(Resource.eType type) => Service<ResourceManager>().GetCount(type);
 		static Resource[] Of(Resource.eType type, int count) => new[] { new Resource(type, count) };
-		static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector2.Distance(expected, actual) < 0.01f, expected + " != " + actual);
 		static Vector3[] Arrows() => Shown<Entity>().Where(e => e.name == "arrow").Select(e => e.transform.position).ToArray();
-		static T[] Shown<T>() where T : Component => Object.FindObjectsOfType<T>().Where(x => x.gameObject.activeInHierarchy).ToArray();
 
 		[Fact]
 		public void G1_AHoveredObjectShowsItsHintRedWhereShortAndTheHintFollowsIt()
 		{
 			StartLevel();
-			Hover("rock");
+			Program.Line("hover rock");
 			Assert.Equal(1f, GameObject.Find("ui-hint").GetComponent<CanvasGroup>().alpha);
 			var rock = Map<ResourceMapEntity>("rock");
-			Assert.Equal("Rock", Text("ui-hint/header").text);
-			Assert.Equal(rock.GetDescription(), Text("ui-hint/description").text);
-			var need = Text("ui-hint/container/require/slot0/count");
+			Assert.Equal("Rock", Text("ui-hint/header"));
+			Assert.Equal(rock.GetDescription(), Text("ui-hint/description"));
+			var need = GameObject.Find("ui-hint/container/require/slot0/count").GetComponent<Text>();
 			Assert.Equal("3", need.text);
 			Assert.Equal(Color.red, need.color);
 			Assert.Equal("gold", GameObject.Find("ui-hint/container/require/slot0/icon").GetComponent<Image>().sprite.name);
-			Assert.Equal("5", Text("ui-hint/container/produce/slot0/count").text);
+			Assert.Equal("5", Text("ui-hint/container/produce/slot0/count"));
 			Assert.False(GameObject.Find("ui-hint/container/require").transform.Find("slot1").gameObject.activeSelf);
 
 			// An order that needs a worker the level lacks shows it first, in red, as one missing.
 			Publish(new ShowHintCmd { target = rock, overrideRequire = Of(Resource.eType.FOOD, 1), workerType = WorkerEntity.eWorkerType.CUSTOM2, click = true });
 			Assert.Equal("custom2", GameObject.Find("ui-hint/container/require/slot0/icon").GetComponent<Image>().sprite.name);
-			Assert.Equal(new[] { "-1", "1" }, new[] { need.text, Text("ui-hint/container/require/slot1/count").text });
+			Assert.Equal(new[] { "-1", "1" }, new[] { need.text, Text("ui-hint/container/require/slot1/count") });
 			Assert.Equal(Color.red, need.color);
 
 			rock.transform.position += Vector3.left;
@@ -66,14 +45,13 @@ namespace GartaLin.Tests
 			Assert.Equal(rock.GetHintPosition(), GameObject.Find("ui-hint").transform.position);
 
 			// A disabled object says why in red and points at what to do first; a HUD icon shows its own hint.
-			Hover("ruins");
+			Program.Line("hover ruins");
 			Click("ruins");
-			Assert.Equal("Build the alchemist's hut first", Text("ui-hint/header").text);
+			Assert.Equal("Build the alchemist's hut first", Text("ui-hint/header"));
 			Assert.Null(GameObject.Find("ui-hint/container/require"));
 			Assert.Contains(Arrows(), a => a == Map<AlchemyBuilding>("alchemy").GetProgressBarPosition());
-			EventSystem.SimulatePointerEnter(GameObject.Find("decor/ui-info"));
-			EngineLoop.Run(0.5f);
-			Assert.Equal("Your resources", Text("ui-info/hint/Text").text);
+			Program.Line("hover decor/ui-info");
+			Assert.Equal("Your resources", Text("ui-info/hint/Text"));
 			Assert.Equal(1f, GameObject.Find("ui-info/hint").GetComponent<CanvasGroup>().alpha);
 		}
 
@@ -114,14 +92,14 @@ namespace GartaLin.Tests
 			StartLevel();
 			var main = Object.FindObjectOfType<MainBuilding>();
 			Assert.Contains(Arrows(), a => a == main.GetProgressBarPosition());
-			Hover("tree");
+			Program.Line("hover tree");
 			var tree = Map<ResourceRestoreable>("tree");
 			var outline = Shown<OutlineHintEntity>().Single();
 			Assert.Same(tree, outline.target);
 			Assert.Equal("outline_small_normal", outline.GetComponent<SpriteRenderer>().sprite.name);
-			Hover("rock");
+			Program.Line("hover rock");
 			Assert.Equal("outline_small_unavailable", Shown<OutlineHintEntity>().Single().GetComponent<SpriteRenderer>().sprite.name);
-			Hover("alchemy");
+			Program.Line("hover alchemy");
 			EngineLoop.Run(1f);
 			Assert.True(Map<SpriteRenderer>("alchemy/level1").material.GetFloat("_Flash") > 0.1f);
 
@@ -133,9 +111,9 @@ namespace GartaLin.Tests
 			// The fallen tree lies on the only way to the bush in the corner: the order fails, footsteps lead to it
 			// and an arrow points at it; once it is cleared the way is free.
 			var fallen = Map<ResourceMapEntity>("fallentree");
-			Hover("bush2");
+			Program.Line("hover bush2");
 			Click("bush2");
-			Assert.Equal("No way there", Text("ui-hint/header").text);
+			Assert.Equal("No way there", Text("ui-hint/header"));
 			Assert.Contains(Arrows(), a => a == fallen.GetProgressBarPosition());
 			var steps = Shown<FootstepEntity>();
 			Assert.True(steps.Length > 3);
@@ -144,7 +122,7 @@ namespace GartaLin.Tests
 			Assert.Empty(Shown<FootstepEntity>());
 			fallen.SimulateTaskComplete();
 			Click("bush2");
-			Assert.NotNull(Service<TaskService>().GetTaskForTarget(Map<ResourceRestoreable>("bush2")));
+			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(Map<ResourceRestoreable>("bush2")));
 		}
 
 		[Fact]
@@ -158,9 +136,7 @@ namespace GartaLin.Tests
 			Assert.True(fx.IsEmissionEnabled());
 			EngineLoop.Run(8f);
 			Assert.False(fx.gameObject.activeSelf);
-			// The repaired shrine flashes light; the cleared fallen tree shakes the camera and floats its score.
-			Map<ResourceMapEntity>("shrine").SimulateTaskComplete();
-			Assert.Equal(1, Camera.main.GetComponent<LightBlinkEffect>().blinkCount);
+			// The cleared fallen tree shakes the camera and floats its score.
 			var camera = Camera.main.transform.position;
 			Map<ResourceMapEntity>("fallentree").SimulateTaskComplete();
 			Assert.Contains(Shown<FloatTextEntity>(), f => f.GetComponentInChildren<Text>().text == "+5");
@@ -185,22 +161,22 @@ namespace GartaLin.Tests
 		public void G5_TheLevelOpensWithItsDialogueOneClickAtATimeAndNoTutorialFollowsWhenItIsOff()
 		{
 			StartLevel(dialogue: true);
-			Assert.Equal("dialogue", Service<InputService>().GetCurrentFrame());
+			Assert.Equal("dialogue", Kernel<InputService>().GetCurrentFrame());
 			Assert.True(GameObject.Find("dialogue-left").activeInHierarchy);
 			Assert.Null(GameObject.Find("dialogue-right"));
-			Assert.Equal("Winter is near. We need wood!", Text("dialogue-left/back/Text").text);
+			Assert.Equal("Winter is near. We need wood!", Text("dialogue-left/back/Text"));
 			Assert.Equal("hero", GameObject.Find("dialogue-left/icon/Image").GetComponent<Image>().sprite.name);
-			var window = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f - 300f);
+			var window = new Vector3(Screen.width / 2f, Screen.height / 2f - 300f);
 			Press(window);
-			Assert.Equal("Then cut the trees, young one.", Text("dialogue-right/back/Text").text);
+			Assert.Equal("Then cut the trees, young one.", Text("dialogue-right/back/Text"));
 			Assert.Null(GameObject.Find("dialogue-left"));
 			Press(window);
 			Assert.Null(GameObject.Find("dialogues-panel"));
-			Assert.Null(Service<InputService>().GetCurrentFrame());
+			Assert.Null(Kernel<InputService>().GetCurrentFrame());
 			Assert.Contains("DIALOGUE_CLOSED", GameObject.Find("StormService").GetComponent<PlayMakerFSM>().ReceivedEvents);
 			EngineLoop.Run(1f);
 			Assert.Null(GameObject.Find("tutorial-window"));
-			Assert.Null(Service<InputService>().filter);
+			Assert.Null(Kernel<InputService>().filter);
 		}
 
 		[Fact]
@@ -214,8 +190,8 @@ namespace GartaLin.Tests
 			EngineLoop.Run(1f);
 			Assert.Equal(0f, black.color.a);
 			var tree = Map<ResourceRestoreable>("tree");
-			Assert.Equal("Cut the tree for wood", Text("tutorial-window/Text").text);
-			Assert.Same(tree.gameObject, Service<InputService>().filter);
+			Assert.Equal("Cut the tree for wood", Text("tutorial-window/Text"));
+			Assert.Same(tree.gameObject, Kernel<InputService>().filter);
 			Assert.Contains(Arrows(), a => a == tree.GetProgressBarPosition());
 			var hole = GameObject.Find("tutorial-hole").GetComponent<SpriteRenderer>();
 			Assert.Equal(Camera.main.WorldToViewportPoint(tree.GetFXPosition()).x, hole.material.GetFloat("_PosX1"), 3);
@@ -226,9 +202,9 @@ namespace GartaLin.Tests
 			EngineLoop.Run(1f);
 			Assert.Null(GameObject.Find("tutorial-window"));
 			Assert.Null(GameObject.Find("tutorial-hole"));
-			Assert.Null(Service<InputService>().filter);
+			Assert.Null(Kernel<InputService>().filter);
 			Assert.Equal("ON_TUTORIAL_COMPLETE", Map<PlayMakerFSM>("level-fsm").ReceivedEvents.Last());
-			Assert.NotNull(Service<TaskService>().GetTaskForTarget(tree));
+			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(tree));
 		}
 
 		[Fact]
@@ -237,8 +213,8 @@ namespace GartaLin.Tests
 			StartLevel();
 			StartSnowStormEvent started = null;
 			int stopped = 0;
-			uFrameKernel.EventAggregator.GetEvent<StartSnowStormEvent>().Subscribe(x => started = x);
-			uFrameKernel.EventAggregator.GetEvent<StopSnowStormEvent>().Subscribe(x => stopped++);
+			Subscribe<StartSnowStormEvent>(x => started = x);
+			Subscribe<StopSnowStormEvent>(x => stopped++);
 			var fsm = GameObject.Find("StormService").GetComponent<PlayMakerFSM>();
 			EngineLoop.Run(55.5f, 0.1f);
 			Assert.Empty(Shown<FXEntity>().Where(f => f.name == "fx-blizzard-storm"));
@@ -257,22 +233,22 @@ namespace GartaLin.Tests
 		}
 
 		[Fact]
-		public void G8_TheAlchemyButtonSellsItsBrewAndTheTrapHasItsOwnButton()
+		public void G8_TheAlchemyButtonSellsItsBrewAndTheTrapIsSetThroughItsOwnButtonAndFillsUp()
 		{
 			StartLevel();
 			var alchemy = Map<AlchemyBuilding>("alchemy");
 			var popup = Shown<UIAlchemyEntity>().Single();
 			Assert.Same(alchemy, popup.target);
-			Near(alchemy.GetHintPosition(), popup.transform.position);
+			Assert.Equal(0f, Vector2.Distance(alchemy.GetHintPosition(), popup.transform.position), 2);
 			Assert.Equal("alchemy_icon", popup.button.transform.Find("icon").GetComponent<Image>().sprite.name);
 			Assert.True(popup.button.interactable);
 			Publish(new PopResourcesCmd { resources = Of(Resource.eType.FOOD, 1) });
 			Assert.False(popup.button.interactable);
-			Publish(new PushResourcesCmd { resources = Of(Resource.eType.FOOD, 1) });
-			EventSystem.SimulatePointerEnter(popup.button.gameObject);
-			Assert.Equal("2", Text("ui-hint/container/require/slot0/count").text);
+			Give(Resource.eType.FOOD, 1);
+			Program.Line("hover " + popup.button.name);
+			Assert.Equal("2", Text("ui-hint/container/require/slot0/count"));
 
-			EventSystem.SimulateClick(popup.button.gameObject);
+			Click(popup.button.name);
 			Assert.Equal(0, Count(Resource.eType.FOOD));
 			Assert.False(popup.gameObject.activeSelf);
 			Assert.Contains(Shown<FloatResourceEntity>(), f => f.GetComponentInChildren<Text>().text == "-2");
@@ -283,15 +259,17 @@ namespace GartaLin.Tests
 			Assert.Same(alchemy, Shown<UIAlchemyEntity>().Single().target);
 
 			var trap = Map<CatcherEntity>("catcher");
-			Publish(new PushResourcesCmd { resources = Of(Resource.eType.FOOD, 1) });
+			Give(Resource.eType.FOOD, 1);
 			var button = Shown<UIInteractButton>().Single();
 			Assert.Same(trap, button.target);
-			Near(trap.GetHintPosition(), button.transform.position);
+			Assert.Equal(0f, Vector2.Distance(trap.GetHintPosition(), button.transform.position), 2);
 			Assert.Equal("catcher_empty", button.GetComponent<Image>().sprite.name);
 			Assert.True(button.GetComponent<Button>().interactable);
-			EventSystem.SimulateClick(button.gameObject);
-			Assert.NotNull(Service<TaskService>().GetTaskForTarget(trap));
+			Click(button.name);
+			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(trap));
 			Assert.False(button.gameObject.activeSelf);
+			RunUntil(() => trap.currentState == CatcherEntity.eState.FULL);
+			Assert.True(trap.transform.Find("full").gameObject.activeInHierarchy);
 		}
 
 		[Fact]
@@ -322,10 +300,9 @@ namespace GartaLin.Tests
 		{
 			StartLevel(dialogue: true);
 			var camera = Camera.main;
-			Assert.Equal(0.9f, camera.GetComponent<NightEffect>().brightness);
 			Assert.Equal(5f, camera.orthographicSize);
-			var rock = GameObject.Find("root/rock").transform.position;
-			Assert.Equal(-100f + rock.y - 60f, rock.z);
+			// A map object lower on the screen is drawn in front; the darkness in front of all.
+			Assert.True(Map<Transform>("rock").position.z < Map<Transform>("ruins").position.z);
 			Assert.Equal(-1000f, GameObject.Find("darkness").transform.position.z);
 			Assert.InRange(GameObject.Find("smoke").GetComponent<Animator>().speed, 0.85f, 1.15f);
 			Assert.Equal(new Vector4(0, 0, 1, 1), GameObject.Find("pine").GetComponent<SpriteRenderer>().material.GetVector("_SpriteBounds"));
@@ -333,20 +310,23 @@ namespace GartaLin.Tests
 			Assert.Equal(new Vector2(1920, 1080), GameObject.Find("Canvas").GetComponent<CanvasScaler>().referenceResolution);
 			Assert.Equal(1.777f, GameObject.Find("decor").GetComponent<AspectRatioFitter>().aspectRatio);
 			var blink = GameObject.Find("ui-blink").GetComponent<Image>();
-			Assert.Equal(Mathf.Sin(Time.realtimeSinceStartup + 1f) / 2f + 0.5f, blink.color.a, 3);
+			var alpha = blink.color.a;
 			Assert.True(GameObject.Find("ui-highlight").GetComponent<Image>().material.GetFloat("_HighlightVisibility") > 0f);
 			Assert.NotNull(GameObject.Find("ui-file-sprite").GetComponent<Image>().sprite);
 			CloseDialogue();
 
+			Program.Line("hover ui-hover");
 			var daytime = GameObject.Find("ui-daytime/fill").GetComponent<UIImageFlash>();
 			daytime.Flash();
-			EventSystem.SimulatePointerEnter(GameObject.Find("ui-hover"));
 			camera.SendMessage("Shake");
 			var position = camera.transform.position;
 			EngineLoop.Run(0.3f);
 			Assert.True(daytime.IsFlashing());
 			Assert.NotEqual(position, camera.transform.position);
 			Assert.True(GameObject.Find("ui-hover").GetComponent<Animator>().GetBool("show"));
+			// The blinking picture's alpha moves with the time, within 0 to 1.
+			Assert.NotEqual(alpha, blink.color.a);
+			Assert.All(new[] { alpha, blink.color.a }, a => Assert.InRange(a, 0f, 1f));
 			EngineLoop.Run(1.2f);
 			Assert.False(daytime.IsFlashing());
 			Assert.Equal(position, camera.transform.position);

@@ -1,16 +1,10 @@
-using System;
 using System.IO;
 using System.Linq;
 using GartaLin.Classes;
 using GartaLin.Components;
 using GartaLin.Host;
-using GartaLin.Host.Scenes;
 using GartaLin.Services;
-using uFrame.Kernel;
-using UniRx;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
@@ -20,47 +14,13 @@ namespace GartaLin.Tests
 	// C1-C8, D12, H1: level0 opened as the map opens it, played through its HUD, services and console (level1 for a proxy collider).
 	public class LevelTests : GameTest
 	{
-		static void Click(string name)
-		{
-			EventSystem.SimulateClick(GameObject.Find(name));
-			EngineLoop.Run(0.5f);
-		}
-
-		static void ClickScreen(Vector3 position, int button)
-		{
-			Input.SetMousePosition(position);
-			Input.PressMouseButton(button);
-			EngineLoop.Run(0.5f);
-		}
-
-		static bool Active(string name)
-		{
-			var go = GameObject.Find(name);
-			return go != null && go.activeInHierarchy && (go.GetComponent<CanvasGroup>() == null || go.GetComponent<CanvasGroup>().alpha > 0);
-		}
-
-		static string Text(string path) => GameObject.Find(path).GetComponent<Text>().text;
-		static T Service<T>() where T : class => uFrameKernel.Container.Resolve<T>();
-		static void Publish(object message) => uFrameKernel.EventAggregator.Publish(message);
-		static Resource[] Food(int count) => new[] { new Resource(Resource.eType.FOOD, count) };
-
-		// The win sequence shows the unlocked achievements one by one before the win panel.
-		static void RunToWinPanel()
-		{
-			for (int i = 0; i < 40 && !Active("ui-win-panel"); i++)
-			{
-				if (Active("ui-achievements")) Click("achievements-close");
-				EngineLoop.Run(1f);
-			}
-			EngineLoop.Run(20f);
-		}
-
 		[Fact]
 		public void BriefingThenSpellTutorialThenAClickStartsTheClockWhoseTimeGivesTheStars()
 		{
 			var started = 0;
-			uFrameKernel.EventAggregator.GetEvent<LevelGameStart>().Subscribe(_ => started++);
-			OpenLevel();
+			Subscribe<LevelGameStart>(_ => started++);
+			Begin();
+			Open("level0");
 			Assert.Equal("The first village", Text("header_text"));
 			Assert.Equal("Gather food: 2/10", Text("goals/goal0/Text"));
 			Assert.Equal("Repair the well", Text("goals/goal1/Text"));
@@ -70,9 +30,9 @@ namespace GartaLin.Tests
 			Click("spell-tutorial-close");
 			Assert.True(Active("ui-start-panel"));
 			EngineLoop.Run(5f);
-			var time = Service<LevelTimeService>();
+			var time = Kernel<LevelTimeService>();
 			Assert.Equal(0, time.GetLevelTime());
-			ClickScreen(new Vector3(Screen.width / 2f, Screen.height / 2f), 0);
+			Click("ui-start-panel");
 			Assert.Equal(1, started);
 			Assert.False(Active("ui-start-panel"));
 			CloseDialogue();
@@ -94,19 +54,19 @@ namespace GartaLin.Tests
 			EngineLoop.Reset();
 			StartLevel(eGameMode.CHALLENGE);
 			EngineLoop.Run(200f, 0.5f);
-			Assert.Equal(3, Service<LevelTimeService>().GetStarsCount());
+			Assert.Equal(3, Kernel<LevelTimeService>().GetStarsCount());
 		}
 
 		[Fact]
 		public void CompletedGoalsWinTheLevelSaveTheScoreAndUnlockTheNextLevel()
 		{
 			StartLevel();
-			Publish(new PushResourcesCmd { resources = Food(8) });
+			Give(Resource.eType.FOOD, 8);
 			EngineLoop.Run(6f);
 			var goals = GameObject.Find("goals-panel").GetComponentsInChildren<UIGoalEntity>().Select(g => g.transform.Find("Text").GetComponent<Text>().text);
 			Assert.Equal(new[] { "Repair the well", "Upgrade the hut" }, goals.OrderBy(t => t));
 			var won = 0;
-			uFrameKernel.EventAggregator.GetEvent<LevelGameWin>().Subscribe(_ => won++);
+			Subscribe<LevelGameWin>(_ => won++);
 			Publish(new GoalEventCmd { ev = "TASK_FINISHED", data = new object[] { "well" } });
 			Publish(new GoalEventCmd { ev = "TASK_FINISHED_1", data = new object[] { "storage" } });
 			Assert.Equal(0, won);
@@ -114,10 +74,10 @@ namespace GartaLin.Tests
 			Assert.Equal(1, won);
 
 			RunToWinPanel();
-			var time = Service<LevelTimeService>();
+			var time = Kernel<LevelTimeService>();
 			Assert.Equal(3, GameObject.Find("ui-win-panel").GetComponentsInChildren<Image>().Count(i => i.name.StartsWith("star")));
 			Assert.Equal((time.GetTimePoints() + time.GetResourcesPoints()).ToString(), Text("all-points"));
-			var profile = UserProfileManager.GetInstance().GetCurrentProfile();
+			var profile = Profile;
 			var scores = profile.GetStorageObject<ScoreData[]>(profile.MODE_PREFIX("level_0"));
 			Assert.Equal(3, scores.Single().starsCount);
 			Assert.Equal(3, profile.GetStars(0));
@@ -127,10 +87,10 @@ namespace GartaLin.Tests
 		[Fact]
 		public void BestResultsKeepTheMostStarsAndPointsAndTheShortestTime()
 		{
-			OpenLevel();
+			var profile = Begin();
+			Open("level0");
 			Publish(new ScoreData { starsCount = 3, time = 100, pointsCount = 500 });
 			Publish(new ScoreData { starsCount = 1, time = 80, pointsCount = 700 });
-			var profile = UserProfileManager.GetInstance().GetCurrentProfile();
 			Assert.Equal(new[] { 1, 2 }, profile.GetStorageObject<ScoreData[]>(profile.MODE_PREFIX("level_0")).Select(s => s.record));
 			Assert.Equal(3, profile.GetStars(0));
 			Assert.Equal(80, profile.GetTime(0));
@@ -141,11 +101,11 @@ namespace GartaLin.Tests
 		public void PauseStopsTheLevelAndItsButtonsContinueRestartOrSkip()
 		{
 			StartLevel();
-			var time = Service<LevelTimeService>();
+			var time = Kernel<LevelTimeService>();
 			// The workers' animators stop while a window is open (the start panel was the last).
-			var worker = Service<WorkerManager>().GetAllWorkers().First(w => w.workerType == WorkerEntity.eWorkerType.WORKER).animator;
+			var worker = Kernel<WorkerManager>().GetAllWorkers().First(w => w.workerType == WorkerEntity.eWorkerType.WORKER).animator;
 			Assert.Equal(1f, worker.speed);
-			Input.PressKey(KeyCode.Escape);
+			Program.Line("key Escape");
 			EngineLoop.Run(5f);
 			Assert.True(Active("ui-pause-panel"));
 			Assert.True(Camera.main.GetComponent<Blur>().enabled);
@@ -164,14 +124,13 @@ namespace GartaLin.Tests
 			Click("prompt-ok");
 			EngineLoop.Run(1f);
 			Assert.True(Active("ui-briefing"));
-			Assert.NotSame(time, Service<LevelTimeService>());
+			Assert.NotSame(time, Kernel<LevelTimeService>());
 
 			Click("ui-menu-button");
 			Click("pause-skip");
 			EngineLoop.Run(1f);
 			Assert.Equal("map", Application.loadedLevelName);
-			var profile = UserProfileManager.GetInstance().GetCurrentProfile();
-			Assert.True((bool)profile.storage[profile.MODE_PREFIX("level_1_avalible")]);
+			Assert.True((bool)Profile.storage[Profile.MODE_PREFIX("level_1_avalible")]);
 		}
 
 		[Fact]
@@ -195,14 +154,14 @@ namespace GartaLin.Tests
 			StartLevel(level: 1);
 			var snowdrift = GameObject.Find("snowdrift");
 			InputHitObjectEvent hit = null;
-			uFrameKernel.EventAggregator.GetEvent<InputHitObjectEvent>().Subscribe(e => hit = e);
-			ClickScreen(Camera.main.WorldToScreenPoint(GameObject.Find("snowdrift/top").transform.position), 1);
+			Subscribe<InputHitObjectEvent>(e => hit = e);
+			Program.Line("rclick snowdrift/top");
 			Assert.Same(snowdrift, hit.gameObject);
 			Assert.Equal(eInputType.ALTERNATE, hit.inputType);
 
 			hit = null;
 			Click("ui-menu-button");
-			ClickScreen(Camera.main.WorldToScreenPoint(snowdrift.transform.position), 0);
+			Click("snowdrift");
 			Assert.Null(hit);
 		}
 
@@ -212,10 +171,10 @@ namespace GartaLin.Tests
 			StartLevel();
 			EngineLoop.Run(301f, 0.5f);
 			Assert.True(Active("ui-lose-panel"));
-			Assert.Equal("ui-start-panel", Service<InputService>().GetCurrentFrame());
-			ClickScreen(new Vector3(Screen.width / 2f, Screen.height / 2f), 0);
-			Assert.Null(Service<InputService>().GetCurrentFrame());
-			Assert.Equal(1, Service<LevelTimeService>().GetStarsCount());
+			Assert.Equal("ui-start-panel", Kernel<InputService>().GetCurrentFrame());
+			Click("ui-lose-panel");
+			Assert.Null(Kernel<InputService>().GetCurrentFrame());
+			Assert.Equal(1, Kernel<LevelTimeService>().GetStarsCount());
 		}
 
 		[Fact]
@@ -223,7 +182,7 @@ namespace GartaLin.Tests
 		{
 			StartLevel();
 			Assert.Equal("2", Text("resources/slot0/Text"));
-			Publish(new PushResourcesCmd { resources = Food(5) });
+			Give(Resource.eType.FOOD, 5);
 			Publish(new PopResourcesCmd { resources = new[] { new Resource(Resource.eType.FOOD, 3), new Resource(Resource.eType.GOLD, 1) } });
 			Assert.Equal("4", Text("resources/slot0/Text"));
 			Assert.Equal("0", Text("resources/slot2/Text"));
@@ -245,7 +204,7 @@ namespace GartaLin.Tests
 				Assert.Empty(EngineLoop.GuiDrawn);
 				Program.Line("bs.timeScale=2.5");
 				Program.Line("ResourceManager.SetMax()");
-				Assert.Equal(2.5f, Service<BotService>().timeScale);
+				Assert.Equal(2.5f, Kernel<BotService>().timeScale);
 				Assert.Equal("10", Text("resources/slot0/Text"));
 				Program.Line("win");
 				RunToWinPanel();

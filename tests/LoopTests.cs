@@ -1,14 +1,8 @@
 using System.Linq;
 using GartaLin.Classes;
 using GartaLin.Host;
-using GartaLin.Host.Scenes;
 using GartaLin.Services;
-using uFrame.Kernel;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
-using UniRx;
 using Xunit;
 
 namespace GartaLin.Tests
@@ -16,28 +10,6 @@ namespace GartaLin.Tests
 	// D1-D3, D5-D7, E1: the core loop on level0's map, driven by mouse clicks on the map objects.
 	public class LoopTests : GameTest
 	{
-		// The mouse moves onto the object (its hint shows), then the button is pressed.
-		static void Click(string name, int button = 0)
-		{
-			Input.SetMousePosition(Camera.main.WorldToScreenPoint(GameObject.Find("root/" + name).transform.position));
-			EngineLoop.Frame();
-			Input.PressMouseButton(button);
-			EngineLoop.Frame();
-		}
-
-		static int Count(Resource.eType type) { return Kernel<ResourceManager>().GetCount(type); }
-
-		static void Give(params Resource[] resources) { uFrameKernel.EventAggregator.Publish(new PushResourcesCmd { resources = resources }); }
-
-		static string Text(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
-
-		static void RunUntil(System.Func<bool> done, float seconds = 30f)
-		{
-			for (float t = 0; t < seconds && !done(); t += 0.25f)
-				EngineLoop.Run(0.25f);
-			Assert.True(done());
-		}
-
 		static WorkerEntity[] Workers(WorkerEntity.eWorkerType type)
 		{
 			return Kernel<WorkerManager>().GetAllWorkers().Where(w => w.workerType == type).ToArray();
@@ -51,9 +23,9 @@ namespace GartaLin.Tests
 			Click("tree");
 			Assert.Equal(1, Count(Resource.eType.FOOD));
 			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(tree));
-			Assert.Contains(GameObject.FindObjectsOfType<TaskMarkerEntity>(), m => m.target == tree && m.gameObject.activeInHierarchy);
+			Assert.Contains(Shown<TaskMarkerEntity>(), m => m.target == tree);
 
-			Program.Line("click rock");
+			Click("rock");
 			Assert.Equal("Not enough resources", Text("ui-hint/header"));
 			Assert.Null(Kernel<TaskService>().GetTaskForTarget(Map<ResourceMapEntity>("rock")));
 			Assert.Contains(GameObject.Find("SoundManager").GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip.name == "impossible_task");
@@ -68,25 +40,27 @@ namespace GartaLin.Tests
 			EngineLoop.Run(1f);
 			Assert.True(worker.GetComponent<SpriteRenderer>().enabled && worker.mover.IsMoving());
 			RunUntil(() => worker.GetCurrentTask() != null && worker.GetCurrentTask().status == Task.eTaskStatus.RUNNING);
-			Assert.Contains(GameObject.FindObjectsOfType<TimebarEntity>(), b => b.target == worker.GetCurrentTask().target && b.gameObject.activeInHierarchy);
+			Assert.Contains(Shown<TimebarEntity>(), b => b.target == worker.GetCurrentTask().target);
 			RunUntil(() => Count(Resource.eType.MATERIALS) == 2);
 			Assert.Equal("2", Text("resources/slot1/Text"));
 			RunUntil(() => worker.IsFree() && !worker.GetComponent<SpriteRenderer>().enabled);
 		}
 
 		// The second order is the rock's, for two workers: one is sent, the other slot waits; its price is refunded once.
+		// Both workers are busy now, and run.
 		[Fact]
 		public void D3_ARightClickOnASecondOrderRefundsItAndFreesItsWorker()
 		{
 			StartLevel();
 			Click("tree");
-			Give(new Resource(Resource.eType.GOLD, 3));
+			Give(Resource.eType.GOLD, 3);
 			Click("rock");
 			Assert.Equal(0, Count(Resource.eType.GOLD));
+			Assert.All(Workers(WorkerEntity.eWorkerType.WORKER), w => Assert.Equal(w.runSpeed, w.GetCurrentSpeed()));
 			var rock = Map<ResourceMapEntity>("rock");
 			var worker = Kernel<WorkerManager>().GetWorkersForTask(Kernel<TaskService>().GetTaskForTarget(rock)).Single();
 			EngineLoop.Run(0.5f);
-			Click("rock", 1);
+			Program.Line("rclick rock");
 			Assert.Equal(3, Count(Resource.eType.GOLD));
 			EngineLoop.Run(0.5f);
 			Assert.Null(Kernel<TaskService>().GetTaskForTarget(rock));
@@ -102,7 +76,7 @@ namespace GartaLin.Tests
 			Assert.Single(Workers(WorkerEntity.eWorkerType.WORKER), w => w.home == hut);
 			Assert.Equal(Map<HeroMovingBuilding>("wagon"), Workers(WorkerEntity.eWorkerType.MAINHERO).Single().home);
 
-			Give(new Resource(Resource.eType.MATERIALS, 3));
+			Give(Resource.eType.MATERIALS, 3);
 			Click("hut");
 			EngineLoop.Run(3.5f);
 			Assert.Equal(2, hut.level);
@@ -113,16 +87,17 @@ namespace GartaLin.Tests
 		public void D6_ABuiltStorageRaisesTheCapAtEachOfItsThreeLevels()
 		{
 			StartLevel();
-			Give(new Resource(Resource.eType.FOOD, 30), new Resource(Resource.eType.MATERIALS, 2));
+			Give(Resource.eType.FOOD, 30);
+			Give(Resource.eType.MATERIALS, 2);
 			Assert.Equal(10, Count(Resource.eType.FOOD));
 			Click("storage");
 			EngineLoop.Run(3.5f);
 			Assert.Equal(1, Map<StorageBuilding>("storage").level);
-			Give(new Resource(Resource.eType.FOOD, 30));
+			Give(Resource.eType.FOOD, 30);
 			Assert.Equal(20, Count(Resource.eType.FOOD));
 
 			// Levels 2 and 3 cost 4 and 6 materials; the third is the last.
-			Give(new Resource(Resource.eType.MATERIALS, 10));
+			Give(Resource.eType.MATERIALS, 10);
 			Click("storage");
 			EngineLoop.Run(3.5f);
 			Click("storage");
@@ -130,7 +105,7 @@ namespace GartaLin.Tests
 			Assert.Equal(3, Map<StorageBuilding>("storage").level);
 			Assert.Equal(0, Count(Resource.eType.MATERIALS));
 			Assert.False(Map<StorageBuilding>("storage").IsWorkAvailable());
-			Give(new Resource(Resource.eType.FOOD, 30));
+			Give(Resource.eType.FOOD, 30);
 			Assert.Equal(40, Count(Resource.eType.FOOD));
 		}
 
@@ -142,11 +117,11 @@ namespace GartaLin.Tests
 			Click("tree");
 			RunUntil(() => tree.state == ResourceRestoreable.eState.RESTORE);
 			Assert.Equal("10", Text("ui-score-text"));
-			Assert.Contains(GameObject.FindObjectsOfType<SimplebarEntity>(), b => b.target == tree && b.gameObject.activeInHierarchy);
+			Assert.Contains(Shown<SimplebarEntity>(), b => b.target == tree);
 			Click("tree");
 			Assert.Null(Kernel<TaskService>().GetTaskForTarget(tree));
 			RunUntil(() => tree.state == ResourceRestoreable.eState.READY, 11f);
-			Give(new Resource(Resource.eType.FOOD, 1));
+			Give(Resource.eType.FOOD, 1);
 			Click("tree");
 			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(tree));
 		}
@@ -157,13 +132,13 @@ namespace GartaLin.Tests
 			StartLevel();
 			var spring = Map<ManaRestoreable>("spring");
 			var mine = Map<MinerRestoreable>("mine");
-			Give(new Resource(Resource.eType.MATERIALS, 2));
+			Give(Resource.eType.MATERIALS, 2);
 			Click("spring");
 			Click("mine");
 			RunUntil(() => spring.state == ManaRestoreable.eState.READY && Count(Resource.eType.GOLD) == 1);
 			Assert.Equal(MinerRestoreable.EState.Restore, mine.State);
 			float points = 0;
-			uFrameKernel.EventAggregator.GetEvent<PushPointsEvent>().Subscribe(x => points += x.points);
+			Subscribe<PushPointsEvent>(x => points += x.points);
 			Click("spring");
 			RunUntil(() => spring.state == ManaRestoreable.eState.RESTORE);
 			Assert.Equal(spring.points, points);
@@ -171,21 +146,13 @@ namespace GartaLin.Tests
 		}
 
 		[Fact]
-		public void E1_WorkersLiveAtHomeWalkFreeRunBusyAndFleeTheWolf()
+		public void E1_WorkersLiveAtHomeBesideTheDogAndWalkWhenFree()
 		{
 			StartLevel();
 			var workers = Workers(WorkerEntity.eWorkerType.WORKER);
 			Assert.All(workers, w => Assert.False(w.GetComponent<SpriteRenderer>().enabled));
 			RunUntil(() => Workers(WorkerEntity.eWorkerType.CUSTOM1).OfType<DogEntity>().Count() == 1);
 			Assert.All(workers, w => Assert.Equal(w.walkSpeed, w.GetCurrentSpeed()));
-
-			Give(new Resource(Resource.eType.GOLD, 3));
-			Click("rock");
-			Assert.Equal(0, Count(Resource.eType.GOLD));
-			Assert.All(workers, w => Assert.Equal(w.runSpeed, w.GetCurrentSpeed()));
-			RunUntil(() => Count(Resource.eType.GOLD) == 3);
-			Assert.Null(Kernel<TaskService>().GetTaskForTarget(Map<ResourceMapEntity>("rock")));
-			RunUntil(() => workers.All(w => w.IsFree() && !w.GetComponent<SpriteRenderer>().enabled));
 		}
 
 		[Fact]
@@ -193,8 +160,8 @@ namespace GartaLin.Tests
 		{
 			StartLevel();
 			bool finished = false;
-			uFrameKernel.EventAggregator.GetEvent<HeroAnimationWinFinish>().Subscribe(x => finished = true);
-			uFrameKernel.EventAggregator.Publish(new LevelGameWin());
+			Subscribe<HeroAnimationWinFinish>(x => finished = true);
+			Publish(new LevelGameWin());
 			RunUntil(() => finished);
 			Assert.Equal(GameObject.Find("root/exit").transform.position.x, Map<HeroMovingBuilding>("wagon").transform.position.x, 2);
 		}
@@ -208,7 +175,7 @@ namespace GartaLin.Tests
 			var point = GameObject.Find("point-rock").GetComponent<PathPoint>();
 			point.objectLinks.Add(rock.gameObject);
 			bool completed = false;
-			uFrameKernel.EventAggregator.GetEvent<EventTaskCompleted>().Subscribe(x => completed = x.target == rock);
+			Subscribe<EventTaskCompleted>(x => completed = x.target == rock);
 			rock.SimulateTaskComplete();
 			EngineLoop.Frame();
 			Assert.True(completed && !rock.gameObject.activeSelf && !rock.isEnabled);

@@ -3,12 +3,10 @@ using System.IO;
 using System.Linq;
 using GartaLin.Classes;
 using GartaLin.Components;
-using GartaLin.Host.Scenes;
+using GartaLin.Host;
 using GartaLin.Services;
 using GartaLin.Utils;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -19,37 +17,12 @@ namespace GartaLin.Tests
 	{
 		public MenuTests()
 		{
-			UserProfileManager.storage = new System.Collections.Hashtable();
-			OptionsManager.isLoaded = false;
-			SceneKit.RegisterAll();
-			SceneManager.LoadScene("splash");
-			for (int i = 0; i < 600 && Application.loadedLevelName != "mainmenu"; i++)
-				EngineLoop.Frame();
-			EngineLoop.Run(0.5f);
-		}
-
-		static GameObject Find(string name) { return GameObject.Find(name); }
-		static string TextOf(string name) { return Find(name).GetComponentInChildren<Text>().text; }
-
-		static void Click(string name)
-		{
-			EventSystem.SimulateClick(Find(name));
-			EngineLoop.Run(0.5f);
-		}
-
-		// A profile slot is picked by a mouse click at its place (the window raycasts).
-		static void ClickSlot(string name)
-		{
-			var corners = new Vector3[4];
-			((RectTransform)Find(name).transform).GetWorldCorners(corners);
-			Input.SetMousePosition((corners[0] + corners[2]) / 2);
-			Input.PressMouseButton(0);
-			EngineLoop.Frame();
+			StartGame();
 		}
 
 		static void Create(string name)
 		{
-			Find("name-input").GetComponent<InputField>().SimulateTyping(name);
+			Program.Line("type " + name);
 			Click("create-button");
 		}
 
@@ -59,34 +32,31 @@ namespace GartaLin.Tests
 			Click("normal");
 		}
 
-		static void BackToMenu()
-		{
-			PreloaderService.instance.LoadScene("mainmenu");
-			EngineLoop.Run(0.5f);
-		}
-
 		static UserProfileManager Profiles { get { return UserProfileManager.GetInstance(); } }
+
+		static string Difficulty() { return GameObject.Find("difficulty").GetComponent<Image>().sprite.name; }
 
 		[Fact]
 		public void A2_NamesAreFilteredEmptyAndTakenNamesRefusedAGoodOneSavedAndTheModeWindowOpens()
 		{
 			Click("create-button");
-			Assert.Equal(TR._("ui.message.wrongprofilename"), TextOf("message-window/window/list"));
+			Assert.Equal(TR._("ui.message.wrongprofilename"), Text("message-window/window/list"));
 			Click("message-ok");
 			Create("An na!");
 			Assert.Equal("Anna", Profiles.GetCurrentProfile(false).name);
 			Assert.True(File.Exists(UserProfileManager.GetSaveDirectory() + UserProfileManager.GetHash("Anna") + "/profile.dat"));
-			Assert.NotNull(Find("mode-select-window"));
+			Assert.NotNull(GameObject.Find("mode-select-window"));
 			Click("normal");
 			Click("profile");
 			Click("new-profile");
 			Create("Anna");
-			Assert.Equal(TR._("ui.message.alreadyexistsprofile"), TextOf("message-window/window/list"));
+			Assert.Equal(TR._("ui.message.alreadyexistsprofile"), Text("message-window/window/list"));
 			Assert.Single(Profiles.profiles);
 		}
 
+		// A slot is picked by a mouse click at its place (the window raycasts); deleting the current profile selects the first.
 		[Fact]
-		public void A3_AClickedSlotIsSelectedAndSavedAndDeletingAsksThenRemovesTheFolder()
+		public void A3_AClickedSlotIsSelectedAndSavedAndDeletingAsksThenRemovesTheFolderAndSelectsTheFirstWithItsDifficulty()
 		{
 			FirstProfile();
 			Click("profile");
@@ -94,39 +64,25 @@ namespace GartaLin.Tests
 			Create("Bob");
 			Click("hard");
 			Click("profile");
-			ClickSlot("slot0");
+			Click("slot0");
 			Click("select-profile");
-			Assert.Equal("Player: Anna", TextOf("Canvas/menu/profile"));
-			Assert.Equal("normal", Find("difficulty").GetComponent<Image>().sprite.name);
+			Assert.Equal("Player: Anna", Text("Canvas/menu/profile"));
+			Assert.Equal("normal", Difficulty());
 			UserProfileManager.instance = null;
 			Assert.Equal("Anna", Profiles.GetCurrentProfile(false).name);
 
 			Click("profile");
-			Assert.True(Find("remove-profile").GetComponent<Button>().interactable);
-			ClickSlot("slot1");
+			Assert.True(GameObject.Find("remove-profile").GetComponent<Button>().interactable);
 			Click("remove-profile");
 			Assert.Equal(2, Profiles.profiles.Length);
 			Click("prompt-ok");
-			Assert.Equal(new[] { "Anna" }, Profiles.profiles.Select(p => p.name));
-			Assert.False(Directory.Exists(UserProfileManager.GetSaveDirectory() + UserProfileManager.GetHash("Bob")));
-			Assert.False(Find("remove-profile").GetComponent<Button>().interactable);
+			Assert.Equal(new[] { "Bob" }, Profiles.profiles.Select(p => p.name));
+			Assert.False(Directory.Exists(UserProfileManager.GetSaveDirectory() + UserProfileManager.GetHash("Anna")));
+			Assert.Equal("Player: Bob", Text("Canvas/menu/profile"));
+			Assert.Equal("hard", Difficulty());
+			Assert.False(GameObject.Find("remove-profile").GetComponent<Button>().interactable);
 			Click("select-profile");
-			Assert.Equal("Player: Anna", TextOf("Canvas/menu/profile"));
-		}
-
-		[Fact]
-		public void A3_DeletingTheCurrentProfileSelectsTheFirstWithItsDifficulty()
-		{
-			FirstProfile();
-			Click("profile");
-			Click("new-profile");
-			Create("Bob");
-			Click("hard");
-			Click("profile");
-			Click("remove-profile");
-			Click("prompt-ok");
-			Assert.Equal("Player: Anna", TextOf("Canvas/menu/profile"));
-			Assert.Equal("normal", Find("difficulty").GetComponent<Image>().sprite.name);
+			Assert.Equal("Player: Bob", Text("Canvas/menu/profile"));
 		}
 
 		[Fact]
@@ -134,12 +90,12 @@ namespace GartaLin.Tests
 		{
 			Create("Anna");
 			Click("hard");
-			Assert.Equal("hard", Find("difficulty").GetComponent<Image>().sprite.name);
+			Assert.Equal("hard", Difficulty());
 			Click("difficulty");
 			Click("relax");
 			UserProfileManager.instance = null;
 			Assert.Equal(eGameMode.RELAX, Profiles.GetCurrentProfile(false).GetGameMode());
-			Assert.Equal("easy", Find("difficulty").GetComponent<Image>().sprite.name);
+			Assert.Equal("easy", Difficulty());
 		}
 
 		static float Mixer(string name)
@@ -153,10 +109,7 @@ namespace GartaLin.Tests
 		{
 			FirstProfile();
 			Click("options");
-			var music = Find("music").GetComponent<SoundSlider>();
-			EventSystem.SimulatePointerDown(music.gameObject);
-			music.value = 60;
-			EventSystem.SimulatePointerUp(music.gameObject);
+			Program.Line("slide music 60");
 			Assert.Equal(-20f, Mixer("TestVolume"), 3);
 			Assert.Equal(-20f, Mixer("MusicVolume"), 3);
 			Click("tutorial");
@@ -186,39 +139,43 @@ namespace GartaLin.Tests
 			Assert.False(EngineLoop.QuitRequested);
 			Click("play");
 			Assert.Equal("comics1", Application.loadedLevelName);
-			BackToMenu();
+			Open("mainmenu");
 			Click("play");
 			Assert.Equal("map", Application.loadedLevelName);
-			BackToMenu();
+			Open("mainmenu");
 			Click("credits");
-			Assert.Equal("Kids of Hellas", TextOf("titles").Split('\n')[0]);
-			Input.PressKey(KeyCode.Escape);
-			EngineLoop.Run(0.5f);
+			Assert.Equal("Kids of Hellas", Text("titles").Split('\n')[0]);
+			Program.Line("key Escape");
 			Assert.Equal("mainmenu", Application.loadedLevelName);
 			Click("exit");
 			Click("prompt-ok");
 			Assert.True(EngineLoop.QuitRequested);
 		}
 
-		// Setting the wallpaper needs Windows (registry, user32): here it asks, then fails and logs.
+		// Setting the wallpaper needs Windows (registry, user32): here the chosen file is copied for it, then the
+		// registry step fails and logs.
 		[Fact]
-		public void A7_AWallpaperIsSetAfterAskingThroughWin32()
+		public void A7_AWallpaperIsHandedToWin32AfterAsking()
 		{
 			FirstProfile();
 			Click("wallpapers");
 			Click("wallpaper2");
-			Assert.Equal(TR._("ui.wallpaper.prompt"), TextOf("prompt-window/window/list"));
+			Assert.Equal(TR._("ui.wallpaper.prompt"), Text("prompt-window/window/list"));
+			var before = Directory.GetFiles(Path.GetTempPath(), "*.jpg");
 			Click("prompt-ok");
-			Assert.False(WallpapersWin32.Set(PathUtils.GetPath("wallpapers/2.jpg"), WallpapersWin32.Style.Stretched));
+			var copy = Directory.GetFiles(Path.GetTempPath(), "*.jpg").Except(before).Single();
+			Assert.Equal(File.ReadAllBytes(PathUtils.GetPath("wallpapers/2.jpg")), File.ReadAllBytes(copy));
+			File.Delete(copy);
+			File.Delete(Path.ChangeExtension(copy, null));
 		}
 
 		[Fact]
 		public void A8_MoreGamesListsThePromotedGamesAndAClickOpensTheLink()
 		{
 			FirstProfile();
-			Assert.Equal(1f, Find("more-games").GetComponent<CanvasGroup>().alpha);
+			Assert.Equal(1f, GameObject.Find("more-games").GetComponent<CanvasGroup>().alpha);
 			Click("more-games");
-			Assert.Equal(new[] { "game1", "game2" }, Find("more-games-window/window").GetComponentsInChildren<UIGameLinkButton>().Select(b => b.name));
+			Assert.Equal(new[] { "game1", "game2" }, GameObject.Find("more-games-window/window").GetComponentsInChildren<UIGameLinkButton>().Select(b => b.name));
 			Click("game2");
 			Assert.Equal(new[] { PromoService.instance.gameDefinitions[1].link }, EngineLoop.OpenedUrls);
 		}
@@ -226,8 +183,8 @@ namespace GartaLin.Tests
 		[Fact]
 		public void A9_TextsAreTranslatedInTheLanguagesFontAndTemplatesFilled()
 		{
-			Assert.Equal("Play", TextOf("Canvas/menu/play"));
-			Assert.Equal("latin", Find("Canvas/menu/play/Text").GetComponent<Text>().font.name);
+			Assert.Equal("Play", Text("Canvas/menu/play"));
+			Assert.Equal("latin", GameObject.Find("Canvas/menu/play/Text").GetComponent<Text>().font.name);
 			Assert.Equal("ui.no.such.key", TR._("ui.no.such.key"));
 			Assert.Equal("Level 3 of {{n}}", "Level {{level}} of {{n}}"._(new Dictionary<string, string> { { "level", "3" } }));
 		}

@@ -5,10 +5,8 @@ using GartaLin.Classes;
 using GartaLin.Host;
 using GartaLin.Host.Scenes;
 using GartaLin.Services;
-using uFrame.Kernel;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -17,41 +15,10 @@ namespace GartaLin.Tests
 	// B1-B7: comics, global map, castle, leaderboards, jigsaw, guides and achievements.
 	public class MetaTests : GameTest
 	{
-		// The init scene (data, options, PreloaderService), then a selected profile playing at normal difficulty.
-		static UserProfile Begin()
-		{
-			SceneKit.RegisterAll();
-			SceneManager.LoadScene("init");
-			EngineLoop.Run(0.2f);
-			var manager = UserProfileManager.GetInstance();
-			manager.CreateProfile("Hero");
-			manager.SelectProfile(manager.GetProfile("Hero"));
-			var profile = manager.GetCurrentProfile();
-			profile.SetGameMode(eGameMode.CHALLENGE);
-			return profile;
-		}
-
 		static void Best(UserProfile profile, int level, int stars, int points)
 		{
 			profile.storage[profile.MODE_PREFIX(ScoreService.GetKeyBestStarsRecord(level))] = stars;
 			profile.storage[profile.MODE_PREFIX(ScoreService.GetKeyBestPointsRecord(level))] = points;
-		}
-
-		static void Open(string scene)
-		{
-			PreloaderService.instance.LoadScene(scene);
-			EngineLoop.Run(0.5f);
-		}
-
-		static void Click(string path)
-		{
-			EventSystem.SimulateClick(GameObject.Find(path));
-			EngineLoop.Run(0.3f);
-		}
-
-		static string Text(string path)
-		{
-			return GameObject.Find(path).GetComponent<Text>().text;
 		}
 
 		[Fact]
@@ -87,21 +54,17 @@ namespace GartaLin.Tests
 			// The latest button is scrolled to the middle of the view.
 			Assert.InRange(GameObject.Find("scroll").GetComponent<ScrollRect>().horizontalNormalizedPosition, 0.92f, 0.925f);
 
-			var level1 = GameObject.Find("level1");
-			EventSystem.SimulatePointerEnter(level1);
+			Program.Line("hover level1");
 			Assert.Equal("The frozen river", Text("hint/header"));
 			Assert.Equal("Not completed yet.", Text("hint/description"));
-			EventSystem.SimulatePointerExit(level1);
+			EventSystem.SimulatePointerExit(GameObject.Find("level1"));
 			Assert.Equal(0f, GameObject.Find("hint").GetComponent<CanvasGroup>().alpha);
 
-			EventSystem.SimulateClick(GameObject.Find("level2"));
-			EngineLoop.Frame();
-			EventSystem.SimulateClick(GameObject.Find("level2"));
+			Click("level2");
+			Click("level2");
 			Assert.Equal("map", Application.loadedLevelName);
-			EventSystem.SimulateClick(level1);
-			EngineLoop.Frame();
-			EventSystem.SimulateClick(level1);
-			EngineLoop.Frame();
+			Click("level1");
+			Click("level1");
 			Assert.Equal("level1", Application.loadedLevelName);
 			Assert.Equal(1, profile.GetStorageInt("latest_map_button"));
 		}
@@ -144,7 +107,7 @@ namespace GartaLin.Tests
 
 			Click("next");
 			Assert.Equal("Level 1", Text("header"));
-			Assert.Equal(new[] { "Hero", "Ariadne", "Nikos", "Eleni", "Yannis" }, Enumerable.Range(1, 5).Select(i => Text("names/" + i)));
+			Assert.Equal(new[] { "Anna", "Ariadne", "Nikos", "Eleni", "Yannis" }, Enumerable.Range(1, 5).Select(i => Text("names/" + i)));
 			Assert.Equal("02:30", Text("times/1"));
 			Assert.Equal(FontStyle.Italic, GameObject.Find("names/1").GetComponent<Text>().fontStyle);
 			Assert.Equal("600", Text("scores/2"));
@@ -191,12 +154,11 @@ namespace GartaLin.Tests
 		[Fact]
 		public void PieceFoundInALevelIsSavedAndItsCounterUnlocksAnAchievement()
 		{
-			var profile = Begin();
-			Open("level0");
-			GameObject.Find("puzzle-part").SendMessage("OnInputDown");
-			Assert.True(profile.IsPuzzleCollected("0_0"));
-			Assert.True(profile.IsAchievementUnlocked("achievement_puzzle"));
-			Assert.False(profile.IsAchievementUnlocked("achievement_level_0"));
+			StartLevel();
+			Click("puzzle-part");
+			Assert.True(Profile.IsPuzzleCollected("0_0"));
+			Assert.True(Profile.IsAchievementUnlocked("achievement_puzzle"));
+			Assert.False(Profile.IsAchievementUnlocked("achievement_level_0"));
 		}
 
 		[Fact]
@@ -223,10 +185,10 @@ namespace GartaLin.Tests
 			Assert.Equal(0.5f, GameObject.Find("achievement_puzzle").GetComponent<Image>().color.a);
 		}
 
-		static void Count(string ev, int times = 1)
+		static void Counter(string ev, int times = 1)
 		{
 			for (int i = 0; i < times; i++)
-				uFrameKernel.EventAggregator.Publish(new AchievementCounterEvent { ev = ev, count = 1 });
+				Publish(new AchievementCounterEvent { ev = ev, count = 1 });
 		}
 
 		[Fact]
@@ -237,19 +199,19 @@ namespace GartaLin.Tests
 			// Three orders two seconds apart: the five-second window closes before five.
 			for (int i = 0; i < 3; i++)
 			{
-				Count("TASK_CREATED");
+				Counter("TASK_CREATED");
 				EngineLoop.Run(2f);
 			}
-			Count("TASK_CREATED", 4);
+			Counter("TASK_CREATED", 4);
 			Assert.False(profile.IsAchievementUnlocked("achievement_fast_orders"));
-			Count("TASK_CREATED");
+			Counter("TASK_CREATED");
 			Assert.True(profile.IsAchievementUnlocked("achievement_fast_orders"));
 
 			// Eight orders so far; a cancel starts the twenty again.
-			Count("TASK_CANCEL");
-			Count("TASK_CREATED", 19);
+			Counter("TASK_CANCEL");
+			Counter("TASK_CREATED", 19);
 			Assert.False(profile.IsAchievementUnlocked("achievement_no_cancel"));
-			Count("TASK_CREATED");
+			Counter("TASK_CREATED");
 			Assert.True(profile.IsAchievementUnlocked("achievement_no_cancel"));
 		}
 	}

@@ -2,13 +2,9 @@ using System.Linq;
 using Assets.Game.Classes;
 using GartaLin.Classes;
 using GartaLin.Components;
-using GartaLin.Host.Scenes;
+using GartaLin.Host;
 using GartaLin.Services;
-using uFrame.Kernel;
-using UniRx;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace GartaLin.Tests
@@ -16,72 +12,16 @@ namespace GartaLin.Tests
 	// F1-F3: spells, stars and pickups, equipment on level0, played through its HUD and map.
 	public class SpellsTests : GameTest
 	{
-		static void StartLevel()
-		{
-			SceneKit.RegisterAll();
-			var profiles = UserProfileManager.GetInstance();
-			profiles.CreateProfile("Anna");
-			profiles.SelectProfile(profiles.GetProfile("anna"));
-			SceneManager.LoadScene("init");
-			for (int i = 0; i < 100 && Application.loadedLevelName != "mainmenu"; i++)
-				EngineLoop.Frame();
-			Reload();
-		}
-
-		static void Reload()
-		{
-			PreloaderService.instance.LoadScene("level0");
-			EngineLoop.Run(1f);
-			foreach (var button in new[] { "briefing-start", "spell-tutorial-close" })
-				if (Active(button)) Click(button);
-			OptionsManager.Tutorial = false;
-			Input.PressMouseButton(0);
-			EngineLoop.Run(0.5f);
-			CloseDialogue();
-		}
-
-		static bool Active(string name)
-		{
-			var go = GameObject.Find(name);
-			return go != null && go.activeInHierarchy && (go.GetComponent<CanvasGroup>() == null || go.GetComponent<CanvasGroup>().alpha > 0);
-		}
-
-		static void Click(string name)
-		{
-			EventSystem.SimulateClick(GameObject.Find(name));
-			EngineLoop.Run(0.5f);
-		}
-
-		// A mouse click on a map object, then the mouse moves away to an empty corner.
-		static void ClickMap(string name)
-		{
-			Input.SetMousePosition(Camera.main.WorldToScreenPoint(GameObject.Find("root/" + name).transform.position));
-			EngineLoop.Frame();
-			Input.PressMouseButton(0);
-			EngineLoop.Run(0.1f);
-			Input.SetMousePosition(Vector3.zero);
-		}
-
-		static void RunUntil(System.Func<bool> done, float seconds = 30f)
-		{
-			for (float t = 0; t < seconds && !done(); t += 0.25f)
-				EngineLoop.Run(0.25f);
-			Assert.True(done());
-		}
-
-		static T Service<T>() where T : class => uFrameKernel.Container.Resolve<T>();
-
 		[Fact]
 		public void F1_PointsFillTheSlotAndItsClickCastsFreezeTimeThatStopsTheClockForItsTime()
 		{
 			StartLevel();
-			var spells = Service<SpellService>();
-			var time = Service<LevelTimeService>();
+			var spells = Kernel<SpellService>();
+			var time = Kernel<LevelTimeService>();
 			var slot = GameObject.Find("slots/slot0").GetComponent<UISpellSlot>();
 			Assert.False(GameObject.Find("slots").transform.Find("slot1").gameObject.activeSelf);
 			EngineLoop.Run(30f);
-			Input.PressKey(KeyCode.Alpha1);
-			EngineLoop.Run(1f);
+			Program.Line("key Alpha1");
 			Assert.False(spells.IsSpellRunning(eSpellType.FREEZE_TIME));
 			Assert.Equal(UISpellSlot.eState.UNAVAILABLE, slot.state);
 			RunUntil(() => slot.state == UISpellSlot.eState.AVAILABLE, 15f);
@@ -97,8 +37,7 @@ namespace GartaLin.Tests
 			Assert.True(time.GetLevelTime() > frozen);
 
 			// The tutorial was shown once: the level again goes straight to the start panel.
-			PreloaderService.instance.LoadScene("level0");
-			EngineLoop.Run(1f);
+			Open("level0");
 			Click("briefing-start");
 			Assert.False(Active("ui-spell-tutorial"));
 			Assert.True(Active("ui-start-panel"));
@@ -108,9 +47,9 @@ namespace GartaLin.Tests
 		public void F1_TheTimedSpellsLastTheirConfiguredTime()
 		{
 			StartLevel();
-			var spells = Service<SpellService>();
-			var worker = Service<WorkerManager>().GetAllWorkers().First(w => w.workerType == WorkerEntity.eWorkerType.WORKER);
-			var workers = Service<WorkerManager>().GetAllWorkers().Count();
+			var spells = Kernel<SpellService>();
+			var worker = Kernel<WorkerManager>().GetAllWorkers().First(w => w.workerType == WorkerEntity.eWorkerType.WORKER);
+			var workers = Kernel<WorkerManager>().GetAllWorkers().Count();
 			var run = worker.GetRunSpeed();
 			spells.StartSpell(eSpellType.RUN_FAST);
 			spells.StartSpell(eSpellType.WORK_FAST);
@@ -121,7 +60,7 @@ namespace GartaLin.Tests
 			EngineLoop.Run(1f);
 			Assert.Equal(run * 1.5f, worker.GetRunSpeed());
 			Assert.Equal(2f, worker.GetInteractionSpeed());
-			Assert.True(Service<WorkerManager>().GetAllWorkers().Count() > workers);
+			Assert.True(Kernel<WorkerManager>().GetAllWorkers().Count() > workers);
 			EngineLoop.Run(5f);
 			Assert.All(others, s => Assert.True(spells.IsSpellRunning(s)));
 			EngineLoop.Run(5f);
@@ -136,12 +75,12 @@ namespace GartaLin.Tests
 		{
 			StartLevel();
 			float points = 0;
-			uFrameKernel.EventAggregator.GetEvent<PushPointsEvent>().Subscribe(x => points += x.points);
-			ClickMap("shrine");
+			Subscribe<PushPointsEvent>(x => points += x.points);
+			Click("shrine");
 			RunUntil(() => points == 50f);
 			var stars = Object.FindObjectsOfType<StarResourceEntity>();
 			Assert.Equal(3, stars.Length);
-			Input.SetMousePosition(Camera.main.WorldToScreenPoint(stars[0].transform.position));
+			Program.Line("hover " + stars[0].name);
 			EngineLoop.Run(2f);
 			Assert.True(points >= 60f);
 			RunUntil(() => Object.FindObjectsOfType<StarResourceEntity>().Length == 0, 10f);
@@ -153,14 +92,14 @@ namespace GartaLin.Tests
 			StartLevel();
 			var fish = GameObject.Find("goldfish").GetComponent<GoldFishEntity>();
 			float points = 0;
-			uFrameKernel.EventAggregator.GetEvent<PushPointsEvent>().Subscribe(x => points += x.points);
-			ClickMap("goldfish");
+			Subscribe<PushPointsEvent>(x => points += x.points);
+			Click("goldfish");
 			EngineLoop.Run(2f);
 			Assert.Equal(0f, points);
 			RunUntil(() => fish.openState.activeSelf, 21f);
 			RunUntil(() => !fish.openState.activeSelf, 9f);
 			RunUntil(() => fish.openState.activeSelf, 21f);
-			ClickMap("goldfish");
+			Click("goldfish");
 			Assert.True(fish.closeState.activeSelf);
 			RunUntil(() => points == 20f, 3f);
 		}
@@ -169,14 +108,13 @@ namespace GartaLin.Tests
 		public void F3_TheChestUnlocksTheClockWhichIsSavedChosenAndLengthensSpells()
 		{
 			StartLevel();
-			var equipment = Service<EquipmentService>();
+			var equipment = Kernel<EquipmentService>();
 			Assert.False(Active("ui-equipment-button"));
-			ClickMap("chest");
+			Click("chest");
 			RunUntil(() => Active("ui-equipment-unlocked"));
 			Click("equipment-unlocked-close");
 			Assert.True(Active("ui-equipment-button"));
-			var profile = UserProfileManager.GetInstance().GetCurrentProfile();
-			Assert.True(profile.GetStorageBool("clock_unlocked"));
+			Assert.True(Profile.GetStorageBool("clock_unlocked"));
 
 			Click("equipment-button");
 			Assert.True(Active("ui-equipment-selection"));
@@ -190,10 +128,11 @@ namespace GartaLin.Tests
 			Click("equipment-selection-close");
 			Assert.False(selected.activeSelf);
 
-			Reload();
-			Assert.Equal(EquipmentService.eEquipmentType.CLOCK, Service<EquipmentService>().current);
-			Service<SpellService>().StartSpell(eSpellType.FREEZE_TIME);
-			Assert.Equal(13f, Service<SpellService>().runningSpells.Single().timeout);
+			Open("level0");
+			StartOpenedLevel();
+			Assert.Equal(EquipmentService.eEquipmentType.CLOCK, Kernel<EquipmentService>().current);
+			Kernel<SpellService>().StartSpell(eSpellType.FREEZE_TIME);
+			Assert.Equal(13f, Kernel<SpellService>().runningSpells.Single().timeout);
 		}
 	}
 }

@@ -1,16 +1,10 @@
-using System;
 using System.IO;
 using System.Linq;
 using GartaLin.Classes;
 using GartaLin.Host;
-using GartaLin.Host.Scenes;
 using GartaLin.Services;
-using uFrame.Kernel;
-using UniRx;
 using UnityEngine;
 using UnityEngine.Analytics;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace GartaLin.Tests
@@ -30,49 +24,28 @@ namespace GartaLin.Tests
 			return output.ToString();
 		}
 
-		static T Service<T>() where T : class => uFrameKernel.Container.Resolve<T>();
-		static int Count(Resource.eType type) => Service<ResourceManager>().GetCount(type);
-
-		static void ClickMap(string name)
-		{
-			Input.SetMousePosition(Camera.main.WorldToScreenPoint(GameObject.Find("root/" + name).transform.position));
-			EngineLoop.Frame();
-			Input.PressMouseButton(0);
-			EngineLoop.Frame();
-		}
-
 		[Fact]
-		public void ConsoleCommandsUnlockComicsAndPuzzlesSetTheSpeedAndCheat()
+		public void ConsoleCommandsInTheEditorUnlockComicsAndPuzzlesSetTheSpeedAndCheat()
 		{
-			var file = Path.Combine(Application.streamingAssetsPath, "console.txt");
-			File.WriteAllText(file, "");
-			try
-			{
-				StartLevel();
-				var profile = UserProfileManager.GetInstance().GetCurrentProfile();
-				Assert.Contains("Require argument [flag]", Console("opencomics", "collectpuzzles", "setspeed 2", "ai"));
-				Assert.True((bool)profile.storage["comics9_open"]);
-				Assert.True(profile.IsPuzzleCollected("4_9"));
-				Assert.Equal(2f, Time.timeScale);
-				Assert.Contains("Error to parse [multiplier]: fast", Console("setspeed fast"));
-				Assert.Contains("No record founded", Console("guide"));
+			EngineLoop.InEditor = true;
+			StartLevel();
+			Assert.Contains("Require argument [flag]", Console("opencomics", "collectpuzzles", "setspeed 2", "ai"));
+			Assert.True((bool)Profile.storage["comics9_open"]);
+			Assert.True(Profile.IsPuzzleCollected("4_9"));
+			Assert.Equal(2f, Time.timeScale);
+			Assert.Contains("Error to parse [multiplier]: fast", Console("setspeed fast"));
+			Assert.Contains("No record founded", Console("guide"));
 
-				// A log lies on the rock's way: with all resources the rock is still out of reach, until "cheat".
-				var rock = GameObject.Find("root/rock").GetComponent<ResourceMapEntity>();
-				GameObject.Find("point-rock").GetComponent<PathPoint>().objectLinks.Add(new GameObject("log"));
-				Console("maxresources");
-				Assert.Equal(10, Count(Resource.eType.GOLD));
-				ClickMap("rock");
-				Assert.Null(Service<TaskService>().GetTaskForTarget(rock));
-				Console("cheat");
-				ClickMap("rock");
-				Assert.NotNull(Service<TaskService>().GetTaskForTarget(rock));
-			}
-			finally
-			{
-				DebugService.ignorepath = false;
-				File.Delete(file);
-			}
+			// A log lies on the rock's way: with all resources the rock is still out of reach, until "cheat".
+			var rock = Map<ResourceMapEntity>("rock");
+			GameObject.Find("point-rock").GetComponent<PathPoint>().objectLinks.Add(new GameObject("log"));
+			Console("maxresources");
+			Assert.Equal(10, Count(Resource.eType.GOLD));
+			Click("rock");
+			Assert.Null(Kernel<TaskService>().GetTaskForTarget(rock));
+			Console("cheat");
+			Click("rock");
+			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(rock));
 		}
 
 		// In the editor (no console file needed) "ai true" plays the level to a win at five times the speed, then
@@ -86,31 +59,24 @@ namespace GartaLin.Tests
 			{
 				StartLevel();
 				var won = 0;
-				uFrameKernel.EventAggregator.GetEvent<LevelGameWin>().Subscribe(_ => won++);
+				Subscribe<LevelGameWin>(_ => won++);
 				Console("ai true");
 				Assert.Equal(5f, Time.timeScale);
 				for (int i = 0; i < 300 && !File.Exists(record); i++)
 					EngineLoop.Run(1f);
 				Assert.Equal(1, won);
 				// The bot leaves the achievements shown on the way to the win panel to the player.
-				for (int i = 0; i < 60 && Time.timeScale != 1f; i++)
-				{
-					var close = GameObject.Find("achievements-close");
-					if (close != null && close.activeInHierarchy) EventSystem.SimulateClick(close);
-					EngineLoop.Run(1f);
-				}
+				RunToWinPanel();
 				Assert.Equal(1f, Time.timeScale);
 
 				var first = ((Vector3Serializable[])BinarySerializer.Deserialize(record))[0].ToVector3();
-				PreloaderService.instance.LoadScene("level0");
-				EngineLoop.Run(1f);
+				Open("level0");
 				// The Return that runs "guide" starts the first page at once; the next Return saves it.
 				Console("guide");
 				Program.Line("key Return");
 				Assert.True(File.Exists(Path.Combine(Application.streamingAssetsPath, "../../Guides/0_0.png")));
-				Input.PressKey(KeyCode.RightArrow);
-				EngineLoop.Run(0.5f);
-				var marker = GameObject.FindObjectsOfType<TaskMarkerEntity>().Single(m => m.gameObject.activeInHierarchy && m.target != null);
+				Program.Line("key RightArrow");
+				var marker = Shown<TaskMarkerEntity>().Single(m => m.target != null);
 				Assert.Equal(first, marker.target.GetGameObject().transform.position);
 			}
 			finally
@@ -124,10 +90,8 @@ namespace GartaLin.Tests
 		{
 			Analytics.RecordedEvents.Clear();
 			StartLevel();
-			EventSystem.SimulateClick(GameObject.Find("ui-menu-button"));
-			EngineLoop.Run(0.5f);
-			EventSystem.SimulateClick(GameObject.Find("pause-skip"));
-			EngineLoop.Run(0.5f);
+			Click("ui-menu-button");
+			Click("pause-skip");
 			var events = Analytics.RecordedEvents.SkipWhile(e => e.name != "level_start").ToArray();
 			Assert.Equal(new[] { "level_start", "LevelStarted", "level_skip", "LevelSkipped" }, events.Select(e => e.name).Take(4));
 			Assert.Equal("UNKNOWN", events[0].parameters["gamemode"]);
