@@ -155,6 +155,19 @@ namespace GartaLin.Tests
 			Assert.All(workers, w => Assert.Equal(w.walkSpeed, w.GetCurrentSpeed()));
 		}
 
+		// The rock's way passes the wolf: the worker is scared off, his order is cancelled and its gold given back.
+		[Fact]
+		public void E1_AWorkerSentPastTheWolfFleesAndHisOrderIsRefunded()
+		{
+			StartLevel();
+			Give(Resource.eType.GOLD, 3);
+			Click("rock");
+			Assert.Equal(0, Count(Resource.eType.GOLD));
+			RunUntil(() => Count(Resource.eType.GOLD) == 3);
+			Assert.Null(Kernel<TaskService>().GetTaskForTarget(Map<ResourceMapEntity>("rock")));
+			Assert.Contains(GameObject.Find("SoundManager").GetComponentsInChildren<AudioSource>(), s => s.clip != null && s.clip.name == "fear_worker");
+		}
+
 		[Fact]
 		public void E1_AtTheWinTheHeroDrivesHisWagonToTheExit()
 		{
