@@ -124,20 +124,17 @@ public class iTween : MonoBehaviour
 				}
 				else
 				{
-					end = args["position"] is Vector3 p ? p : start;
-					end = new Vector3(Axis("x", end.x), Axis("y", end.y), Axis("z", end.z));
+					end = Axes(args["position"] is Vector3 p ? p : start);
 				}
 				break;
 			case Kind.MoveAdd:
 				start = tr.position;
-				amount = args["amount"] is Vector3 a ? a : Vector3.zero;
-				amount = new Vector3(Axis("x", amount.x), Axis("y", amount.y), Axis("z", amount.z));
+				amount = Axes(args["amount"] is Vector3 a ? a : Vector3.zero);
 				end = start + amount;
 				break;
 			case Kind.Scale:
 				start = tr.localScale;
-				end = args["scale"] is Vector3 s ? s : start;
-				end = new Vector3(Axis("x", end.x), Axis("y", end.y), Axis("z", end.z));
+				end = Axes(args["scale"] is Vector3 s ? s : start);
 				break;
 			case Kind.PunchScale:
 				start = tr.localScale;
@@ -159,6 +156,7 @@ public class iTween : MonoBehaviour
 	}
 
 	float Axis(string key, float fallback) => args[key] is float f ? f : fallback;
+	Vector3 Axes(Vector3 fallback) => new Vector3(Axis("x", fallback.x), Axis("y", fallback.y), Axis("z", fallback.z));
 
 	void Apply(float t)
 	{
