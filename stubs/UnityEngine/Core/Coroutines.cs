@@ -110,45 +110,4 @@ namespace UnityEngine
 			running.Clear();
 		}
 	}
-
-	internal static class Invokes
-	{
-		class Entry { internal MonoBehaviour owner; internal string method; internal float at, repeat; internal bool cancelled; }
-		static readonly List<Entry> entries = new List<Entry>();
-
-		internal static void Add(MonoBehaviour owner, string method, float time, float repeat)
-		{
-			entries.Add(new Entry { owner = owner, method = method, at = Time.time + time, repeat = repeat });
-		}
-
-		internal static void Cancel(MonoBehaviour owner, string method)
-		{
-			foreach (var e in entries.Where(x => x.owner == (object)owner && (method == null || x.method == method)).ToArray())
-			{
-				e.cancelled = true;
-				entries.Remove(e);
-			}
-		}
-
-		internal static bool Any(MonoBehaviour owner, string method)
-		{
-			return entries.Any(x => x.owner == (object)owner && (method == null || x.method == method));
-		}
-
-		internal static void Run()
-		{
-			foreach (var e in entries.ToArray())
-			{
-				if (e.cancelled || Time.time < e.at - 1e-5f) continue;
-				if (e.owner.destroyed) { entries.Remove(e); continue; }
-				if (e.repeat > 0f) e.at += e.repeat;
-				else entries.Remove(e);
-				var mi = Reflect.FindMethod(e.owner.GetType(), e.method, 0);
-				if (mi == null) Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
-				else Reflect.Invoke(mi, e.owner, null);
-			}
-		}
-
-		internal static void Clear() { entries.Clear(); }
-	}
 }

@@ -60,7 +60,6 @@ namespace UnityEngine
 				}
 				foreach (var b in behaviours.ToArray())
 					if (b.started && b.enableCalled && !b.destroyed) Reflect.Call(b, "Update");
-				Invokes.Run();
 				Coroutines.Run(false);
 				foreach (var b in behaviours.ToArray())
 					if (b.started && b.enableCalled && !b.destroyed) Reflect.Call(b, "LateUpdate");
@@ -114,7 +113,6 @@ namespace UnityEngine
 			pendingScene = null;
 			suspendDepth = 0;
 			Coroutines.Clear();
-			Invokes.Clear();
 			Resources.ClearCache();
 			Time.Reset();
 			Input.Clear();
@@ -283,7 +281,7 @@ namespace UnityEngine
 			{
 				if (b.awoken) Reflect.Call(b, "OnDestroy");
 				var mb = b as MonoBehaviour;
-				if (mb != null) { Coroutines.Stop(mb, x => true); Invokes.Cancel(mb, null); }
+				if (mb != null) Coroutines.Stop(mb, x => true);
 				behaviours.Remove(b);
 			}
 			c.MarkDestroyed();
