@@ -86,10 +86,11 @@ namespace UnityEngine
 			var events = Input.KeysDown.Select(k => new Event { type = EventType.KeyDown, keyCode = k })
 				.Concat(Input.inputString.Select(c => new Event { type = EventType.KeyDown, character = c }))
 				.Concat(new[] { new Event { type = EventType.Repaint } });
+			var guis = behaviours.Where(b => b.started && b.enableCalled && Reflect.FindMethod(b.GetType(), "OnGUI", 0) != null).ToArray();
 			GUI.drawn.Clear();
 			foreach (var e in events)
-				foreach (var b in behaviours.ToArray())
-					if (b.started && b.enableCalled && !b.destroyed && Reflect.FindMethod(b.GetType(), "OnGUI", 0) != null)
+				foreach (var b in guis)
+					if (!b.destroyed)
 					{
 						Event.current = e;
 						Reflect.Call(b, "OnGUI");
