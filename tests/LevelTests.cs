@@ -84,6 +84,22 @@ namespace GartaLin.Tests
 			Assert.True((bool)profile.storage[profile.MODE_PREFIX("level_1_avalible")]);
 		}
 
+		// A hidden goal has no entry in the panel: done, it still shows the goal it activates.
+		[Fact]
+		public void AHiddenGoalDoneShowsTheGoalItActivates()
+		{
+			Begin();
+			var well = ConfigDatabase.instance.GetTable("levelbalance").GetData()["level_0_well"];
+			well["hidden"] = "1";
+			well["activate"] = "house";
+			Open("level0");
+			StartOpenedLevel();
+			Publish(new GoalEventCmd { ev = "TASK_FINISHED", data = new object[] { "well" } });
+			EngineLoop.Run(6f);
+			var goals = GameObject.Find("goals-panel").GetComponentsInChildren<UIGoalEntity>().Select(g => g.transform.Find("Text").GetComponent<Text>().text);
+			Assert.Equal(new[] { "Gather food: 2/10", "Upgrade the hut" }, goals.OrderBy(t => t));
+		}
+
 		[Fact]
 		public void BestResultsKeepTheMostStarsAndPointsAndTheShortestTime()
 		{

@@ -483,8 +483,8 @@ namespace GartaLin.Services
                 service.currentUIGoals.Remove(uiGoal);
                 layoutElement.preferredWidth = -1;
                 cav.alpha = 1;
-                completeFlag = true;
             }
+            completeFlag = true;
 
 
             yield return null;
