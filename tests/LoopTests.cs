@@ -60,11 +60,34 @@ namespace GartaLin.Tests
 			var rock = Map<ResourceMapEntity>("rock");
 			var worker = Kernel<WorkerManager>().GetWorkersForTask(Kernel<TaskService>().GetTaskForTarget(rock)).Single();
 			EngineLoop.Run(0.5f);
+			var cancels = 0;
+			Subscribe<AchievementCounterEvent>(x => cancels += x.ev == "TASK_CANCEL" ? 1 : 0);
 			Program.Line("rclick rock");
+			Assert.Equal(1, cancels);
 			Assert.Equal(3, Count(Resource.eType.GOLD));
 			EngineLoop.Run(0.5f);
 			Assert.Null(Kernel<TaskService>().GetTaskForTarget(rock));
 			Assert.True(worker.IsFree() && worker.GetCurrentTask() == null);
+		}
+
+		// The tree lies on the rock's way: the rock's order waits for the tree's. The tree's order cancelled, the rock's
+		// is cancelled for want of a way, which is not the player's cancel.
+		[Fact]
+		public void D3_AnOrderLeftWithoutAWayIsCancelledButNotCountedAsThePlayers()
+		{
+			StartLevel();
+			var rock = Map<ResourceMapEntity>("rock");
+			GameObject.Find("point-rock").GetComponent<PathPoint>().objectLinks.Add(GameObject.Find("root/tree"));
+			Give(Resource.eType.GOLD, 3);
+			Click("tree");
+			Click("rock");
+			Assert.Equal(Task.eTaskStatus.PENDING_OR_ORDERED, Kernel<TaskService>().GetTaskForTarget(rock).status);
+			var cancels = 0;
+			Subscribe<AchievementCounterEvent>(x => cancels += x.ev == "TASK_CANCEL" ? 1 : 0);
+			Program.Line("rclick tree");
+			EngineLoop.Run(0.5f);
+			Assert.Null(Kernel<TaskService>().GetTaskForTarget(rock));
+			Assert.Equal(1, cancels);
 		}
 
 		[Fact]

@@ -85,6 +85,18 @@ namespace GartaLin.Tests
 			}
 		}
 
+		// The bot clicks only what a click reaches: an object lying over the tree takes its clicks.
+		[Fact]
+		public void ATreeUnderAnotherObjectIsNotClickableForTheBot()
+		{
+			StartLevel();
+			var tree = Map<ResourceRestoreable>("tree");
+			var cover = new GameObject("cover");
+			cover.transform.position = tree.transform.position + Vector3.back;
+			cover.AddComponent<BoxCollider2D>().size = new Vector2(10f, 10f);
+			Assert.False(Kernel<TaskService>().IsClickable(tree));
+		}
+
 		[Fact]
 		public void LevelStartAndSkipAreSentToAnalytics()
 		{

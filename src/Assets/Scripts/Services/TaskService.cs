@@ -106,7 +106,7 @@ namespace GartaLin
                         {
                             if (avalible == eAvailableStatus.UNAVAILABLE)
                             {
-                                TryCancelTask(task.target, true);
+                                TryCancelTask(task.target, false);
                                 
                                 break;
                             }
@@ -337,6 +337,7 @@ namespace GartaLin
         public void TryCancelTask (ITaskTarget taskTarget, bool isPlayerCancel = true)
         {
             var tasks = GetTasksForTarget (taskTarget);
+            var isCancelled = false;
 
             // Отменить только если PENDING || PENDING_OR_ORDERED
             foreach (var task in tasks)
@@ -348,6 +349,7 @@ namespace GartaLin
                     task.Cancelled();
                     Publish(new EventTaskCancelled() { target = taskTarget });
                     isNeedCheckOrders = true;
+                    isCancelled = true;
                 }
                 else
                     if (task.status == Task.eTaskStatus.PREPARING || 
@@ -365,12 +367,13 @@ namespace GartaLin
                         worker.CancelTask ();
 
                     isNeedCheckOrders = true;
+                    isCancelled = true;
                 }
+            }
 
-                if (isPlayerCancel)
-                {
-                    Publish(new AchievementCounterEvent() { ev = "TASK_CANCEL", count = 1 });    
-                }
+            if (isPlayerCancel && isCancelled)
+            {
+                Publish(new AchievementCounterEvent() { ev = "TASK_CANCEL", count = 1 });    
             }
         }
 
@@ -574,7 +577,7 @@ namespace GartaLin
 
             Publish (req);
 
-            return req.result.GetBlockerObject();
+            return req.result != null ? req.result.GetBlockerObject() : null;
         }
 
         public Path GetPathToTarget (ITaskTarget target)
@@ -645,10 +648,10 @@ namespace GartaLin
                 if (uFrameKernel.Container.Resolve<InputService> ().GetObjectUnder (coliders[i].bounds.center) == obj)
                     return true;
 
-            if (uFrameKernel.Container.Resolve<InputService> ().GetObjectUnder (target.GetPosition ()))
+            if (uFrameKernel.Container.Resolve<InputService> ().GetObjectUnder (target.GetPosition ()) == obj)
                 return true;
 
-            if (uFrameKernel.Container.Resolve<InputService> ().GetObjectUnder (target.GetTaskMarkerPosition ()))
+            if (uFrameKernel.Container.Resolve<InputService> ().GetObjectUnder (target.GetTaskMarkerPosition ()) == obj)
                 return true;
 
             return false;
