@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Assets.Game.Classes;
 using GartaLin.Classes;
 using GartaLin.Components;
@@ -41,6 +43,41 @@ namespace GartaLin.Tests
 			Click("briefing-start");
 			Assert.False(Active("ui-spell-tutorial"));
 			Assert.True(Active("ui-start-panel"));
+		}
+
+		// Two spells of 40 points each are ready at 40: the bot's "any spell" starts one, the points pay for no more.
+		[Fact]
+		public void F1_AnySpellStartsOnlyTheSpellsThePointsPayFor()
+		{
+			Begin();
+			ConfigDatabase.instance.GetTable("levelbalance").GetData()["level_0"]["baffs"] = "freeze_time:40,run_fast:40,none";
+			OptionsManager.Tutorial = false;
+			Open("level0");
+			StartOpenedLevel();
+			var spells = Kernel<SpellService>();
+			RunUntil(() => spells.IsAvalible(eSpellType.RUN_FAST), 60f);
+			spells.TryUseAnySpell();
+			Assert.Single(spells.runningSpells);
+		}
+
+		[Fact]
+		public void F1_ASpellCostWithADecimalPointReadsTheSameInAGermanLocale()
+		{
+			Begin();
+			ConfigDatabase.instance.GetTable("levelbalance").GetData()["level_0"]["baffs"] = "freeze_time:40.5,none,none";
+			float cost = 0;
+			Subscribe<UISpellSlotPositionChange>(x => cost = x.points);
+			var culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Open("level0");
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+			Assert.Equal(40.5f, cost);
 		}
 
 		[Fact]

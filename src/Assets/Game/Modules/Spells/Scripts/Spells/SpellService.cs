@@ -180,7 +180,7 @@ namespace GartaLin.Services
                             cost = i * costConst;
                         } else
                         {
-                            float.TryParse(spellInfo [1], out cost);
+                            float.TryParse(spellInfo [1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out cost);
                         }
 
                         currentSpells.Add (new sSpellData ()
@@ -492,7 +492,7 @@ namespace GartaLin.Services
             if (currentSpells != null) 
             {
                 for (int i = 0; i < currentSpells.Count; i++) {
-                    if (currentSpells [i].isReady) {
+                    if (currentSpells [i].isReady && Points >= currentSpells [i].points) {
                         StartSpell (currentSpells [i].spellType);
                     }
                 }
