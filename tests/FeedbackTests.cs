@@ -161,6 +161,9 @@ namespace GartaLin.Tests
 		public void G5_TheLevelOpensWithItsDialogueOneClickAtATimeAndNoTutorialFollowsWhenItIsOff()
 		{
 			StartLevel(dialogue: true);
+			// Hidden by its command and shown again, the dialogue starts over from its first line.
+			Publish(new HideDialogueCmd());
+			Publish(new ShowDialogueCmd { name = "level_0_start" });
 			Assert.Equal("dialogue", Kernel<InputService>().GetCurrentFrame());
 			Assert.True(GameObject.Find("dialogue-left").activeInHierarchy);
 			Assert.Null(GameObject.Find("dialogue-right"));

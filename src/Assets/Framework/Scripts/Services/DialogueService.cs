@@ -58,6 +58,7 @@ namespace GartaLin.Services
 
             OnEvent<HideDialogueCmd>().Subscribe(x =>
             {
+                showQueue.Clear();
                 HideTooltip();
             });
         }
