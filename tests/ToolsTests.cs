@@ -85,6 +85,20 @@ namespace GartaLin.Tests
 			}
 		}
 
+		// On level1 the bot orders its high priority targets (here the big fire) before the troll on the quarry's way.
+		[Fact]
+		public void TheBotOrdersTheHighPriorityTargetFirst()
+		{
+			EngineLoop.InEditor = true;
+			StartLevel(level: 1);
+			ITaskTarget first = null;
+			Subscribe<EventTaskCreated>(x => first = first ?? x.target);
+			Console("ai true");
+			RunUntil(() => first != null);
+			Assert.Same(Map<ResourceMapEntity>("bigfire"), first);
+		}
+
+		// A restart, map or menu button whose prompt is declined sends nothing.
 		[Fact]
 		public void LevelStartAndSkipAreSentToAnalytics()
 		{

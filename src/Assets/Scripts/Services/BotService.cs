@@ -49,6 +49,7 @@ namespace GartaLin.Services {
 
                 if (isAutoDisable && isEnabled) {
                     isEnabled = !isEnabled;
+                    isAutoDisable = false;
                     Time.timeScale = isEnabled ? timeScale : 1;
                 }
 
@@ -187,7 +188,7 @@ namespace GartaLin.Services {
                 }
 
                 return rating;
-            });
+            }).ToList();
 
             /** Взвешиваем по приорететы по пути, основываясь на факторах, которые вычислсены ранее, пути кешируются */
             if(_producingBuildingCache == null){
