@@ -155,6 +155,15 @@ namespace GartaLin.Tests
 			Assert.True(number.transform.position.y > at.y && text.transform.position.y > at.y);
 			EngineLoop.Run(2f);
 			Assert.False(number.gameObject.activeSelf || text.gameObject.activeSelf);
+
+			// HideAll takes every floating number and text back to the pool at once.
+			Publish(new ShowFloatResources { resources = Of(Resource.eType.FOOD, 1).Concat(Of(Resource.eType.GOLD, 1)).ToArray(), position = at });
+			Publish(new ShowFloatText { text = "a", position = at });
+			Publish(new ShowFloatText { text = "b", position = at });
+			Kernel<FloatResourceVisualizer>().HideAll();
+			Kernel<FloatTextVisualizer>().HideAll();
+			Assert.DoesNotContain(Shown<FloatResourceEntity>(), f => f.GetComponent<CanvasGroup>().alpha == 1f);
+			Assert.DoesNotContain(Shown<FloatTextEntity>(), f => f.GetComponent<CanvasGroup>().alpha == 1f);
 		}
 
 		[Fact]

@@ -77,7 +77,7 @@ namespace GartaLin.Services
 
         public void HideAll()
         {
-            for (int i = 0; i < entities.Count; i++)
+            for (int i = entities.Count - 1; i >= 0; i--)
             {
                 iTween.Stop(entities[i].gameObject);
                 OnCompleteAnimation(entities[i]);
