@@ -105,6 +105,11 @@ namespace GartaLin.Tests
 			Analytics.RecordedEvents.Clear();
 			StartLevel();
 			Click("ui-menu-button");
+			foreach (var button in new[] { "pause-restart", "pause-map", "pause-menu" })
+			{
+				Click(button);
+				Click("prompt-cancel");
+			}
 			Click("pause-skip");
 			var events = Analytics.RecordedEvents.SkipWhile(e => e.name != "level_start").ToArray();
 			Assert.Equal(new[] { "level_start", "LevelStarted", "level_skip", "LevelSkipped" }, events.Select(e => e.name).Take(4));

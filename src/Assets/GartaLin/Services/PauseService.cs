@@ -123,8 +123,8 @@ namespace GartaLin.Services
         public void OnButtonRestart()
         {
             int level = uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
-            UnityEngine.Analytics.Experimental.AnalyticsEvent.LevelFail(level);
             GartaLin.Components.UIPromptWindow.instance.ShowPromptInGame(TR._("ui.messages.surerestart"), ()=> {
+                UnityEngine.Analytics.Experimental.AnalyticsEvent.LevelFail(level);
                 if (PreloaderService.instance != null)
                     PreloaderService.instance.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, true);
                 },
@@ -134,9 +134,9 @@ namespace GartaLin.Services
         public void OnButtonMap()
         {
             int level = uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
-            UnityEngine.Analytics.Experimental.AnalyticsEvent.LevelQuit(level);
             GartaLin.Components.UIPromptWindow.instance.ShowPromptInGame(TR._("ui.messages.sureexitmap"), 
                 ()=> {
+                    UnityEngine.Analytics.Experimental.AnalyticsEvent.LevelQuit(level);
                     if (PreloaderService.instance != null)
                         PreloaderService.instance.LoadScene(GartaLin.Components.UIGlobalMapWindow.GetMapScene(), true);
                 },
@@ -169,9 +169,9 @@ namespace GartaLin.Services
         public void OnButtonMenu()
         {
             int level = uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
-            UnityEngine.Analytics.Experimental.AnalyticsEvent.LevelQuit(level);
             GartaLin.Components.UIPromptWindow.instance.ShowPromptInGame(TR._("ui.messages.sureexitmenu"),
             () => {
+                UnityEngine.Analytics.Experimental.AnalyticsEvent.LevelQuit(level);
                 if (PreloaderService.instance != null)
                     PreloaderService.instance.LoadScene("mainmenu", true);
             },
