@@ -53,6 +53,13 @@ namespace GartaLin.Tests
 			Program.Line("hover decor/ui-info");
 			Assert.Equal("Your resources", Text("ui-info/hint/Text"));
 			Assert.Equal(1f, GameObject.Find("ui-info/hint").GetComponent<CanvasGroup>().alpha);
+
+			// A hint sticking out at the top right moves down and 3 to the left, and no further.
+			var hint = GameObject.Find("ui-hint").GetComponent<RectTransform>();
+			hint.sizeDelta = new Vector2(4f, 2f);
+			rock.transform.position = new Vector3(7.5f, 3f);
+			Program.Line("hover rock");
+			Assert.Equal(rock.GetHintPosition().x - 3f, hint.position.x, 3);
 		}
 
 		[Fact]

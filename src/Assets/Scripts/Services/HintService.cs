@@ -249,6 +249,7 @@ namespace GartaLin.Services
                     else
                         hintTransform.position += Vector3.right * 3f;
                 }
+                hintRectTransform.GetWorldCorners(corners);
             }
 
             offset = 0f;
