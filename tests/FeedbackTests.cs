@@ -127,6 +127,21 @@ namespace GartaLin.Tests
 			Assert.All(steps, f => Assert.InRange(f.transform.position.y, fallen.transform.position.y - 0.01f, main.transform.position.y + 0.01f));
 			EngineLoop.Run(6f);
 			Assert.Empty(Shown<FootstepEntity>());
+
+			// An arrow back from the pool points straight and has its own size, however it was shown before.
+			var helper = Kernel<HelperService>();
+			Transform TreeArrow() => Shown<Entity>().Single(e => e.name == "arrow" && e.transform.position == tree.GetProgressBarPosition()).transform;
+			helper.ShowArrow("turned", Vector3.zero, new Vector3(0f, 0f, 90f));
+			helper.HideArrow("turned");
+			EngineLoop.Run(1f);
+			Publish(new ShowArrowCmd { target = tree, scale = 1.5f, timeout = 0f });
+			Assert.Equal(Quaternion.identity, TreeArrow().localRotation);
+			EngineLoop.Run(1f);
+			helper.ShowArrow("tutorial", tree);
+			Assert.Equal(Vector3.one, TreeArrow().localScale);
+			// The footsteps shown again from the pool: every other one is mirrored, as the first time.
+			Click("bush2");
+			Assert.Equal((steps.Length + 1) / 2, Shown<FootstepEntity>().Count(f => f.transform.localScale.x < 0));
 			fallen.SimulateTaskComplete();
 			Click("bush2");
 			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(Map<ResourceRestoreable>("bush2")));

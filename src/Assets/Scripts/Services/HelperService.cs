@@ -75,6 +75,7 @@ namespace GartaLin.Services
 
             e.transform.position = target.GetProgressBarPosition();
             e.transform.localRotation = Quaternion.identity;
+            e.transform.localScale = Vector3.one;
             arrowDictionary.Add(guid, e);
 
             SpriteRenderer sp = e.GetComponentInChildren<SpriteRenderer>();
@@ -90,6 +91,7 @@ namespace GartaLin.Services
 
             e.transform.position = position;
             e.transform.localRotation = Quaternion.Euler(rotation);
+            e.transform.localScale = Vector3.one;
             arrowDictionary.Add(guid, e);
 
             SpriteRenderer sp = e.GetComponentInChildren<SpriteRenderer>();
@@ -134,6 +136,7 @@ namespace GartaLin.Services
 
             Entity arrow = poolService.Fetch(originalArrow.name);
 
+            arrow.transform.localRotation = Quaternion.identity;
             arrow.transform.localScale = Vector3.one * scale;
             arrow.transform.position = target.GetProgressBarPosition();
 
@@ -216,7 +219,7 @@ namespace GartaLin.Services
                 {
                     //  Mirrored
                     Vector3 sc = e.transform.localScale;
-                    sc.x *= -1;
+                    sc.x = -Mathf.Abs(sc.x);
                     e.transform.localScale = sc;
                 }
                 else
