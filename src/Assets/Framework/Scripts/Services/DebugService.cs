@@ -320,6 +320,7 @@ namespace GartaLin.Services
             var lvl = Container.Resolve<LevelSettingsService>().currentLevel;
 
             var bytes = texture.EncodeToPNG();
+            Destroy(texture);
 
             File.WriteAllBytes(PathUtils.GetPath(string.Format("../../Guides/{0}_{1}.png",
                 lvl,
