@@ -53,6 +53,13 @@ namespace GartaLin.Tests
 			Program.Line("hover decor/ui-info");
 			Assert.Equal("Your resources", Text("ui-info/hint/Text"));
 			Assert.Equal(1f, GameObject.Find("ui-info/hint").GetComponent<CanvasGroup>().alpha);
+
+			// A hint sticking out at the top right moves down and 3 to the left, and no further.
+			var hint = GameObject.Find("ui-hint").GetComponent<RectTransform>();
+			hint.sizeDelta = new Vector2(4f, 2f);
+			rock.transform.position = new Vector3(7.5f, 3f);
+			Program.Line("hover rock");
+			Assert.Equal(rock.GetHintPosition().x - 3f, hint.position.x, 3);
 		}
 
 		[Fact]
@@ -120,6 +127,21 @@ namespace GartaLin.Tests
 			Assert.All(steps, f => Assert.InRange(f.transform.position.y, fallen.transform.position.y - 0.01f, main.transform.position.y + 0.01f));
 			EngineLoop.Run(6f);
 			Assert.Empty(Shown<FootstepEntity>());
+
+			// An arrow back from the pool points straight and has its own size, however it was shown before.
+			var helper = Kernel<HelperService>();
+			Transform TreeArrow() => Shown<Entity>().Single(e => e.name == "arrow" && e.transform.position == tree.GetProgressBarPosition()).transform;
+			helper.ShowArrow("turned", Vector3.zero, new Vector3(0f, 0f, 90f));
+			helper.HideArrow("turned");
+			EngineLoop.Run(1f);
+			Publish(new ShowArrowCmd { target = tree, scale = 1.5f, timeout = 0f });
+			Assert.Equal(Quaternion.identity, TreeArrow().localRotation);
+			EngineLoop.Run(1f);
+			helper.ShowArrow("tutorial", tree);
+			Assert.Equal(Vector3.one, TreeArrow().localScale);
+			// The footsteps shown again from the pool: every other one is mirrored, as the first time.
+			Click("bush2");
+			Assert.Equal((steps.Length + 1) / 2, Shown<FootstepEntity>().Count(f => f.transform.localScale.x < 0));
 			fallen.SimulateTaskComplete();
 			Click("bush2");
 			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(Map<ResourceRestoreable>("bush2")));
@@ -155,12 +177,24 @@ namespace GartaLin.Tests
 			Assert.True(number.transform.position.y > at.y && text.transform.position.y > at.y);
 			EngineLoop.Run(2f);
 			Assert.False(number.gameObject.activeSelf || text.gameObject.activeSelf);
+
+			// HideAll takes every floating number and text back to the pool at once.
+			Publish(new ShowFloatResources { resources = Of(Resource.eType.FOOD, 1).Concat(Of(Resource.eType.GOLD, 1)).ToArray(), position = at });
+			Publish(new ShowFloatText { text = "a", position = at });
+			Publish(new ShowFloatText { text = "b", position = at });
+			Kernel<FloatResourceVisualizer>().HideAll();
+			Kernel<FloatTextVisualizer>().HideAll();
+			Assert.DoesNotContain(Shown<FloatResourceEntity>(), f => f.GetComponent<CanvasGroup>().alpha == 1f);
+			Assert.DoesNotContain(Shown<FloatTextEntity>(), f => f.GetComponent<CanvasGroup>().alpha == 1f);
 		}
 
 		[Fact]
 		public void G5_TheLevelOpensWithItsDialogueOneClickAtATimeAndNoTutorialFollowsWhenItIsOff()
 		{
 			StartLevel(dialogue: true);
+			// Hidden by its command and shown again, the dialogue starts over from its first line.
+			Publish(new HideDialogueCmd());
+			Publish(new ShowDialogueCmd { name = "level_0_start" });
 			Assert.Equal("dialogue", Kernel<InputService>().GetCurrentFrame());
 			Assert.True(GameObject.Find("dialogue-left").activeInHierarchy);
 			Assert.Null(GameObject.Find("dialogue-right"));

@@ -97,12 +97,31 @@ namespace GartaLin.Tests
 			Assert.False(Kernel<TaskService>().IsClickable(tree));
 		}
 
+		// On level1 the bot orders its high priority targets (here the big fire) before the troll on the quarry's way.
+		[Fact]
+		public void TheBotOrdersTheHighPriorityTargetFirst()
+		{
+			EngineLoop.InEditor = true;
+			StartLevel(level: 1);
+			ITaskTarget first = null;
+			Subscribe<EventTaskCreated>(x => first = first ?? x.target);
+			Console("ai true");
+			RunUntil(() => first != null);
+			Assert.Same(Map<ResourceMapEntity>("bigfire"), first);
+		}
+
+		// A restart, map or menu button whose prompt is declined sends nothing.
 		[Fact]
 		public void LevelStartAndSkipAreSentToAnalytics()
 		{
 			Analytics.RecordedEvents.Clear();
 			StartLevel();
 			Click("ui-menu-button");
+			foreach (var button in new[] { "pause-restart", "pause-map", "pause-menu" })
+			{
+				Click(button);
+				Click("prompt-cancel");
+			}
 			Click("pause-skip");
 			var events = Analytics.RecordedEvents.SkipWhile(e => e.name != "level_start").ToArray();
 			Assert.Equal(new[] { "level_start", "LevelStarted", "level_skip", "LevelSkipped" }, events.Select(e => e.name).Take(4));
