@@ -49,6 +49,7 @@ public class ConfigDatabase
 		{
 			var table_data = new IniDataAcessor(new FileIniDataParser().ReadFile(path));
 			_files.Add(table, table_data);
+			_sectionCache.Clear();
 		}
 	}
 
@@ -80,6 +81,7 @@ public class ConfigDatabase
 		{
 			var table_data = new IniDataAcessor(mergedData);
 			_files.Add(table, table_data);
+			_sectionCache.Clear();
 		}
 	}
 
@@ -101,6 +103,7 @@ public class ConfigDatabase
 
 	public void ReloadDatabase(string path)
 	{
+		_files.Clear ();
 		LoadDatabase ();
 		_sectionCache.Clear ();
 
@@ -113,6 +116,8 @@ public class ConfigDatabase
 	public bool HaveSection(string table, string section)
 	{
 		var tableSource = GetTable (table);
+		if (tableSource == null)
+			return false;
 		foreach (var sectionName in tableSource.GetSectionNames()) 
 		{
 			if (sectionName == section)
