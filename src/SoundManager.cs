@@ -41,6 +41,7 @@ namespace GartaLin.Services
             poolable.GetSource().outputAudioMixerGroup = testMixer;
             poolable.GetSource().loop = false;
             poolable.GetSource().Play();
+            playingSounds.Add(poolable);
         }
 
         public static SoundManager GetInstance()

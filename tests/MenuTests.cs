@@ -110,9 +110,13 @@ namespace GartaLin.Tests
 			FirstProfile();
 			Click("options");
 			Program.Line("slide music 60");
+			var test = Shown<AudioPoolable>().Single(s => s.GetSource().isPlaying && s.GetSource().clip.name == "test");
 			Assert.Equal(-20f, Mixer("TestVolume"), 3);
 			Assert.Equal(-20f, Mixer("MusicVolume"), 3);
+			// The volume test's sound goes back to the pool when it ends: the toggle's click sound plays on it.
+			EngineLoop.Run(2f);
 			Click("tutorial");
+			Assert.Equal("assign", test.GetSource().clip.name);
 			Click("apply");
 			UserProfileManager.storage = null;
 			UserProfileManager.instance = null;
@@ -166,7 +170,7 @@ namespace GartaLin.Tests
 			var copy = Directory.GetFiles(Path.GetTempPath(), "*.jpg").Except(before).Single();
 			Assert.Equal(File.ReadAllBytes(PathUtils.GetPath("wallpapers/2.jpg")), File.ReadAllBytes(copy));
 			File.Delete(copy);
-			File.Delete(Path.ChangeExtension(copy, null));
+			Assert.False(File.Exists(Path.ChangeExtension(copy, null)));
 		}
 
 		[Fact]
@@ -186,6 +190,10 @@ namespace GartaLin.Tests
 			Assert.Equal("Play", Text("Canvas/menu/play"));
 			Assert.Equal("latin", GameObject.Find("Canvas/menu/play/Text").GetComponent<Text>().font.name);
 			Assert.Equal("ui.no.such.key", TR._("ui.no.such.key"));
+			// A language without a translations folder leaves the current one in place.
+			Assert.Throws<DirectoryNotFoundException>(() => TranslationsDataBase.SelectLanguage("xx"));
+			Assert.Throws<DirectoryNotFoundException>(() => TranslationsDataBase.SelectLanguage("xx"));
+			Assert.Equal("Play", TR._("ui.mainmenu.play"));
 			Assert.Equal("Level 3 of {{n}}", "Level {{level}} of {{n}}"._(new Dictionary<string, string> { { "level", "3" } }));
 		}
 
@@ -204,6 +212,9 @@ namespace GartaLin.Tests
 			OptionsManager.SoundEnabled = false;
 			Assert.Equal(-80f, Mixer("MusicVolume"));
 			Assert.Equal(-80f, Mixer("SFXVolume"));
+			OptionsManager.SoundEnabled = true;
+			Assert.Equal(-10f, Mixer("MusicVolume"), 3);
+			Assert.Equal(-10f, Mixer("SFXVolume"), 3);
 		}
 	}
 }

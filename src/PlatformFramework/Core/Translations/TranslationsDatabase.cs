@@ -24,11 +24,11 @@ public static class TranslationsDataBase
 		if (TranslationsDataBase.lang == lang)
 			return;
 
+		var directories = Directory.GetFiles(PathUtils.GetPath("translations/" + lang + "/"), "*.ini");
+
 		TranslationsDataBase.lang = lang;
 
 		data = new IniDataCaseInsensitive();
-
-		var directories = Directory.GetFiles(PathUtils.GetPath("translations/" + lang + "/"), "*.ini");
 
 		foreach(var dir in directories)
 			data.Merge(GetIniData(dir));

@@ -462,7 +462,7 @@ namespace GartaLin.Classes
 
             try
             {
-                string temp = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetTempFileName() + ".jpg");
+                string temp = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + ".jpg");
                 File.Copy(filePath, temp);
 
                 Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop", true);
@@ -483,8 +483,8 @@ namespace GartaLin.Classes
                         key.SetValue(@"TileWallpaper", 1.ToString());
                         break;
                 }
-                SystemParametersInfo(SPI_SETDESKWALLPAPER, 0, temp, SPIF_UPDATEINIFILE | SPIF_SENDWININICHANGE);
-                bResult = true;
+                key.Close();
+                bResult = SystemParametersInfo(SPI_SETDESKWALLPAPER, 0, temp, SPIF_UPDATEINIFILE | SPIF_SENDWININICHANGE) != 0;
             }
             catch (Exception ex)
             {

@@ -61,6 +61,11 @@ namespace GartaLin.Classes
                     SoundManager.GetInstance().musicMixer.audioMixer.SetFloat("MusicVolume", -80);
                     SoundManager.GetInstance().sfxMixer.audioMixer.SetFloat("SFXVolume", -80);
                 }
+                else
+                {
+                    SoundManager.GetInstance().musicMixer.audioMixer.SetFloat("MusicVolume", PreprocessVolume(MusicVolume / 100f));
+                    SoundManager.GetInstance().sfxMixer.audioMixer.SetFloat("SFXVolume", PreprocessVolume(SFXVolume / 100f));
+                }
             }
         }
         #endregion
