@@ -46,6 +46,17 @@ namespace GartaLin.Tests
 			Assert.Equal(2, time.GetStarsCount());
 		}
 
+		// A star's day time pushed past the day's end is taken off the next day.
+		[Fact]
+		public void DayTimePushedPastTheDaysEndShortensTheNextDay()
+		{
+			StartLevel();
+			var day = Kernel<LevelTimeService>().dayTimer;
+			Publish(new PushDayTimeCmd { time = day.GetRest() + 5f });
+			EngineLoop.Frame();
+			Assert.InRange(day.GetRest(), 14.9f, 15f);
+		}
+
 		[Fact]
 		public void RelaxHidesTheClockAndChallengeGivesMoreTime()
 		{

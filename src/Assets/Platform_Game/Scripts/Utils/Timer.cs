@@ -37,7 +37,7 @@ namespace GartaLin
 				
 				if (timeout <= 0) 
 				{
-					timeout = maxTimeout - timeout;
+					timeout = maxTimeout + timeout;
 
 					if (count > 0)
 						count--;
