@@ -45,7 +45,7 @@ namespace GartaLin.Utils
 		{
 			if (self.Attributes [name] != null) 
 			{
-				return float.Parse (self.Attributes [name].Value);
+				return float.Parse (self.Attributes [name].Value, System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			return defaultValue;
