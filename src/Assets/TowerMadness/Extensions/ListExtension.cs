@@ -10,7 +10,7 @@ public static class SystemExtenstions
 
     public static void Shuffle<T>(this T[] array)
     {
-		rng = new System.Random();
+		rng = new System.Random(rng.Next());
         int n = array.Length;
         while (n > 1)
         {

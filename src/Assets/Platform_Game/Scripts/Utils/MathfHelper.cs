@@ -25,7 +25,7 @@ namespace GartaLin.Utils
 
 			int index = 0;
 
-			while(fullPriority > 0)
+			while(fullPriority >= 0 && index < priorities.Length)
 			{
 				fullPriority -= priorities[index];
 				index++;
