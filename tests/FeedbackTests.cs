@@ -5,6 +5,7 @@ using GartaLin.Classes;
 using GartaLin.Components;
 using GartaLin.Events;
 using GartaLin.Host;
+using GartaLin.Host.Scenes;
 using GartaLin.Services;
 using UnityEngine;
 using UnityEngine.UI;
@@ -203,6 +204,13 @@ namespace GartaLin.Tests
 			Assert.Null(GameObject.Find("tutorial-window"));
 			Assert.Null(GameObject.Find("tutorial-hole"));
 			Assert.Null(Kernel<InputService>().filter);
+			// A later hide of the hidden spotlight is no error.
+			var output = new System.IO.StringWriter();
+			var stdout = System.Console.Out;
+			System.Console.SetOut(output);
+			Publish(new HideHoleCmd());
+			System.Console.SetOut(stdout);
+			Assert.DoesNotContain("Error", output.ToString());
 			Assert.Equal("ON_TUTORIAL_COMPLETE", Map<PlayMakerFSM>("level-fsm").ReceivedEvents.Last());
 			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(tree));
 		}
@@ -313,6 +321,15 @@ namespace GartaLin.Tests
 			var alpha = blink.color.a;
 			Assert.True(GameObject.Find("ui-highlight").GetComponent<Image>().material.GetFloat("_HighlightVisibility") > 0f);
 			Assert.NotNull(GameObject.Find("ui-file-sprite").GetComponent<Image>().sprite);
+			// The swaying UI tree keeps its values in its own material, not in the shared UI one.
+			Assert.False(Graphic.defaultGraphicMaterial.HasProperty("_Skew"));
+			// A shine over a plain panel without a sprite still sets up the pictures in it.
+			var panel = SceneKit.Child<Image>(GameObject.Find("decor"), "panel");
+			var shine = SceneKit.Child<Image>(panel.gameObject, "shine");
+			shine.sprite = SceneKit.Sprite("ui_highlight");
+			panel.gameObject.AddComponent<UIHighlightOnStart>();
+			EngineLoop.Frame();
+			Assert.Equal(new Vector4(0, 0, 1, 1), shine.material.GetVector("_SpriteBounds"));
 			CloseDialogue();
 
 			Program.Line("hover ui-hover");

@@ -44,6 +44,9 @@ namespace GartaLin.Tests
 			Assert.True(GameObject.Find("ui-daytime/fill").GetComponent<Image>().fillAmount < 1f);
 			EngineLoop.Run(40f, 0.5f);
 			Assert.Equal(2, time.GetStarsCount());
+			// A later briefing with more goals shows the rows an earlier one hid.
+			Object.FindObjectOfType<UIBriefingPanel>().ShowWithCallback(null, "", "", new[] { "a", "b", "c" });
+			Assert.True(Active("goals/goal2"));
 		}
 
 		[Fact]
@@ -180,12 +183,20 @@ namespace GartaLin.Tests
 		[Fact]
 		public void ResourceSlotsShowTheStockAsItIsPushedAndPopped()
 		{
-			StartLevel();
+			Begin();
+			ConfigDatabase.GetProjectInstance().GetTable("levelbalance").GetData()["level_0"]["additionalresource"] = "key";
+			Open("level0");
+			StartOpenedLevel();
 			Assert.Equal("2", Text("resources/slot0/Text"));
 			Give(Resource.eType.FOOD, 5);
 			Publish(new PopResourcesCmd { resources = new[] { new Resource(Resource.eType.FOOD, 3), new Resource(Resource.eType.GOLD, 1) } });
 			Assert.Equal("4", Text("resources/slot0/Text"));
 			Assert.Equal("0", Text("resources/slot2/Text"));
+			// The level's additional resource has its own slot, which is punched when it comes in.
+			Give(Resource.eType.KEY, 1);
+			EngineLoop.Run(0.1f);
+			Assert.Equal("1", Text("resources/slot3/Text"));
+			Assert.NotEqual(Vector3.one, GameObject.Find("resources/slot3").transform.localScale);
 		}
 
 		[Fact]

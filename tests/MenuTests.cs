@@ -52,6 +52,17 @@ namespace GartaLin.Tests
 			Create("Anna");
 			Assert.Equal(TR._("ui.message.alreadyexistsprofile"), Text("message-window/window/list"));
 			Assert.Single(Profiles.profiles);
+			// Enter held down refuses the name once, not every frame; OK runs the message's follow-up.
+			EngineLoop.Run(1.5f);
+			Input.PressKey(KeyCode.Return);
+			EngineLoop.Frame();
+			Input.HoldKey(KeyCode.Return);
+			EngineLoop.Frame();
+			Assert.Single(GameObject.Find("SoundManager").GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip?.name == "assign");
+			var done = false;
+			UIMessageWindow.instance.ShowDialog("", () => done = true);
+			Click("message-ok");
+			Assert.True(done);
 		}
 
 		// A slot is picked by a mouse click at its place (the window raycasts); deleting the current profile selects the first.

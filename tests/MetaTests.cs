@@ -111,6 +111,10 @@ namespace GartaLin.Tests
 			Assert.Equal("02:30", Text("times/1"));
 			Assert.Equal(FontStyle.Italic, GameObject.Find("names/1").GetComponent<Text>().fontStyle);
 			Assert.Equal("600", Text("scores/2"));
+			// Back past the overall board to the last level's board.
+			Click("previous");
+			Click("previous");
+			Assert.Equal("Level 56", Text("header"));
 		}
 
 		[Fact]

@@ -85,7 +85,7 @@ namespace GartaLin.Components
 
 	public class ComicsSwitcher : MonoBehaviour {
 
-		public 		string 		nextScene = "level_0";
+		public 		string 		nextScene = "level0";
 
 		public 		Animator[]	animators;
 

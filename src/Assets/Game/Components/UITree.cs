@@ -41,7 +41,7 @@ public class UITree : MonoBehaviour {
         }   
         
         if (Application.isPlaying) {
-            material = renderer.material;
+            material = renderer.material = Instantiate(renderer.material);
 
             var rect = renderer.sprite.textureRect;
             var width = renderer.sprite.texture.width;

@@ -180,7 +180,7 @@ namespace GartaLin.Components
         public void NextLevel()
         {
             currentLevel++;
-            if (currentLevel >= 44)
+            if (currentLevel >= 60)
             {
                 currentLevel = -1;
             }
@@ -192,7 +192,7 @@ namespace GartaLin.Components
             currentLevel--;
             if (currentLevel < -1)
             {
-                currentLevel = 43;
+                currentLevel = 59;
             }
             UpdateBoard();
         }

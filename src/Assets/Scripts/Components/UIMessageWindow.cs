@@ -7,6 +7,7 @@ namespace GartaLin.Components
     public class UIMessageWindow : BaseWindow
     {
         public static UIMessageWindow instance;
+        private System.Action okCallback;
 
         public override void Awake()
         {
@@ -19,12 +20,15 @@ namespace GartaLin.Components
         {
             SoundManager.GetInstance().PlaySound("assign");
             Hide();
+            if (okCallback != null)
+                okCallback();
         }
 
         public void ShowDialog(string text, System.Action okCallback)
         {
             Show();
             transform.Find("window/list/Text").GetComponent<Text>().text = text;
+            this.okCallback = okCallback;
         }
 
     }

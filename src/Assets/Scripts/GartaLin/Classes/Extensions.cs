@@ -28,12 +28,15 @@ namespace GartaLin
 				renderers[i].material = UnityEngine.Object.Instantiate(renderers[i].material);
 
 				// Set sprite bounds
-				Rect rect = renderers[i].sprite.textureRect;
-				int textureWidth = renderers[i].sprite.texture.width;
-				int textureHeight = renderers[i].sprite.texture.height;
+				if (renderers[i].sprite != null)
+				{
+					Rect rect = renderers[i].sprite.textureRect;
+					int textureWidth = renderers[i].sprite.texture.width;
+					int textureHeight = renderers[i].sprite.texture.height;
 
-				renderers[i].material.SetVector("_SpriteBounds",
-					new Vector4(rect.xMin / textureWidth, rect.yMin / textureHeight, rect.width / textureWidth, rect.height/textureHeight));
+					renderers[i].material.SetVector("_SpriteBounds",
+						new Vector4(rect.xMin / textureWidth, rect.yMin / textureHeight, rect.width / textureWidth, rect.height/textureHeight));
+				}
 
 				renderers[i].material.SetFloat("_HighlightVisibility", 0);
 				renderers[i].material.SetFloat("_HighlightU", 0);

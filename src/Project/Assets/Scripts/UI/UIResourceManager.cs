@@ -44,7 +44,7 @@ namespace GartaLin
             {
                 foreach (var item in x.resources)
                 {
-                    var id = (int) item.Type;
+                    var id = Array.FindIndex(uiSlots, slot => slot.rType == item.Type);
                     if (id > -1 && id < uiSlots.Length)
                     {
                         if (item.Count > 0)
@@ -57,7 +57,7 @@ namespace GartaLin
             {
                 foreach (var item in x.resources)
                 {
-                    var id = (int) item.Type;
+                    var id = Array.FindIndex(uiSlots, slot => slot.rType == item.Type);
                     if (id > -1 && id < uiSlots.Length)
                     {
                         if (item.Count > 0)

@@ -27,8 +27,8 @@ namespace GartaLin.Components
             this.material      = this.renderer.material;
             this.originalAlpha = this.renderer.color.a;
 
-            OnEvent<LevelGameStart>().Subscribe(x => { StartCoroutine(Hide()); });
-            OnEvent<HideHoleCmd>().Subscribe(x =>
+            OnEvent<LevelGameStart>().Where(x => gameObject.activeInHierarchy).Subscribe(x => { StartCoroutine(Hide()); });
+            OnEvent<HideHoleCmd>().Where(x => gameObject.activeInHierarchy).Subscribe(x =>
                                              {
                                                  StopAllCoroutines();
                                                  StartCoroutine(Hide());

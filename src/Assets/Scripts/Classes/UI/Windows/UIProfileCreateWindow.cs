@@ -49,7 +49,7 @@ namespace GartaLin.Components
         public void Update()
         {
             if (_isShow){
-                if (Input.GetKey(KeyCode.Return) || Input.GetKey(KeyCode.KeypadEnter)){
+                if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)){
                     Create();
                 }
             }

@@ -48,6 +48,7 @@ namespace GartaLin.Components
             for (int i = 0; i < goalHolder.childCount; i++) {
                 if (i < goals.Length) {
                     goalHolder.GetChild(i).GetComponentInChildren<Text>(true).text = goals[i];
+                    goalHolder.GetChild(i).gameObject.SetActive(true);
                 } else {
                     goalHolder.GetChild(i).gameObject.SetActive(false);
                 }
