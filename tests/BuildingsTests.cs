@@ -51,6 +51,16 @@ namespace GartaLin.Tests
 			Assert.Equal(2, hut.level);
 		}
 
+		// A toolbox pays only for upgrades: it does not mark an unbuilt tower as buildable.
+		[Fact]
+		public void D4_AToolboxAloneLeavesTheBuildMarkerOff()
+		{
+			StartLevel();
+			var tower = Map<RadioTower>("tower");
+			Give(Resource.eType.UPGRADE, 1);
+			Assert.True(Shown(tower.transform.Find("build-marker-disabled")) && !Shown(tower.transform.Find("build-marker-enabled")));
+		}
+
 		[Fact]
 		public void D8_AWorkerRepairsTheWellAndOnlyThenAFireCanBeFought()
 		{
@@ -161,6 +171,20 @@ namespace GartaLin.Tests
 			RunUntil(() => Count(Resource.eType.FOOD) == 5);
 			RunUntil(() => Shown<SimplebarEntity>().Any(b => b.target == tower));
 			RunUntil(() => Object.FindObjectsOfType<UIRadioEntity>().Any(u => u.target == tower), 11f);
+		}
+
+		// Without a foundation the tower still comes to its radio and, told what to drop, produces again.
+		[Fact]
+		public void D10_ATowerWithoutAFoundationProducesOverAndOver()
+		{
+			StartLevel();
+			var tower = Map<RadioTower>("tower");
+			tower.foundation = null;
+			Give(Resource.eType.MATERIALS, 2);
+			Click("tower");
+			RunUntil(() => Object.FindObjectsOfType<UIRadioEntity>().Any(u => u.target == tower), 5f);
+			Click("radio-food");
+			RunUntil(() => Shown<SimplebarEntity>().Any(b => b.target == tower), 2f);
 		}
 
 		[Fact]

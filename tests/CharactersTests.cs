@@ -112,6 +112,8 @@ namespace GartaLin.Tests
 		public void E5_PathCleanersClearTheBlockersOnTheirWayAfterWorkATaskOrTheirCue()
 		{
 			Play(1);
+			// His opening strike's clip events come before any blocker is his task.
+			Map<CharacterKnight15>("knight").OnAnimatorEvent("hit");
 			var ends = Enumerable.Range(0, 3).Select(i => Point("end" + i)).ToArray();
 			var blockers = Enumerable.Range(0, 3).Select(i => Placed("boulder" + i)).ToArray();
 			RunUntil(() => Near(Map<Transform>("cleaner"), ends[0]) && Near(Map<Transform>("knight"), ends[2]), 15f);

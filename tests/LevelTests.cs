@@ -84,6 +84,22 @@ namespace GartaLin.Tests
 			Assert.True((bool)profile.storage[profile.MODE_PREFIX("level_1_avalible")]);
 		}
 
+		// A goal over two objects counts each once, however often it is reported done.
+		[Fact]
+		public void AGoalOverTwoObjectsNeedsBothOfThem()
+		{
+			Begin();
+			ConfigDatabase.instance.GetTable("levelbalance").GetData()["level_0_well"]["param"] = "well, bush";
+			Open("level0");
+			StartOpenedLevel();
+			var goals = Kernel<GoalService>();
+			Publish(new GoalEventCmd { ev = "TASK_FINISHED", data = new object[] { "well" } });
+			Publish(new GoalEventCmd { ev = "TASK_FINISHED", data = new object[] { "well" } });
+			Assert.Contains("Repair the well", goals.GetStringGoals());
+			Publish(new GoalEventCmd { ev = "TASK_FINISHED", data = new object[] { "bush" } });
+			Assert.DoesNotContain("Repair the well", goals.GetStringGoals());
+		}
+
 		[Fact]
 		public void BestResultsKeepTheMostStarsAndPointsAndTheShortestTime()
 		{

@@ -1,6 +1,7 @@
 using System.Linq;
 using GartaLin.Classes;
 using GartaLin.Host;
+using GartaLin.Host.Scenes;
 using GartaLin.Services;
 using UnityEngine;
 using Xunit;
@@ -126,6 +127,22 @@ namespace GartaLin.Tests
 			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(tree));
 		}
 
+		// A tree and a spring placed already taken show their stage and their bar.
+		[Fact]
+		public void D7_ObjectsPlacedTakenShowTheirRegrowth()
+		{
+			StartLevel();
+			var root = GameObject.Find("root");
+			var tree = SceneKit.Place<ResourceRestoreable>(root, "tree", 3f, -2.5f, "stump", "sapling", "tree");
+			tree.state = ResourceRestoreable.eState.RESTORE;
+			var spring = SceneKit.Place<ManaRestoreable>(root, "spring", 3f, 1.5f, "dry", "trickle", "full", "broken");
+			spring.state = ManaRestoreable.eState.RESTORE;
+			EngineLoop.Frame();
+			Assert.True(tree.transform.Find("sapling").gameObject.activeSelf);
+			Assert.Contains(Shown<SimplebarEntity>(), b => b.target == tree);
+			Assert.Contains(Shown<SimplebarEntity>(), b => b.target == spring);
+		}
+
 		[Fact]
 		public void D7_ARepairedSpringGivesSpellPointsAndAMineFillsAgain()
 		{
@@ -166,6 +183,38 @@ namespace GartaLin.Tests
 			RunUntil(() => Count(Resource.eType.GOLD) == 3);
 			Assert.Null(Kernel<TaskService>().GetTaskForTarget(Map<ResourceMapEntity>("rock")));
 			Assert.Contains(GameObject.Find("SoundManager").GetComponentsInChildren<AudioSource>(), s => s.clip != null && s.clip.name == "fear_worker");
+		}
+
+		// A wolf that scares everyone does it once, however many workers come near.
+		[Fact]
+		public void E1_AGlobalScareHappensOnceForSeveralWorkersNear()
+		{
+			StartLevel();
+			var wolf = GameObject.Find("root/wolf");
+			wolf.GetComponent<ScaryCollider>().isGlobalScary = true;
+			var sounds = GameObject.Find("SoundManager");
+			var fears = 0;
+			for (int i = 0; i < 10 && fears == 0; i++)
+			{
+				foreach (var w in Workers(WorkerEntity.eWorkerType.WORKER))
+					w.transform.position = wolf.transform.position;
+				EngineLoop.Frame();
+				fears = sounds.GetComponentsInChildren<AudioSource>().Count(s => s.isPlaying && s.clip != null && s.clip.name == "fear_worker");
+			}
+			Assert.Equal(1, fears);
+		}
+
+		// The hut's workers change their skin and can change it back.
+		[Fact]
+		public void E1_WorkersTakeTheSkinTheirHomeGivesThem()
+		{
+			StartLevel();
+			var hut = Map<LivingBuilding>("hut");
+			hut.SetSkin(2);
+			hut.SetSkin(1);
+			var workers = Workers(WorkerEntity.eWorkerType.WORKER).Where(w => w.home == hut).ToArray();
+			Assert.NotEmpty(workers);
+			Assert.All(workers, w => Assert.Equal(1, w.GetSkinIndex()));
 		}
 
 		[Fact]

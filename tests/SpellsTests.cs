@@ -70,14 +70,28 @@ namespace GartaLin.Tests
 			Assert.Empty(spells.runningSpells);
 		}
 
+		// Where the spell bar's fill ends, the place that stars and the gold fish's trail fly to (within 2: the bar
+		// gains a point, 0.67 of its 100 wide, each second).
+		static float FillEdge()
+		{
+			var fill = Object.FindObjectOfType<UISpellPanel>().fillImage;
+			var corners = new Vector3[4];
+			fill.rectTransform.GetWorldCorners(corners);
+			return Mathf.Lerp(corners[0].x, corners[3].x, fill.fillAmount);
+		}
+
 		[Fact]
 		public void F2_TheRepairedShrineSendsASpellStarAndThrowsStarsCollectedUnderThePointer()
 		{
 			StartLevel();
+			Publish(new PushPointsEvent { points = 60 });
 			float points = 0;
 			Subscribe<PushPointsEvent>(x => points += x.points);
 			Click("shrine");
+			RunUntil(() => Object.FindObjectOfType<SpellStarEntity>() != null);
+			var edge = FillEdge();
 			RunUntil(() => points == 50f);
+			Assert.InRange(Object.FindObjectOfType<SpellStarEntity>().trail.transform.position.x, edge - 2f, edge + 2f);
 			var stars = Object.FindObjectsOfType<StarResourceEntity>();
 			Assert.Equal(3, stars.Length);
 			Program.Line("hover " + stars[0].name);
@@ -101,7 +115,9 @@ namespace GartaLin.Tests
 			RunUntil(() => fish.openState.activeSelf, 21f);
 			Click("goldfish");
 			Assert.True(fish.closeState.activeSelf);
+			var edge = FillEdge();
 			RunUntil(() => points == 20f, 3f);
+			Assert.InRange(fish.trail.transform.position.x, edge - 2f, edge + 2f);
 		}
 
 		[Fact]

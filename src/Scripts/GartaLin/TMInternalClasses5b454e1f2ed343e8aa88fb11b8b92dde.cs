@@ -138,7 +138,7 @@ namespace GartaLin.Classes {
 
 		private void CheckIsAvailable () {
 			ResourceManager manager = uFrame.Kernel.uFrameKernel.Container.Resolve<ResourceManager>();
-			SetIsAvailable(manager.HasResources(require) || manager.HasResources(toolboxUpgradePrice));
+			SetIsAvailable(manager.HasResources(require) || level > 0 && manager.HasResources(toolboxUpgradePrice));
 		}
 
 		public virtual void SetIsAvailable (bool flag) {

@@ -57,7 +57,7 @@ namespace UnityEngine
 		float m_Speed = 1f;
 
 		public float speed { get { return m_Speed; } set { SyncAll(); m_Speed = value; } }
-		public int layerCount { get { return 1; } }
+		public int layerCount { get { return Math.Max(1, layers.Count); } }
 		public bool applyRootMotion { get; set; }
 
 		LayerState Layer(int layer)

@@ -62,9 +62,9 @@ namespace GartaLin.Classes
                     }
                 }
             });
+            this.simplebarService = uFrameKernel.Container.Resolve<SimplebarService>();
             this.InitializeStates();
             this.SetState();
-            this.simplebarService = uFrameKernel.Container.Resolve<SimplebarService>();
         }
         public virtual void InitializeStates()
         {

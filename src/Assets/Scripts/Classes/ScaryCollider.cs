@@ -58,6 +58,7 @@ namespace GartaLin.Classes
                                     if (allWorkers[index1].workerType != WorkerEntity.eWorkerType.CUSTOM1)
                                         allWorkers[index1].StartScary();
                                 }
+                                break;
                             }
                             else
                                 allWorkers[index].StartScary();

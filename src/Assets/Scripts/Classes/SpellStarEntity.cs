@@ -24,7 +24,7 @@ namespace GartaLin.Classes
             fillImage.rectTransform.GetWorldCorners(corners);
             for (int index = 0; index < corners.Length; ++index)
                 corners[index].z = 1f;
-            float distance = Vector2.Distance(corners[1], corners[3]);
+            float distance = Vector2.Distance(corners[0], corners[3]);
             float w = Mathf.Lerp(0.0f, distance, fillImage.fillAmount);
             Vector3 mpos = new Vector3(corners[0].x + w, (corners[0].y + corners[1].y) / 2f);
             Vector3 position = mpos;

@@ -230,7 +230,7 @@ namespace GartaLin.Classes
                 }
                 
                 simplebarService.UpdateProgress(this, 1.0f - currentTime/restoreTime);
-                foundation.SetState(1.0f - currentTime/restoreTime);
+                if (foundation != null) foundation.SetState(1.0f - currentTime/restoreTime);
                 if (currentTime <= 0)
                 {
                     Publish(new ShowUIRadioCmd
@@ -248,11 +248,11 @@ namespace GartaLin.Classes
                 }
             }
 
-            if (state == eState.WAITING && foundation.isEmpty())
+            if (state == eState.WAITING && (foundation == null || foundation.isEmpty()))
             {
                 this.currentTime = restoreTime;
                 StartProducing();
-                foundation.toggleFx(false);
+                if (foundation != null) foundation.toggleFx(false);
             }
         }
     }

@@ -55,6 +55,8 @@ namespace GartaLin.Classes
         {
             base.KernelLoaded();
 
+            simplebarService = uFrameKernel.Container.Resolve<SimplebarService>();
+
             InitializeStates();
 
             if (level > 0)
@@ -63,8 +65,6 @@ namespace GartaLin.Classes
             }
 
             SetState();
-
-            simplebarService = uFrameKernel.Container.Resolve<SimplebarService>();
         }
 
         public virtual void InitializeStates()

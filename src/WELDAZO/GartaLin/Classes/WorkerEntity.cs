@@ -890,6 +890,7 @@ namespace GartaLin.Classes
             {
                 animator = GetComponent<Animator>();
             }
+            animator.SetLayerWeight(GetSkinIndex(), 0);
             animator.SetLayerWeight(idx, 1);
         }
 

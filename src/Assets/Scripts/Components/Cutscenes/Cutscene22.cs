@@ -34,7 +34,7 @@ public class Cutscene22 : Cutscene {
             if (we.workerType == WorkerEntity.eWorkerType.MAINHERO || we.workerType == 0) {
                 we.ResetBrain();
                 we.workerStatus = WorkerEntity.eWorkerStatus.BUSY;
-                we.brain.PushTask(new CharacterTaskMoveTo(deerSledge, idx));
+                we.brain.PushTask(new CharacterTaskMoveTo(deerSledge, idx++));
             }
         }
 

@@ -40,7 +40,8 @@ namespace GartaLin.Classes
         public override void OnAnimatorEvent(string ev)
         {
             base.OnAnimatorEvent(ev);
-            currentTask.OnWorkerAnimatorEvent(ev);
+            if (currentTask != null)
+                currentTask.OnWorkerAnimatorEvent(ev);
         }
 
 

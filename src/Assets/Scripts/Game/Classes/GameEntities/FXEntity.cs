@@ -79,10 +79,10 @@ namespace GartaLin.Classes
             {
                 this.pSystems[i].Stop(true);
                 this.pSystems[i].Play(true);
-                if (this.shakeCamera)
-                {
-                    Camera.main.SendMessage("Shake", SendMessageOptions.DontRequireReceiver);
-                }
+            }
+            if (this.shakeCamera)
+            {
+                Camera.main.SendMessage("Shake", SendMessageOptions.DontRequireReceiver);
             }
         }
 

@@ -36,7 +36,7 @@ namespace GartaLin.Classes.Goals
             base.OnEvent(ev, data);
             if (this.ev == ev.ToLower())
             {
-                if (data.Length > 0 && data[0] is string && Array.IndexOf(this.guids, data[0]) > -1)
+                if (data.Length > 0 && data[0] is string && this.dGuids.Contains(data[0] as string))
                 {
                     this.count--;
                     this.dGuids.Remove(data[0] as string);

@@ -207,6 +207,7 @@ namespace GartaLin.Classes
                             union.Add(slot.slotObject);
                             foreach(var slotGroup in slot.slotObject.group)
                             {
+                                union.Add(slotGroup);
                                 union.AddRange(slotGroup.group);
                             }
                             union = union.Distinct().ToList();
