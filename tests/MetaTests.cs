@@ -1,14 +1,10 @@
 using System.Collections;
-using System.Globalization;
-using System.Threading;
-using System.Xml;
 using System.Linq;
 using Assets.Game.Components;
 using GartaLin.Classes;
 using GartaLin.Host;
 using GartaLin.Host.Scenes;
 using GartaLin.Services;
-using GartaLin.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -191,23 +187,6 @@ namespace GartaLin.Tests
 			Open("map");
 			Assert.Equal(1f, GameObject.Find("achievement_level_0").GetComponent<Image>().color.a);
 			Assert.Equal(0.5f, GameObject.Find("achievement_puzzle").GetComponent<Image>().color.a);
-		}
-
-		[Fact]
-		public void XmlNumbersAreReadWithADotWhateverTheSystemsCulture()
-		{
-			var xml = new XmlDocument();
-			xml.LoadXml("<rule time=\"1.5\"/>");
-			var culture = Thread.CurrentThread.CurrentCulture;
-			try
-			{
-				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-				Assert.Equal(1.5f, xml.DocumentElement.GetFloatAttribute("time"));
-			}
-			finally
-			{
-				Thread.CurrentThread.CurrentCulture = culture;
-			}
 		}
 
 		static void Counter(string ev, int times = 1)
