@@ -74,6 +74,7 @@ namespace GartaLin.Services
             });
 
             this.OnEvent<LevelSettingsServiceLoadedEvent>().Subscribe(x => {
+                this.scores.Clear();
 
                 var profile = GartaLin.Classes.UserProfileManager.GetInstance().GetCurrentProfile(true);
                 if (profile != null)

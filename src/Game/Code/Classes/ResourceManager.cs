@@ -33,6 +33,7 @@ namespace GartaLin.Classes
             OnEvent<PushResourcesCmd>().Subscribe(x => Push(x.resources));
             OnEvent<PopResourcesCmd>().Subscribe(x => Pop(x.resources));
             OnEvent<AddMaxResourcesCmd>().Subscribe(x => addedMax += x.maxResources);
+            OnEvent<SceneLoaderEvent>().Where(x => x.State == SceneState.Unloaded).Subscribe(x => addedMax = 0);
             // By the start the level's objects have their costs and paths: announce the counts again for their markers and buttons
             OnEvent<LevelGameStart>().Subscribe(x => { foreach (Resource.eType type in Enum.GetValues(typeof(Resource.eType))) Publish(new EventResourcesChanged() { Type = type, Count = GetCount(type) }); });
         }

@@ -53,6 +53,14 @@ namespace GartaLin.Services
                     UserProfileManager.GetInstance().Save();
                 });
 
+            OnEvent<SceneLoaderEvent>()
+                .Where(x => x.State == SceneState.Unloaded && x.SceneRoot is GameScene)
+                .Subscribe(x =>
+                {
+                    isFinishAnimationComplete = false;
+                    unlockedAchievements.Clear();
+                });
+
             OnEvent<HeroAnimationWinFinish>()
                 .Subscribe(e =>
                 {

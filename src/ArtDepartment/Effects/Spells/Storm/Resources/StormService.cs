@@ -47,6 +47,15 @@ namespace Assets.Game.Services
             {
                 InitConfigValues();
             });
+            this.OnEvent<SceneLoaderEvent>()
+                .Where(x => x.State == SceneState.Unloaded && x.SceneRoot is GameScene)
+                .Subscribe(x =>
+            {
+                enabled = false;
+                isFirstStartHasBeen = false;
+                snowStormRunning = false;
+                timeout = 0.0f;
+            });
         }
 
         public override void Setup()

@@ -126,6 +126,7 @@ namespace GartaLin.Services
             this.OnEvent<SceneLoaderEvent>().Where(x => x.State == SceneState.Loaded).Where(x => x.SceneRoot is GameScene).Subscribe(
                 x =>
                 {
+                    currentSpells.Clear();
                     InitLevelBaffs();
                     isLoaded = true;
                 });
