@@ -239,12 +239,7 @@ namespace GartaLin.Tests
 			Assert.Null(GameObject.Find("tutorial-hole"));
 			Assert.Null(Kernel<InputService>().filter);
 			// A later hide of the hidden spotlight is no error.
-			var output = new System.IO.StringWriter();
-			var stdout = System.Console.Out;
-			System.Console.SetOut(output);
-			Publish(new HideHoleCmd());
-			System.Console.SetOut(stdout);
-			Assert.DoesNotContain("Error", output.ToString());
+			Assert.DoesNotContain("Error", Printed(() => Publish(new HideHoleCmd())));
 			Assert.Equal("ON_TUTORIAL_COMPLETE", Map<PlayMakerFSM>("level-fsm").ReceivedEvents.Last());
 			Assert.NotNull(Kernel<TaskService>().GetTaskForTarget(tree));
 		}

@@ -114,6 +114,17 @@ namespace GartaLin.Tests
 		// A person's click on the active object of that name or path end, as typed into the host.
 		protected static void Click(string name) { Program.Line("click " + name); }
 
+		// What the game printed while doing that.
+		protected static string Printed(Action act)
+		{
+			var output = new StringWriter();
+			var stdout = Console.Out;
+			Console.SetOut(output);
+			act();
+			Console.SetOut(stdout);
+			return output.ToString();
+		}
+
 		protected static void RunUntil(Func<bool> done, float seconds = 30f)
 		{
 			for (float t = 0; t < seconds && !done(); t += 0.25f)

@@ -15,13 +15,7 @@ namespace GartaLin.Tests
 		// The console's lines, returned as printed.
 		static string Console(params string[] lines)
 		{
-			var output = new StringWriter();
-			var stdout = System.Console.Out;
-			System.Console.SetOut(output);
-			foreach (var line in lines)
-				Program.Line(line);
-			System.Console.SetOut(stdout);
-			return output.ToString();
+			return Printed(() => { foreach (var line in lines) Program.Line(line); });
 		}
 
 		[Fact]
