@@ -30,7 +30,7 @@ namespace GartaLin.Classes
         public override void KernelLoaded()
         {
             base.KernelLoaded();
-            ObservableExtensions.Subscribe(this.OnEvent<BigFireStartEvent>(), x =>
+            this.OnEvent<BigFireStartEvent>().Subscribe(x =>
             {
                 Hide();
             });
