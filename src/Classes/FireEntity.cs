@@ -24,11 +24,10 @@ namespace GartaLin.Classes
 				}
 				else
 				{
-					GameObject obj = well;
-					if (obj != null)
+					if (well != null)
 					{
-						obj.SendMessage("PunchHighlight", SendMessageOptions.DontRequireReceiver);
-						iTween.PunchScale(obj, iTween.Hash("amount", Vector3.one * 0.1f));
+						well.SendMessage("PunchHighlight", SendMessageOptions.DontRequireReceiver);
+						iTween.PunchScale(well, iTween.Hash("amount", Vector3.one * 0.1f));
 					}
 
 					Publish(new ShowHintCmd()
