@@ -139,7 +139,7 @@ namespace GartaLin.Classes {
 		public override void OnTaskStatus (Task.eTaskStatus taskStatus) {
 			base.OnTaskStatus(taskStatus);
 			if (level == 0) {
-				if (taskStatus == Task.eTaskStatus.PENDING || taskStatus == default(Task.eTaskStatus)) {
+				if (taskStatus == Task.eTaskStatus.PENDING || taskStatus == Task.eTaskStatus.ORDERED) {
 					Publish(new GartaLin.Services.HideSimplebarCmd() { target = this });
 				} else if (taskStatus == Task.eTaskStatus.CANCELLED) {
 					Publish(new GartaLin.Services.ShowSimplebarCmd() { target = this });
