@@ -32,7 +32,7 @@ namespace GartaLin.Classes.CharacterActions{
             task = character.GetCurrentTask();
 
             currentInteractCount = task.target.GetInteractCount();
-            timeout = (float)currentInteractCount;
+            timeout = currentInteractCount;
             maxTimeout = timeout;
             character.GetComponent<Animator>().SetFloat("action_idx", task.target.GetInteractAction());
             character.GetComponent<Animator>().SetBool("action", true);
@@ -75,11 +75,11 @@ namespace GartaLin.Classes.CharacterActions{
 
             if (task.slotIndex == 0 && !(task.target is BaseBuilding))
             {
-                var temp = task.target.GetProduce();
-                var produce = new Resource[temp.Length];
+                var targetProduce = task.target.GetProduce();
+                var produce = new Resource[targetProduce.Length];
                 for (int i = 0; i < produce.Length; i++)
                 {
-                    produce[i] = temp[i].Clone();
+                    produce[i] = targetProduce[i].Clone();
                 }
 
                 if (spellService.IsSpellRunning(eSpellType.BAG_BONUS) || spellService.IsSpellRunning(eSpellType.BAG_BONUS_CE) )
