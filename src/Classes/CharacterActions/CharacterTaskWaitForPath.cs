@@ -23,8 +23,8 @@ namespace GartaLin.Classes.CharacterActions
             if(sumTime > 5f)
             {
                 sumTime -= UnityEngine.Random.Range(5f,15f);
-                Animator chickenAnimator = character.GetComponent<Animator>();
-                chickenAnimator.SetTrigger("hello");
+                Animator animator = character.GetComponent<Animator>();
+                animator.SetTrigger("hello");
             }
 
             timeout -= Time.deltaTime;
