@@ -112,22 +112,22 @@ namespace GartaLin.Classes
                 {
                     Debug.LogError("Transforms is null for: " + name);
                 }
-                var v = Mathf.Clamp01(1f - timeout/(restoreTime > 0 ? restoreTime : 0.01f));
-                var t = Mathf.RoundToInt((stateTransforms.Length - 3) * v);
+                var progress = Mathf.Clamp01(1f - timeout/(restoreTime > 0 ? restoreTime : 0.01f));
+                var stateIdx = Mathf.RoundToInt((stateTransforms.Length - 3) * progress);
                 for (var i = 0; i < stateTransforms.Length; i++)
                 {
-                    var needEnable = i == t;
+                    var needEnable = i == stateIdx;
                     if (stateTransforms[i].gameObject.activeSelf != needEnable)
                     {
                         stateTransforms[i].gameObject.SetActive(needEnable);
                     }
                 }
-                if (t == 1)
+                if (stateIdx == 1)
                 {
                     index ++;
                 }
 
-                if (!string.IsNullOrEmpty(onRestoreFXEffect) && !started && t == 1 && index > 10)
+                if (!string.IsNullOrEmpty(onRestoreFXEffect) && !started && stateIdx == 1 && index > 10)
                 {
                     Publish(new PlayFXCmd
                     {
