@@ -105,15 +105,15 @@ namespace GartaLin.Classes
 
             if (this.produce != null && this.produce.Length > 0)
             {
-                Resource.eType t = Resource.eType.FOOD;
+                Resource.eType resourceType = Resource.eType.FOOD;
                 if (this.produce[0].Type == Resource.eType.SECRET)
                 {
                     ResourceManager resourceManager = uFrame.Kernel.uFrameKernel.Container.Resolve<ResourceManager>();
-                    t = resourceManager.GetSecretResourceType();
+                    resourceType = resourceManager.GetSecretResourceType();
                 }
                 else
                 {
-                    t = this.produce[0].Type;
+                    resourceType = this.produce[0].Type;
                 }
 
                 this.count--;
@@ -125,7 +125,7 @@ namespace GartaLin.Classes
                 }
                 else
                 {
-                    this.producedResource = this.Spawn(t, 3 + (equipmentService.GetCurrentEquipment() == EquipmentService.eEquipmentType.COOL_DOG ? 2 : 0));
+                    this.producedResource = this.Spawn(resourceType, 3 + (equipmentService.GetCurrentEquipment() == EquipmentService.eEquipmentType.COOL_DOG ? 2 : 0));
                 }
 
                 if (this.count <= 0)
