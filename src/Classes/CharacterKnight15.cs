@@ -82,18 +82,18 @@ namespace GartaLin.Classes
                 this.Publish(e);
                 if (e.result != null && e.result.IsValid())
                 {
-                    List<GameObject> bl = e.result.GetAllBlockerObjects();
-                    for (int k = 0; k < bl.Count; k++)
+                    List<GameObject> blockers = e.result.GetAllBlockerObjects();
+                    for (int k = 0; k < blockers.Count; k++)
                     {
-                        if (bl[k] != null)
+                        if (blockers[k] != null)
                         {
-                            ITaskTarget temp = bl[k].GetComponent<ITaskTarget>();
-                            brain.PushTask(new CharacterTaskMoveTo(bl[k], 0));
+                            ITaskTarget blocker = blockers[k].GetComponent<ITaskTarget>();
+                            brain.PushTask(new CharacterTaskMoveTo(blockers[k], 0));
 
                                 brain.PushTask(new CharacterFunctionTask((x) =>
                                 {
                                     isWaiting = true;
-                                    currentTask = temp;
+                                    currentTask = blocker;
                                 }));
 
                                 brain.PushTask(new CharacterFunctionTask((x) =>
@@ -113,7 +113,7 @@ namespace GartaLin.Classes
 
                                 brain.PushTask(new CharacterFunctionTask((x) =>
                                 {
-                                    (temp as ResourceMapEntity).SimulateTaskComplete();
+                                    (blocker as ResourceMapEntity).SimulateTaskComplete();
                                 }));
                         }
 
