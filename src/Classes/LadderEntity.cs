@@ -61,7 +61,7 @@ namespace GartaLin.Classes
             if (worker.mover.animator.HasState(currentLayer, Animator.StringToHash("LadderUp")) &&
                 worker.mover.animator.HasState(currentLayer, Animator.StringToHash("LadderDown")))
             {
-                var haveBug = worker.mover.animator.GetFloat("have_bag") > 0.01f;
+                var haveBag = worker.mover.animator.GetFloat("have_bag") > 0.01f;
 
                 var direction = point.transform.position - worker.GetPosition();
                 direction.Normalize();
@@ -73,7 +73,7 @@ namespace GartaLin.Classes
                 {
                     if (dot > 0)
                     {
-                        if (haveBug)
+                        if (haveBag)
                         {
                             worker.mover.animator.CrossFade("LadderBagUp", 0f, currentLayer);
                         }
@@ -84,7 +84,7 @@ namespace GartaLin.Classes
                     }
                     else
                     {
-                        if (haveBug)
+                        if (haveBag)
                         {
                             worker.mover.animator.CrossFade("LadderBagDown", 0f, currentLayer);
                         }
@@ -98,7 +98,7 @@ namespace GartaLin.Classes
                 {
                     if (dot > 0)
                     {
-                        if (haveBug)
+                        if (haveBag)
                         {
                             worker.mover.animator.CrossFade("LadderBagUpFlip", 0f, currentLayer);
                         }
@@ -109,7 +109,7 @@ namespace GartaLin.Classes
                     }
                     else
                     {
-                        if (haveBug)
+                        if (haveBag)
                         {
                             worker.mover.animator.CrossFade("LadderBagDownFlip", 0f, currentLayer);
                         }
