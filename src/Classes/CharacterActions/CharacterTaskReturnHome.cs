@@ -28,9 +28,9 @@ namespace GartaLin.Classes.CharacterActions
             base.Start();
             var currentPosition = character.transform.position;
             var targetSlot = (character as WorkerEntity).homeSlot;
-            var hp = (character as WorkerEntity).home.GetEntryPoint(targetSlot);
+            var homePoint = (character as WorkerEntity).home.GetEntryPoint(targetSlot);
             
-            if (((Vector2)currentPosition - (Vector2)hp).magnitude > 0.15f)
+            if (((Vector2)currentPosition - (Vector2)homePoint).magnitude > 0.15f)
             {
                 character.mover.MoveTo((character as WorkerEntity).home.gameObject, targetSlot);
             }
