@@ -58,7 +58,7 @@ namespace GartaLin.Classes
                     Publish(new PlayFXCmd { fxName = "fx-spell-restore", position = GetFXPosition() });
                     if (state == eState.RESTORE)
                     {
-                        this.timeout = 1.0E-2f;
+                        this.timeout = 0.01f;
                     }
                 }
             });
@@ -98,21 +98,21 @@ namespace GartaLin.Classes
                 this.simplebarService.Show(this);
                 if (this.stateTransforms == null)
                 {
-                    Debug.LogError("Transforms is null for: " + (object)this.name);
+                    Debug.LogError("Transforms is null for: " + this.name);
                 }
-                float v = Mathf.Clamp01(1f - this.timeout / ((double)this.restoreTime > 0.0 ? this.restoreTime : 0.01f));
-                int num = Mathf.RoundToInt((this.stateTransforms.Length - 2) * v);
+                float progress = Mathf.Clamp01(1f - this.timeout / (this.restoreTime > 0f ? this.restoreTime : 0.01f));
+                int stateIndex = Mathf.RoundToInt((this.stateTransforms.Length - 2) * progress);
                 for (int index = 0; index < this.stateTransforms.Length; ++index)
                 {
-                    bool flag = index == num;
-                    if (this.stateTransforms[index].gameObject.activeSelf != flag)
-                        this.stateTransforms[index].gameObject.SetActive(flag);
+                    bool isActive = index == stateIndex;
+                    if (this.stateTransforms[index].gameObject.activeSelf != isActive)
+                        this.stateTransforms[index].gameObject.SetActive(isActive);
                 }
-                if (num == 1)
+                if (stateIndex == 1)
                 {
                     this.index++;
                 }
-                if (!string.IsNullOrEmpty(this.onRestoreFXEffect) && !started && num == 1 && this.index > 10)
+                if (!string.IsNullOrEmpty(this.onRestoreFXEffect) && !started && stateIndex == 1 && this.index > 10)
                 {
                     Publish(new PlayFXCmd { fxName = this.onRestoreFXEffect, timeout = 0.0f, owner = this, position = this.transform.position });
                     this.started = true;
@@ -126,17 +126,17 @@ namespace GartaLin.Classes
         public override void OnUpdate()
         {
             base.OnUpdate();
-            if ((double)this.timeout <= 0.0)
+            if (this.timeout <= 0f)
                 return;
             this.timeout -= Time.deltaTime;
-            if ((double)this.timeout < 0.0)
+            if (this.timeout < 0f)
             {
                 Publish(new HideSimplebarCmd { target = this });
                 if (!string.IsNullOrEmpty(this.fxRestore))
                     Publish(new PlayFXCmd { fxName = this.fxRestore, position = GetFXPosition(), owner = this });
                 if (this.fxRestorePunch)
                 {
-                    iTween.PunchScale(this.gameObject, iTween.Hash(new object[] { "amount", Vector3.one * 0.1f }));
+                    iTween.PunchScale(this.gameObject, iTween.Hash("amount", Vector3.one * 0.1f));
                     this.gameObject.SendMessage("PunchHighlight");
                 }
                 this.state = eState.READY;
