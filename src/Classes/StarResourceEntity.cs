@@ -51,25 +51,25 @@ namespace GartaLin.Classes
             this.startDelay = 0.5f;
             this.spriteRenderer.sprite = this.spriteByType[(int)this.starType];
             float direction = UnityEngine.Random.Range(0.0f, 1f) > 0.5f ? 1f : -1f;
-            float x = UnityEngine.Random.Range(0.4f, 0.6f);
-            float num1 = UnityEngine.Random.Range(0.5f, 0.8f);
-            float num2 = UnityEngine.Random.Range(-0.5f, 0.1f);
+            float sideStep = UnityEngine.Random.Range(0.4f, 0.6f);
+            float riseHeight = UnityEngine.Random.Range(0.5f, 0.8f);
+            float landHeight = UnityEngine.Random.Range(-0.5f, 0.1f);
             this.transform.position = position;
             this.transform.localScale = Vector3.one * 0.01f;
-            iTween.MoveTo(this.gameObject, iTween.Hash(new object[]{  
+            iTween.MoveTo(this.gameObject, iTween.Hash(
                 "easetype", "easeOutBack",
                 "time", 1f,
                 "path",  new Vector3[]{ 
                    this.transform.position,
-                   this.transform.position + direction * x * Vector3.right + Vector3.up * num1,
-                   this.transform.position + direction * x * Vector3.right * 2f + num2 * Vector3.up
+                   this.transform.position + direction * sideStep * Vector3.right + Vector3.up * riseHeight,
+                   this.transform.position + direction * sideStep * Vector3.right * 2f + landHeight * Vector3.up
                  }
-            }));
-            iTween.ScaleTo(this.gameObject, iTween.Hash(new object[]{
+            ));
+            iTween.ScaleTo(this.gameObject, iTween.Hash(
                 "scale", Vector3.one * 1.3f,
                 "time", 1f,
                 "easetype", "easeOutBack" 
-            }));
+            ));
             this.timeout = 8f;
         }
 
@@ -77,7 +77,7 @@ namespace GartaLin.Classes
         public override void Update()
         {
             base.Update();
-            if ((double)this.timeout <= 0.0 || this.isCollected || (this.inputService == null || !(this.inputService.GetCurrentFrame() == "tutorial-position")))
+            if (this.timeout <= 0f || this.isCollected || this.inputService == null || this.inputService.GetCurrentFrame() != "tutorial-position")
                 return;
             Vector3 pointerPosition = this.inputService.GetPointerPosition();
             if (((Vector2)pointerPosition - (Vector2)this.transform.position).magnitude >= rangeCollect)
@@ -90,18 +90,18 @@ namespace GartaLin.Classes
             base.OnUpdate();
             if (this.punchTimer.Tick(-1f))
                 iTween.PunchRotation(this.gameObject, new Vector3(0.0f, 0.0f, 20f), 1f);
-            if ((double)this.startDelay > 0.0)
+            if (this.startDelay > 0f)
             {
                 this.startDelay -= Time.deltaTime;
             }
             else
             {
-                if ((double)this.timeout <= 0.0)
+                if (this.timeout <= 0f)
                     return;
                 this.timeout -= Time.deltaTime;
-                if ((double)this.timeout <= 0.0)
+                if (this.timeout <= 0f)
                 {
-                    iTween.ScaleTo(this.gameObject, iTween.Hash(new object[] { "scale", Vector3.one * 0.001f, "time", 0.3f, "oncomplete", "OnHideComplete" }));
+                    iTween.ScaleTo(this.gameObject, iTween.Hash("scale", Vector3.one * 0.001f, "time", 0.3f, "oncomplete", "OnHideComplete"));
                 }
                 else
                 {
@@ -143,7 +143,7 @@ namespace GartaLin.Classes
                     break;
             }
             this.Publish(cmd);
-            iTween.MoveTo(this.gameObject, iTween.Hash(new object[] {
+            iTween.MoveTo(this.gameObject, iTween.Hash(
                 "easetype", "easeOutBack",
                 "path", new Vector3[] {
                     this.transform.position,
@@ -152,11 +152,11 @@ namespace GartaLin.Classes
                 },
                 "oncomplete", "CollectComplete",
                 "time", 1.3f
-            }));
-            iTween.ScaleTo(this.gameObject, iTween.Hash(new object[] { 
+            ));
+            iTween.ScaleTo(this.gameObject, iTween.Hash(
                 "scale", Vector3.one * 0.1f,
                 "delay", 0.3f
-            }));
+            ));
             yield return new WaitForSeconds(0.7f);
             this.PunchValue();
             yield return null;
@@ -183,11 +183,11 @@ namespace GartaLin.Classes
 
         public void CollectComplete()
         {
-            iTween.ScaleTo(this.gameObject, iTween.Hash(new object[]{ 
+            iTween.ScaleTo(this.gameObject, iTween.Hash(
                 "scale", Vector3.one * 0.001f,
                 "time", 0.3f,
                 "oncomplete", "OnHideComplete"
-            }));
+            ));
         }
 
         public void OnHideComplete()
