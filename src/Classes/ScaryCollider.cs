@@ -34,7 +34,7 @@ namespace GartaLin.Classes
                 List<WorkerEntity> allWorkers = this.workerManager.GetAllWorkers();
                 for (int index = 0; index < allWorkers.Count; ++index)
                 {
-                    if ((double)Vector2.Distance(allWorkers[index].transform.position, this.transform.position) <= (double)this.radius && allWorkers[index].workerType != WorkerEntity.eWorkerType.CUSTOM1)
+                    if (Vector2.Distance(allWorkers[index].transform.position, this.transform.position) <= this.radius && allWorkers[index].workerType != WorkerEntity.eWorkerType.CUSTOM1)
                     {
                         if (uFrameKernel.Container.Resolve<EquipmentService>().GetCurrentEquipment() == EquipmentService.eEquipmentType.SECRET_2)
                         {
@@ -53,10 +53,10 @@ namespace GartaLin.Classes
                                 this.fsm.SendEvent("ON_SCARY");
                             if (this.isGlobalScary)
                             {
-                                for (int index1 = 0; index1 < allWorkers.Count; ++index1)
+                                for (int j = 0; j < allWorkers.Count; ++j)
                                 {
-                                    if (allWorkers[index1].workerType != WorkerEntity.eWorkerType.CUSTOM1)
-                                        allWorkers[index1].StartScary();
+                                    if (allWorkers[j].workerType != WorkerEntity.eWorkerType.CUSTOM1)
+                                        allWorkers[j].StartScary();
                                 }
                                 break;
                             }
