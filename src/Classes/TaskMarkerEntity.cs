@@ -45,7 +45,7 @@ namespace GartaLin.Classes
 
         public virtual void Update()
         {
-            if ((double)this.clipFactor >= 1.0)
+            if (this.clipFactor >= 1f)
                 return;
             this.clipFactor += Time.deltaTime * this.clipSpeed;
             this.material.SetFloat("_ClipFactor", this.clipFactor);

@@ -17,7 +17,7 @@ namespace GartaLin.Classes
 
         public bool IsNeedRelease()
         {
-            return (double)this.timeout < 0.0;
+            return this.timeout < 0f;
         }
     }
 }
