@@ -17,39 +17,37 @@ namespace GartaLin.Classes
 
         private IEnumerator _Move()
         {
-            SpellStarEntity spellStarEntity = this;
-            spellStarEntity.trail.StartEmission();
+            this.trail.StartEmission();
             UnityEngine.UI.Image fillImage = FindObjectOfType<UISpellPanel>().fillImage;
             Vector3[] corners = new Vector3[4];
             fillImage.rectTransform.GetWorldCorners(corners);
             for (int index = 0; index < corners.Length; ++index)
                 corners[index].z = 1f;
             float distance = Vector2.Distance(corners[0], corners[3]);
-            float w = Mathf.Lerp(0.0f, distance, fillImage.fillAmount);
-            Vector3 mpos = new Vector3(corners[0].x + w, (corners[0].y + corners[1].y) / 2f);
-            Vector3 position = mpos;
-            Vector3 beginPosition = spellStarEntity.trail.transform.position;
+            float fillWidth = Mathf.Lerp(0.0f, distance, fillImage.fillAmount);
+            Vector3 position = new Vector3(corners[0].x + fillWidth, (corners[0].y + corners[1].y) / 2f);
+            Vector3 beginPosition = this.trail.transform.position;
             bool moving = true;
             float timeout = 0.0f;
             while (moving)
             {
                 timeout += Time.deltaTime;
-                spellStarEntity.trail.transform.position = Vector3.Lerp(beginPosition, position, timeout);
+                this.trail.transform.position = Vector3.Lerp(beginPosition, position, timeout);
                 yield return null;
-                if ((spellStarEntity.trail.transform.position - position).sqrMagnitude < 0.0500000007450581)
+                if ((this.trail.transform.position - position).sqrMagnitude < 0.05f)
                 {
-                    spellStarEntity.Publish(new PushPointsEvent() { points = spellStarEntity.points });
+                    this.Publish(new PushPointsEvent() { points = this.points });
                     moving = false;
-                    spellStarEntity.trail.StopEmission();
-                    spellStarEntity.Publish(new PlayFXCmd()
+                    this.trail.StopEmission();
+                    this.Publish(new PlayFXCmd()
                     {
                         fxName = "fx-gold-fish-ui",
-                        owner = spellStarEntity,
+                        owner = this,
                         timeout = 0.0f,
-                        position = spellStarEntity.trail.transform.position
+                        position = this.trail.transform.position
                     });
                     yield return new WaitForSeconds(1f);
-                    spellStarEntity.trail.transform.position = spellStarEntity.transform.position;
+                    this.trail.transform.position = this.transform.position;
                 }
             }
         }
