@@ -25,10 +25,9 @@ namespace GartaLin.Classes
 
         private IEnumerator _Remove()
         {
-            RoofEntity roofEntity = this;
-            if (roofEntity.sprite == null)
+            if (this.sprite == null)
             {
-                roofEntity.gameObject.SetActive(false);
+                this.gameObject.SetActive(false);
                 yield break;
             }
             else
@@ -37,10 +36,10 @@ namespace GartaLin.Classes
                 while (t > 0.0f)
                 {
                     t -= Time.deltaTime;
-                    roofEntity.sprite.color = new Color(1f, 1f, 1f, t);
+                    this.sprite.color = new Color(1f, 1f, 1f, t);
                     yield return null;
                 }
-                roofEntity.gameObject.SetActive(false);
+                this.gameObject.SetActive(false);
             }
         }
     }
