@@ -39,7 +39,7 @@ namespace GartaLin.Classes
 
 		IEnumerator _Init()
 		{
-			var pathService = uFrame.Kernel.uFrameKernel.Container.Resolve<PathService>() as PathService;
+			var pathService = uFrame.Kernel.uFrameKernel.Container.Resolve<PathService>();
 			
 			while (!pathService.IsReady()) yield return null;
 
