@@ -162,8 +162,8 @@ namespace GartaLin.Classes
 
         public override void Hide()
         {
-            var sceneService = uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>();
-            sceneService.Pop();
+            var inputService = uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>();
+            inputService.Pop();
 
             base.Hide();
         }
