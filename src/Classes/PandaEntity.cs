@@ -120,7 +120,7 @@ public class PandaEntity : ResourceMapEntity
         }));
         brain.PushTask(new CharacterFunctionTask(x =>
         {
-            (x as WorkerEntity).overrideMovingState = 2;
+            (x as WorkerEntity).overrideMovingState = (int)WorkerEntity.eMovingState.PANDA;
             foreach (var item in spriteRenderers)
             {
                 item.enabled = false;
