@@ -123,13 +123,13 @@ namespace GartaLin.Classes.Path
             var result = new List<Vector3>();
             
             int pointIndex = 0;
-            Vector3 pach = walkPoints[pointIndex];
+            Vector3 position = walkPoints[pointIndex];
 
             while (pointIndex < walkPoints.Length - 1 && (pointIndex < 1 || points[pointIndex].GetObjectCount() == 0))
             {
-                result.Add(pach);
-                pach = Vector3.MoveTowards(pach, walkPoints[pointIndex + 1], step);
-                if (Vector2.Distance(pach, walkPoints[pointIndex + 1]) < step)
+                result.Add(position);
+                position = Vector3.MoveTowards(position, walkPoints[pointIndex + 1], step);
+                if (Vector2.Distance(position, walkPoints[pointIndex + 1]) < step)
                 {
                     pointIndex++;
                 }
