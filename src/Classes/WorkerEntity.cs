@@ -613,9 +613,9 @@ namespace GartaLin.Classes
 
         public void ProcessMovingFX()
         {
-            bool w = false;
-            bool r = false;
-            bool a = false;
+            bool showWalk = false;
+            bool showRun = false;
+            bool showAura = false;
 
             if (fx_Walk != null && fx_Run != null)
             {
@@ -625,11 +625,11 @@ namespace GartaLin.Classes
                     {
                         if (workerStatus == eWorkerStatus.FREE)
                         {
-                            w = true;
+                            showWalk = true;
                         }
                         else
                         {
-                            r = true;
+                            showRun = true;
                         }
                     }
                 }
@@ -641,12 +641,12 @@ namespace GartaLin.Classes
                 {
                     if (!IsFree() && resourceBag != null && resourceBag.Length > 0)
                     {
-                        a = true;
+                        showAura = true;
                     }
                 }
             }
 
-            if (a)
+            if (showAura)
             {
                 if (!fx_Aura.IsEmissionEnabled())
                 {
@@ -665,7 +665,7 @@ namespace GartaLin.Classes
                 }
             }
 
-            if (w)
+            if (showWalk)
             {
                 if (!fx_Walk.IsEmissionEnabled())
                 {
@@ -684,7 +684,7 @@ namespace GartaLin.Classes
                 }
             }
 
-            if(r)
+            if(showRun)
             {
                 if (!fx_Run.IsEmissionEnabled())
                 {
@@ -896,17 +896,17 @@ namespace GartaLin.Classes
 
         public virtual int GetSkinIndex()
         {
-            float w = float.MinValue;
-            int r = 0;
+            float maxWeight = float.MinValue;
+            int result = 0;
             for(int i = 0; i < animator.layerCount; ++i)
             {
-                if(w <= animator.GetLayerWeight(i))
+                if(maxWeight <= animator.GetLayerWeight(i))
                 {
-                    r = i;
-                    w = animator.GetLayerWeight(i);
+                    result = i;
+                    maxWeight = animator.GetLayerWeight(i);
                 }
             }
-            return r;
+            return result;
         }
     }
 
