@@ -29,7 +29,7 @@ namespace GartaLin.Services
         {
             public string icon;
             public string text;
-            public int p;
+            public int windowIndex;
         }
 
         [Inject] public InputService inputService;
@@ -66,33 +66,33 @@ namespace GartaLin.Services
         public void ShowDialogue(string name, bool addInputLayer = true)
         {
             var nodes = ConfigDatabase.instance.GetSection("dialogues", name).GetStringArray("node");
-            foreach (var i in nodes)
+            foreach (var node in nodes)
             {
-                var nodeSplit = i.Split(':');
+                var nodeSplit = node.Split(':');
                 if (nodeSplit.Length == 3)
                 {
                     showQueue.Add(new sDialogue()
                     {
                         icon = nodeSplit[0],
                         text = nodeSplit[1],
-                        p = int.Parse(nodeSplit[2])
+                        windowIndex = int.Parse(nodeSplit[2])
                     });
                 }
             }
 
             if (showQueue.Count > 0)
             {
-                ShowTooltip(showQueue[0].icon, showQueue[0].text, showQueue[0].p, addInputLayer);
+                ShowTooltip(showQueue[0].icon, showQueue[0].text, showQueue[0].windowIndex, addInputLayer);
                 showQueue.RemoveAt(0);
             }
         }
 
-        public void ShowTooltip(string icon, string text, int p, bool addInputLayer = true)
+        public void ShowTooltip(string icon, string text, int windowIndex, bool addInputLayer = true)
         {
             panelTransform.gameObject.SetActive(true);
             for (int i = 0; i < windows.Length; i++)
             {
-                windows[i].gameObject.SetActive(i == p);
+                windows[i].gameObject.SetActive(i == windowIndex);
                 windows[i].Setup("Icons/Dialogues/" + icon, text);
             }
 
@@ -139,7 +139,7 @@ namespace GartaLin.Services
 
                         if(showQueue.Count > 0)
                         {
-                            ShowTooltip(showQueue[0].icon, showQueue[0].text, showQueue[0].p);
+                            ShowTooltip(showQueue[0].icon, showQueue[0].text, showQueue[0].windowIndex);
                             showQueue.RemoveAt(0);
                         }
                         else
