@@ -75,15 +75,15 @@ namespace GartaLin.Services
             int timeMinutes = (int) realTimeout / 60;
             int timeSeconds = (int) realTimeout % 60;
             
-            var s1 = timeMinutes.ToString();
-            while (s1.Length < 2)
-                s1 = '0' + s1;
+            var minutesText = timeMinutes.ToString();
+            while (minutesText.Length < 2)
+                minutesText = '0' + minutesText;
             
-            var s2 = timeSeconds.ToString();
-            while (s2.Length < 2)
-                s2 = '0' + s2;
+            var secondsText = timeSeconds.ToString();
+            while (secondsText.Length < 2)
+                secondsText = '0' + secondsText;
             
-            return s1 + ':' + s2;
+            return minutesText + ':' + secondsText;
         }
         
         public Timer dayTimer;
