@@ -37,25 +37,25 @@ namespace GartaLin.Services
 
         public void ShowResources(string text, Vector3 position)
         {
-            FloatTextEntity go = poolService.Fetch(original.name) as FloatTextEntity;
+            FloatTextEntity entity = poolService.Fetch(original.name) as FloatTextEntity;
             int i = 0;
     
-            go.Setup(text);
+            entity.Setup(text);
 
-            go.GetComponent<RectTransform>().localScale = Vector3.one;
+            entity.GetComponent<RectTransform>().localScale = Vector3.one;
 
-            go.GetComponent<RectTransform>().position = position;
+            entity.GetComponent<RectTransform>().position = position;
 
-            iTween.MoveAdd(go.gameObject, iTween.Hash(
+            iTween.MoveAdd(entity.gameObject, iTween.Hash(
                 "delay", i * 0.2f,
                 "y", 0.5f + i * 0.2f,
                 "time", 2f,
                 "oncompletetarget", this.gameObject,
                 "oncomplete", "OnCompleteAnimationText",
-                "oncompleteparams", go
+                "oncompleteparams", entity
             ));
 
-            entities.Add(go);
+            entities.Add(entity);
         }
 
         public void HideAll()
