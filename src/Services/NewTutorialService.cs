@@ -20,9 +20,9 @@ namespace GartaLin.Services
 
         public ResourceMapEntity target;
 
-        public TutorialTargetResourceMapEntity(ResourceMapEntity go, string message) : base(message)
+        public TutorialTargetResourceMapEntity(ResourceMapEntity entity, string message) : base(message)
         {
-            target = go;
+            target = entity;
         } 
 
         public override GameObject GetTargetGameObject()
