@@ -147,9 +147,9 @@ namespace GartaLin.Services
             uFrameKernel.Instance.Publish(new LevelGameWin());
         }
 
-        internal void RemoveRoof(GameObject value, SpriteRenderer renderer, float waitTimeout, float timeout)
+        internal void RemoveRoof(GameObject roof, SpriteRenderer renderer, float waitTimeout, float timeout)
         {
-            StartCoroutine(_RemoveRoof(value, renderer, waitTimeout, timeout));
+            StartCoroutine(_RemoveRoof(roof, renderer, waitTimeout, timeout));
         }
 
         private IEnumerator _RemoveRoof(GameObject go, SpriteRenderer renderer, float waitTimeout, float timeout)
