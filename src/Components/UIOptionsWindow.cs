@@ -55,7 +55,7 @@ namespace GartaLin.Components
 
         public void ShowInGame()
         {
-            uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>(null, false, new object[0]).Push("options");
+            uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>().Push("options");
             Show();
         }
 
@@ -63,7 +63,7 @@ namespace GartaLin.Components
         {
             base.Hide();
             if (uFrame.Kernel.uFrameKernel.Container != null){
-                InputService service = uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>(null, false, new object[0]);
+                InputService service = uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>();
                 if (service != null)
                 {
                     service.Pop();

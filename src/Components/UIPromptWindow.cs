@@ -29,8 +29,8 @@ namespace GartaLin.Components
 
         public void ShowPromptInShop(string text, string price, Action okCallback, Action cancelCallback)
         {
-            if (uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>(null, false, new object[0]) != null){
-                uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>(null, false, new object[0]).Push("prompt");
+            if (uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>() != null){
+                uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>().Push("prompt");
                 ShowPrompt(text, okCallback, cancelCallback);
                 transform.Find("window/StarsRest/Text").GetComponent<Text>().text = price;
             }
@@ -38,8 +38,8 @@ namespace GartaLin.Components
 
         public void ShowPromptInGame(string text, Action okCallback, Action cancelCallback)
         {
-            if (uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>(null, false, new object[0]) != null){
-                uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>(null, false, new object[0]).Push("prompt");
+            if (uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>() != null){
+                uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>().Push("prompt");
                 ShowPrompt(text, okCallback, cancelCallback);
             }
         }
@@ -47,8 +47,8 @@ namespace GartaLin.Components
         public override void Hide()
         {
             base.Hide();
-            if (uFrame.Kernel.uFrameKernel.Container != null && uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>(null, false, new object[0]) != null){
-                uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>(null, false, new object[0]).Pop();
+            if (uFrame.Kernel.uFrameKernel.Container != null && uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>() != null){
+                uFrame.Kernel.uFrameKernel.Container.Resolve<InputService>().Pop();
             }
         }
 

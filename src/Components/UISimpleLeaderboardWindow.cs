@@ -23,7 +23,7 @@ namespace GartaLin.Components
 
         public override void Show()
         {
-            UILeaderboardWindow.sScoreRecord[] scoreboard = UILeaderboardWindow.GetScoreBoard(uFrame.Kernel.uFrameKernel.Container.Resolve<LevelSettingsService>(null, false, new object[0]).currentLevel); 
+            UILeaderboardWindow.sScoreRecord[] scoreboard = UILeaderboardWindow.GetScoreBoard(uFrame.Kernel.uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel); 
             FillTable(scoreboard);
             base.Show();
         }
