@@ -99,7 +99,7 @@ namespace GartaLin.Components
             });
 
             this.OnEvent<SpellPointsChanged>().Subscribe(changed => {
-                fillImage.fillAmount = changed.points/150f;
+                fillImage.fillAmount = changed.points/SpellService.pointsMax;
             });
             
             this.OnEvent<UISpellSlotSetActiveEvent>().Subscribe(mEvent => {
@@ -116,7 +116,7 @@ namespace GartaLin.Components
 
             this.OnEvent<UISpellSlotPositionChange>().Subscribe(change => {
                 if(slots.Length > change.index){       
-                    var progress = change.points / 150f;
+                    var progress = change.points / SpellService.pointsMax;
                     AlignMedal(slots[change.index].GetComponent<RectTransform>(), fillImage.rectTransform.anchoredPosition, fillImage.rectTransform.sizeDelta, progress);
                     slots[change.index].spellType = change.type;
                     slots[change.index].inactive.sprite = OffSprites.Where(x => x.name == change.type.ToString().ToLower() + "_off").ToArray()[0];
