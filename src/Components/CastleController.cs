@@ -31,9 +31,9 @@ namespace GartaLin.Components {
         public void Awake() {
             instance = this;
             var profile = UserProfileManager.GetInstance().GetCurrentProfile(true);
-            var redakNew = profile.storage.ContainsKey("show_castle_help");
+            var helpShown = profile.storage.ContainsKey("show_castle_help");
 
-            if (!redakNew) {
+            if (!helpShown) {
                 welcome.gameObject.SetActive(true);
                 profile.storage["show_castle_help"] = true;
                 UserProfileManager.GetInstance().Save();
