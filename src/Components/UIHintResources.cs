@@ -76,8 +76,8 @@ namespace GartaLin.Components
 
         private void MarkBuilding(WorkerEntity.eWorkerType workerType)
         {
-            LivingBuilding[] building = GameObject.FindObjectsOfType<LivingBuilding>();
-            foreach (LivingBuilding building1 in building)
+            LivingBuilding[] buildings = GameObject.FindObjectsOfType<LivingBuilding>();
+            foreach (LivingBuilding building in buildings)
             {
             }
         }
