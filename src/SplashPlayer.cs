@@ -26,9 +26,9 @@ public class SplashPlayer : MonoBehaviour
             image.CrossFadeAlpha(0.0f, 0.0f, true);
             yield return null;
             image.CrossFadeAlpha(1f, 1f, true);
-            yield return (object)new WaitForSeconds(3f);
+            yield return new WaitForSeconds(3f);
             image.CrossFadeAlpha(0.0f, 1f, true);
-            yield return (object)new WaitForSeconds(1f);
+            yield return new WaitForSeconds(1f);
         }
 
         yield return null;
@@ -40,17 +40,16 @@ public class SplashPlayer : MonoBehaviour
         Texture2D texPNG = SplashPlayer.LoadTexturePNG(filename, TextureFormat.ARGB32, true, false, false, -1);
         if (texPNG == null)
             return null;
-        Sprite sprite = Sprite.Create(texPNG, new Rect(0.0f, 0.0f, (float)texPNG.width, (float)texPNG.height), Vector2.zero, 100f, 0U, SpriteMeshType.Tight, Vector4.zero);
-        return sprite;
+        return Sprite.Create(texPNG, new Rect(0.0f, 0.0f, texPNG.width, texPNG.height), Vector2.zero, 100f, 0U, SpriteMeshType.Tight, Vector4.zero);
     }
 
     public static byte[] LoadBytes(string path)
     {
         FileInfo fileInfo = new FileInfo(path);
-        BinaryReader binaryReader = new BinaryReader((Stream)File.OpenRead(path));
-        byte[] numArray = binaryReader.ReadBytes((int)fileInfo.Length);
+        BinaryReader binaryReader = new BinaryReader(File.OpenRead(path));
+        byte[] bytes = binaryReader.ReadBytes((int)fileInfo.Length);
         binaryReader.Close();
-        return numArray;
+        return bytes;
     }
     public static Texture2D LoadTexturePNG(string path, TextureFormat format = TextureFormat.ARGB32, bool isRepeat = true, bool isMipMap = false, bool compressed = false, int maxsize = -1)
     {
