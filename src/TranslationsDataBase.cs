@@ -24,14 +24,14 @@ public static class TranslationsDataBase
 		if (TranslationsDataBase.lang == lang)
 			return;
 
-		var directories = Directory.GetFiles(PathUtils.GetPath("translations/" + lang + "/"), "*.ini");
+		var files = Directory.GetFiles(PathUtils.GetPath("translations/" + lang + "/"), "*.ini");
 
 		TranslationsDataBase.lang = lang;
 
 		data = new IniDataCaseInsensitive();
 
-		foreach(var dir in directories)
-			data.Merge(GetIniData(dir));
+		foreach(var file in files)
+			data.Merge(GetIniData(file));
 	}
 
 	public static string GetTitlePath()
