@@ -21,8 +21,6 @@ public class ConfigDatabase
 	public ConfigDatabase ()
 	{
 		instance = this;
-
-		var parser = new FileIniDataParser ();
 	}
 
 	public void Load(string path, string table = null)
@@ -137,9 +135,7 @@ public class ConfigDatabase
 		string key = table + section;
 		if (_sectionCache.ContainsKey (key)) 
 		{
-			var section_ca = _sectionCache [key];
-
-			return section_ca;
+			return _sectionCache [key];
 		}
 
 		if (_files.ContainsKey(table))
