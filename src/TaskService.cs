@@ -393,9 +393,7 @@ namespace GartaLin
 
         public bool CheckRequireResources(ITaskTarget target)
         {
-            var result = resourceManager.HasResources(target.GetRequire());
-
-            return result;
+            return resourceManager.HasResources(target.GetRequire());
         }
 
         public bool CheckRequireWorkers(ITaskTarget target)
