@@ -31,7 +31,7 @@ public class Cutscene22 : Cutscene {
         
         int idx = 0;
         foreach (WorkerEntity we in workers) {
-            if (we.workerType == WorkerEntity.eWorkerType.MAINHERO || we.workerType == 0) {
+            if (we.workerType == WorkerEntity.eWorkerType.MAINHERO || we.workerType == WorkerEntity.eWorkerType.WORKER) {
                 we.ResetBrain();
                 we.workerStatus = WorkerEntity.eWorkerStatus.BUSY;
                 we.brain.PushTask(new CharacterTaskMoveTo(deerSledge, idx++));
@@ -44,7 +44,7 @@ public class Cutscene22 : Cutscene {
         while (!isFinished) {
             isFinished = true;
             foreach (var we in workers) {
-                if (we.workerType == WorkerEntity.eWorkerType.MAINHERO || we.workerType == 0) {
+                if (we.workerType == WorkerEntity.eWorkerType.MAINHERO || we.workerType == WorkerEntity.eWorkerType.WORKER) {
                     if (we.brain.GetCurrentTask() != null) {
                         isFinished = false;
                         break;
@@ -55,7 +55,7 @@ public class Cutscene22 : Cutscene {
         }
 
         foreach (var we in workers) {
-            if (we.workerType == WorkerEntity.eWorkerType.MAINHERO || we.workerType == 0) {
+            if (we.workerType == WorkerEntity.eWorkerType.MAINHERO || we.workerType == WorkerEntity.eWorkerType.WORKER) {
                 we.Hide();
             }
         }
