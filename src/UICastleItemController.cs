@@ -110,9 +110,9 @@ public class UICastleItemController : uFrameComponent, IPointerEnterHandler, IPo
         if (targetObjects[0].transform.childCount > 0) {
             pos = Camera.main.WorldToScreenPoint(targetObjects[0].transform.GetChild(0).position);
         }
-        Vector3 d = Vector3.zero;
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(this.transform.parent.GetComponent<RectTransform>(), pos, GameObject.Find("UI Camera").GetComponent<Camera>(), out d);
-        GetComponent<RectTransform>().position = d;
+        Vector3 worldPosition = Vector3.zero;
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(this.transform.parent.GetComponent<RectTransform>(), pos, GameObject.Find("UI Camera").GetComponent<Camera>(), out worldPosition);
+        GetComponent<RectTransform>().position = worldPosition;
     }
 
     private void UpdateInteractable(int rest)
