@@ -75,9 +75,7 @@ namespace Assets.Game.Classes
             }
             var distance = Vector2.Distance(corners[0],corners[3]);
             var w = Mathf.Lerp(0, distance, image.fillAmount);
-            Vector3 mpos = new Vector3(corners[0].x + w, (corners[0].y + corners[1].y) / 2f, 0);
-
-            Vector3 position = mpos;
+            Vector3 position = new Vector3(corners[0].x + w, (corners[0].y + corners[1].y) / 2f, 0);
             Vector3 beginPosition = this.trail.transform.position;
 
             bool moving = true;
