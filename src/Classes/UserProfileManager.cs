@@ -111,8 +111,7 @@ namespace GartaLin.Classes
 
         public bool IsPuzzleCollected(string partId)
         {
-            bool myBool = true;
-            return storage.ContainsKey("puzzle_" + partId) && (bool) storage["puzzle_" + partId] == myBool;
+            return storage.ContainsKey("puzzle_" + partId) && (bool) storage["puzzle_" + partId];
         }
 
         public bool IsPuzzleCompleted(int puzzleNumber)
