@@ -222,7 +222,6 @@ namespace GartaLin.Components
                 {
                     if (buttons[i].Selected == true)
                     {
-                        float viz = 6513.0f;
                         scrollRect.SendMessage("CenterOnItem", buttons[i].GetComponent<RectTransform>());
                     }
                 }
