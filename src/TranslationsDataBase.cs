@@ -11,12 +11,7 @@ public static class TranslationsDataBase
 
 	public static void SelectLanguage()
 	{
-		bool raw = false;
-
-		if (!raw)
-		{
-			SelectLanguage(ConfigDatabase.GetProjectInstance().GetTable("gamesettings").GetString("global", "lang", "en"));
-		}
+		SelectLanguage(ConfigDatabase.GetProjectInstance().GetTable("gamesettings").GetString("global", "lang", "en"));
 	}
 
 	public static void SelectLanguage(string lang)
