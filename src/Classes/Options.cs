@@ -203,8 +203,7 @@ namespace GartaLin.Classes
 
         public override string GetCurrentValue(PropertyInfo info, System.Object obj)
         {
-            string resultValue = ((int)info.GetValue(obj, null)).ToString();
-            return resultValue;
+            return ((int)info.GetValue(obj, null)).ToString();
         }
 
         public override void PostApply(PropertyInfo info, System.Object obj)
@@ -235,8 +234,7 @@ namespace GartaLin.Classes
 
         public override string GetCurrentValue(PropertyInfo info, System.Object obj)
         {
-            string resultValue = ((string)info.GetValue(obj, null));
-            return resultValue;
+            return (string)info.GetValue(obj, null);
         }
     }
 
