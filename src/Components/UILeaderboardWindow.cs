@@ -47,9 +47,7 @@ namespace GartaLin.Components
             while (second.Length < 2)
                 second = "0" + second;
 
-            string result = string.Format("{0}:{1}", minute, second);
-
-            return result;
+            return string.Format("{0}:{1}", minute, second);
         }
 
         public static sScoreRecord GetScoreRecord(UserProfile profile, int level)

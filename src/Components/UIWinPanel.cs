@@ -57,8 +57,7 @@ namespace GartaLin.Components
             for(;minutesStr.Length < 2; minutesStr = "0" + minutesStr);
             for(;secondsStr.Length < 2; secondsStr = "0" + secondsStr);
 
-            string ret = string.Format("{0}:{1}", minutesStr, secondsStr);
-            return ret;
+            return string.Format("{0}:{1}", minutesStr, secondsStr);
         }
 
         public void ShowAdvanced(int starCount, int time, int points, int realTime){
